@@ -1,0 +1,53 @@
+using CommunityToolkit.Maui.Core.Platform;
+using PelveTra.Models;
+
+namespace PelveTra.Controls
+{
+    /// <summary>
+    /// An Entry that re-raises focus, text and completion through its own events, raised by calling
+    /// the Notify methods.
+    /// </summary>
+    public class BorderlessEntry : Entry
+    {
+        /// <summary>
+        /// Defaults to None. Nothing in this class reads this value.
+        /// </summary>
+        public static readonly BindableProperty AutofillTypeProperty = BindableProperty.Create(
+            "AutofillType", typeof(AutofillContentType), typeof(BorderlessEntry), AutofillContentType.None);
+
+        public AutofillContentType AutofillType
+        {
+            get { return (AutofillContentType)GetValue(AutofillTypeProperty); }
+            set { SetValue(AutofillTypeProperty, value); }
+        }
+
+        public event EventHandler<TextChangedEventArgs> EntryTextChanged;
+        public void NotifyEntryTextChanged(TextChangedEventArgs e)
+        {
+            EntryTextChanged?.Invoke(this, e);
+        }
+
+        public event EventHandler<FocusEventArgs> EntryFocused;
+        public void NotifyEntryFocused(FocusEventArgs e)
+        {
+            EntryFocused?.Invoke(this, e);
+        }
+
+        public event EventHandler<FocusEventArgs> EntryUnfocused;
+        public void NotifyEntryUnfocused(FocusEventArgs e)
+        {
+            EntryUnfocused?.Invoke(this, e);
+        }
+
+        public event EventHandler EntryCompleted;
+        /// <summary>
+        /// The keyboard hide is not awaited, so EntryCompleted may fire before the keyboard has
+        /// closed. Handlers receive null event args.
+        /// </summary>
+        public void NotifyEntryCompleted()
+        {
+            this.HideKeyboardAsync(CancellationToken.None);
+            this.EntryCompleted?.Invoke(this, null);
+        }
+    }
+}

@@ -1,0 +1,11 @@
+using Android.App;
+
+namespace PelveTra.Platform
+{
+    /// <summary>
+    /// Declares no members.
+    /// </summary>
+    public class PushNotificationService
+    {
+    }
+}

@@ -1,0 +1,25 @@
+using System;
+using Microsoft.Maui;
+using Microsoft.Maui.Controls;
+using Microsoft.Maui.Controls.Xaml;
+
+namespace PelveTra.Views;
+
+[XamlFilePath("Views/ChangeAllocations/AnnuityAllocationsChangeTypeLayout.xaml")]
+public partial class AnnuityAllocationsChangeTypeLayout : ContentView
+{
+  public event EventHandler<TappedEventArgs> TooltipTapped;
+  public AnnuityAllocationsChangeTypeLayout()
+  {
+    InitializeComponent();
+  }
+
+  /// <summary>
+  /// Both option rows share this handler; the tapped row is passed on as sender, so subscribers can
+  /// tell them apart.
+  /// </summary>
+  private void OnTooltipTapped(object sender, TappedEventArgs e)
+  {
+    TooltipTapped?.Invoke(sender, e);
+  }
+}

@@ -1,0 +1,18 @@
+using Microsoft.Extensions.DependencyInjection;
+using Microsoft.Maui.Controls.Xaml;
+using PelveTra.Model;
+using PelveTra.Utility;
+using PelveTra.Utility.Helpers;
+using PelveTra.ViewModel;
+
+namespace PelveTra.Views;
+
+[XamlCompilation(XamlCompilationOptions.Compile)]
+public partial class PaymentSuccessView : LoggedInBaseView
+{
+    public PaymentSuccessView()
+    {
+        // Sets no BindingContext here, so every XAML binding depends on one supplied externally.
+        InitializeComponent();
+    }
+}

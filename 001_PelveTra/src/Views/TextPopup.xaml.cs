@@ -1,0 +1,19 @@
+using Microsoft.Maui;
+using Microsoft.Maui.Controls;
+using Microsoft.Maui.Controls.Compatibility;
+using Microsoft.Maui.Controls.Xaml;
+
+using CommunityToolkit.Maui.Views;
+
+namespace PelveTra.Views;
+
+public partial class TextPopup : ContentView
+{
+    /// <summary>
+    /// Tap handling and message text come from the inherited BindingContext, not this class.
+    /// </summary>
+    public TextPopup()
+    {
+        InitializeComponent();
+    }
+}

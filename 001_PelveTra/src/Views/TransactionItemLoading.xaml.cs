@@ -1,0 +1,19 @@
+using PelveTra.Controls;
+using PelveTra.ViewModel.ANP;
+using PelveTra.ViewModel.Custom;
+using PelveTra.ViewModel.PolicyDetails;
+
+namespace PelveTra.Views
+{
+	public partial class TransactionItemLoading : ContentView
+	{
+        /// <summary>
+        /// Placeholder row mirroring the transaction row's padding and two-row layout, shown while
+        /// transactions load.
+        /// </summary>
+        public TransactionItemLoading()
+		{
+			InitializeComponent();
+		}
+    }
+}

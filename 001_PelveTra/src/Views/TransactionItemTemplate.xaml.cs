@@ -1,0 +1,18 @@
+using PelveTra.Controls;
+using PelveTra.ViewModel.ANP;
+using PelveTra.ViewModel.Custom;
+using PelveTra.ViewModel.PolicyDetails;
+
+namespace PelveTra.Views
+{
+	public partial class TransactionItemTemplate : ContentView
+	{
+        /// <summary>
+        /// Row for one transaction; binds type, date and coloured amount from its BindingContext.
+        /// </summary>
+        public TransactionItemTemplate()
+		{
+			InitializeComponent();
+		}
+    }
+}

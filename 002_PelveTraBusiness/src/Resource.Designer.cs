@@ -1,0 +1,7 @@
+namespace PelveTra.Business {
+    
+    public class Resource : _Microsoft.Android.Resource.Designer.Resource {
+        public Resource() {
+        }
+    }
+}

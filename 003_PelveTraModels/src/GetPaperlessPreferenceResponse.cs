@@ -1,0 +1,8 @@
+namespace PelveTra.Models
+{
+    public class GetPaperlessPreferenceResponse
+    {
+        public bool PaperLess { get; set; }
+        public string ErrorMessage { get; set; }
+    }
+}

@@ -1,0 +1,8 @@
+namespace PelveTra.Models
+{
+    public class PolicyDocumentInput
+    {
+        public string PolicyNumber { get; set; }
+        public string SystemCode { get; set; }
+    }
+}
