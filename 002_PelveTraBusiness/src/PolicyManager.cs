@@ -12,8 +12,6 @@ using PelveTra.Models;
 
 using PelveTra.Utilities;
 
-using PelveTra.Data;
-
 using System.Collections.ObjectModel;
 
 using static PelveTra.Utilities.Constants;
@@ -23,6 +21,8 @@ using System.Runtime.CompilerServices;
 using System.Linq;
 
 using Microsoft.Maui.Graphics;
+// Constants.Color (imported by the using static above) would make Color ambiguous.
+using Color = Microsoft.Maui.Graphics.Color;
 
 using Microsoft.Maui.Controls;
 
@@ -660,8 +660,7 @@ namespace PelveTra.Business
             // trimming and upper-casing, and beneficiary details exist.
             if (policy.BusinessValidationFlag?.Trim().ToUpper() != Constants.Y || !policy.BeneficiaryDetails.HasValidItem(false))
             {
-                var index = tabList.FindIndex(item => item == "BENEFICIARIES");
-                tabList.RemoveAt(index);
+                tabList.Remove("BENEFICIARIES");
             }
         }
 
@@ -674,8 +673,7 @@ namespace PelveTra.Business
         {
             if (!FundAllocationsHandler.HasAllocations(policy))
             {
-                var index = tabList.FindIndex(item => item == "ALLOCATIONS");
-                tabList.RemoveAt(index);
+                tabList.Remove("ALLOCATIONS");
             }
         }
 
@@ -691,8 +689,7 @@ namespace PelveTra.Business
             if (policy.IsTermLife || policy.IsFlexiblePremiumAnnuity || policy.IsSPDAnnuity
                 || (policy.IsAnnuity && policy.PolicyDetails?.LoanAllowedIndicator?.ToUpper() == Constants.N))
             {
-                var index = tabList.FindIndex(item => item == "LOAN");
-                tabList.RemoveAt(index);
+                tabList.Remove("LOAN");
             }
         }
 
@@ -1194,7 +1191,7 @@ namespace PelveTra.Business
             {
                 return "-";
             }
-            return currentPolicy.PolicyDetails.PolicyIssueDate.ToDateFormat();
+            return currentPolicy.PolicyDetails.CoverageEffectiveDate.ToDateFormat();
         }
 
         /// <summary>

@@ -11,6 +11,8 @@ using System.Windows.Input;
 using Microsoft.Maui.ApplicationModel;
 using Microsoft.Maui.Devices;
 using Microsoft.Maui.Graphics;
+// Constants.Color (imported by the using static below) would make Color ambiguous.
+using Color = Microsoft.Maui.Graphics.Color;
 using Microsoft.Maui.Controls;
 
 using static PelveTra.Utilities.AnalyticsService;
@@ -45,7 +47,6 @@ namespace PelveTra.ViewModels
         private bool isTPAAgentInfoSkeletonVisible;
         private ObservableCollection<FeedbackRating> feedbackRatingList;
         private bool isFeedbackCardVisible;
-        private bool hasNewBusinessPolicies;
         private bool isShowFeedbackPopup;
         private string feedbackPopupMessage;
         private string feedbackPopupButtonText;
@@ -90,7 +91,6 @@ namespace PelveTra.ViewModels
         #region Feedback
         public ObservableCollection<FeedbackRating> FeedbackRatingList { get => feedbackRatingList; set { feedbackRatingList = value; OnPropertyChanged(nameof(FeedbackRatingList)); } }
         public bool IsFeedbackCardVisible { get => isFeedbackCardVisible; set { isFeedbackCardVisible = value; OnPropertyChanged(nameof(IsFeedbackCardVisible)); } }
-        public bool HasNewBusinessPolicies { get => hasNewBusinessPolicies; set { hasNewBusinessPolicies = value; OnPropertyChanged(nameof(HasNewBusinessPolicies)); } }
         public bool IsShowFeedbackPopup { get => isShowFeedbackPopup; set { isShowFeedbackPopup = value; OnPropertyChanged(nameof(IsShowFeedbackPopup)); } }
         public string FeedbackPopupMessage { get => feedbackPopupMessage; set { feedbackPopupMessage = value; OnPropertyChanged(nameof(FeedbackPopupMessage)); } }
         public string FeedbackPopupButtonText { get => feedbackPopupButtonText; set { feedbackPopupButtonText = value; OnPropertyChanged(nameof(FeedbackPopupButtonText)); } }

@@ -2,7 +2,6 @@ using System;
 using System.Threading.Tasks;
 using System.Windows.Input;
 using PelveTra.Business;
-using PelveTra.Handlers;
 using PelveTra.Models;
 using PelveTra.Utilities;
 using Command = Microsoft.Maui.Controls.Command;

@@ -5,7 +5,6 @@ using System.Threading.Tasks;
 using System.Windows.Input;
 using Microsoft.Maui.Graphics;
 using PelveTra.Business;
-using PelveTra.Handlers;
 using PelveTra.Models;
 using PelveTra.Utilities;
 

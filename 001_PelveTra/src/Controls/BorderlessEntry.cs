@@ -21,6 +21,20 @@ namespace PelveTra.Controls
             set { SetValue(AutofillTypeProperty, value); }
         }
 
+#if !ANDROID
+        /// <summary>
+        /// Off Android no native handler reports text, focus and completion through the Notify
+        /// methods, so the entry's own events do.
+        /// </summary>
+        public BorderlessEntry()
+        {
+            TextChanged += (s, e) => NotifyEntryTextChanged(e);
+            Focused += (s, e) => NotifyEntryFocused(e);
+            Unfocused += (s, e) => NotifyEntryUnfocused(e);
+            Completed += (s, e) => NotifyEntryCompleted();
+        }
+#endif
+
         public event EventHandler<TextChangedEventArgs> EntryTextChanged;
         public void NotifyEntryTextChanged(TextChangedEventArgs e)
         {

@@ -1,5 +1,4 @@
 using PelveTra.Models;
-using PelveTra.Utility;
 
 namespace PelveTra.Controls;
 

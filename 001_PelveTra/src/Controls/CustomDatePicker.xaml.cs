@@ -1,5 +1,5 @@
 using PelveTra.Models;
-using PelveTra.Utilities.Constants;
+using static PelveTra.Utilities.Constants;
 using System.Globalization;
 using System.Runtime.CompilerServices;
 

@@ -1,7 +1,5 @@
 using PelveTra.Models;
 using System.Numerics;
-using CommunityToolkit.Maui.Core.Extensions;
-using PelveTra.Utility;
 
 namespace PelveTra.Controls;
 

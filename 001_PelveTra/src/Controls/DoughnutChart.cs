@@ -1,6 +1,4 @@
-using CommunityToolkit.Maui.Core.Extensions;
 using PelveTra.Models;
-using PelveTra.Utility;
 
 namespace PelveTra.Controls;
 

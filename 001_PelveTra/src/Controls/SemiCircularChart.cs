@@ -1,4 +1,3 @@
-using CommunityToolkit.Maui.Core.Extensions;
 using SkiaSharp.Views.Maui;
 
 namespace PelveTra.Controls;

@@ -1,6 +1,7 @@
+#if ANDROID
 using Android.Util;
+#endif
 using Microsoft.Maui.Controls.PlatformConfiguration.AndroidSpecific;
-using PelveTra.Constants.Constants;
 using PelveTra.Utilities;
 using System;
 using System.Collections.Generic;

@@ -2,13 +2,10 @@ using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Maui.Hosting;
 using PelveTra.Business;
 using PelveTra.Controls;
-using PelveTra.Data;
 using PelveTra.DataAccess;
 using PelveTra.Models;
 using PelveTra.Platform;
 using PelveTra.Utilities;
-using PelveTra.Utility;
-using PelveTra.Utility.SQLite.Interfaces;
 using PelveTra.Views;
 using PelveTra.ViewModels;
 

@@ -1,3 +1,4 @@
+#if ANDROID
 using Android.Graphics;
 using Android.Graphics.Drawables;
 using Android.Text;
@@ -175,3 +176,17 @@ namespace PelveTra.Handlers
         }
     }
 }
+#else
+using Microsoft.Maui.Handlers;
+
+namespace PelveTra.Handlers
+{
+    /// <summary>
+    /// Off Android the borderless look needs no native view of its own: the platform's entry
+    /// handler draws it, and BorderlessEntry raises its events from the entry's own.
+    /// </summary>
+    public class BorderlessEntryHandler : EntryHandler
+    {
+    }
+}
+#endif

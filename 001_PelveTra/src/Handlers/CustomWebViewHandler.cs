@@ -13,6 +13,7 @@ namespace PelveTra.Handlers
             // Runs for every WebView, but only CustomWebView instances get these settings.
             WebViewHandler.Mapper.AppendToMapping("CustomWebView", (handler, view) =>
             {
+#if ANDROID
                 try
                 {
                     if (view is CustomWebView webView)
@@ -39,6 +40,7 @@ namespace PelveTra.Handlers
                     // still appears with its defaults.
                     DependencyProvider.Instance.GetInstance<IAppLogService>().LogError(ex);
                 }
+#endif
             });
         }
     }

@@ -1,5 +1,4 @@
 using Microsoft.Maui.Controls;
-using PelveTra.ViewModel;
 
 namespace PelveTra.Views;
 

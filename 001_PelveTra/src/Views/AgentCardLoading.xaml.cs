@@ -2,7 +2,6 @@ using System.CodeDom.Compiler;
 using Microsoft.Maui.Controls;
 using Microsoft.Maui.Controls.Xaml;
 using PelveTra.Controls;
-using PelveTra.Utility.Extensions;
 using BindingMode = Microsoft.Maui.Controls.BindingMode;
 
 

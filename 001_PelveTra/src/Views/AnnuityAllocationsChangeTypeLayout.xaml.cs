@@ -5,7 +5,6 @@ using Microsoft.Maui.Controls.Xaml;
 
 namespace PelveTra.Views;
 
-[XamlFilePath("Views/ChangeAllocations/AnnuityAllocationsChangeTypeLayout.xaml")]
 public partial class AnnuityAllocationsChangeTypeLayout : ContentView
 {
   public event EventHandler<TappedEventArgs> TooltipTapped;

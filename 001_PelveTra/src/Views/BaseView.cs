@@ -3,9 +3,7 @@ using System.Diagnostics.CodeAnalysis;
 using PelveTra.Business;
 using PelveTra.Controls;
 using PelveTra.Utilities;
-using PelveTra.Utility.SoftException;
 using PelveTra.ViewModels;
-using PelveTra.ViewModels.Services;
 using SkiaSharp;
 using SkiaSharp.Views.Maui;
 

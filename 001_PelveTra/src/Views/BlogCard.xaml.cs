@@ -1,5 +1,4 @@
 using Microsoft.Maui.Controls;
-using PelveTra.Utility;
 using Colors = Microsoft.Maui.Graphics.Colors;
 using Microsoft.Maui.Graphics;
 using Microsoft.Maui;

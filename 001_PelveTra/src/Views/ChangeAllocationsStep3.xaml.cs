@@ -1,5 +1,3 @@
-using CommunityToolkit.Maui.Views;
-using PelveTra.ViewModel;
 using PelveTra.Views;
 
 namespace PelveTra.Views;

@@ -1,5 +1,3 @@
-using CommunityToolkit.Maui.Alerts;
-using PelveTra.Utility;
 using PelveTra.ViewModels;
 
 namespace PelveTra.Views;

@@ -58,7 +58,7 @@ public partial class ChooseFundModeStep : ContentView
         var taxableWarningText = GetWithdrawalTaxableWarningText();
 
         loanLayout = new LoanOrWithdrawalTemplate("Loan", RequestFundsVM.isEligibleForLoan,
-            RequestFundsVM.maxLoanRequestAmount.ToAmountFormat(), label1, $"{RequestFundsVM.InterestRate.ToString()}%");
+            RequestFundsVM.maxLoanRequestAmount.ToAmountFormat(), label1, $"{RequestFundsVM.InterestRate.ToString()}%", null);
 
         withdrawalLayout = new LoanOrWithdrawalTemplate("Withdrawal", RequestFundsVM.isEligibleForWithdrawal,
             RequestFundsVM.eligibleAmountForWithdrawal.ToAmountFormat(), label2, RequestFundsVM.costBasisAmount.ToAmountFormat(), taxableWarningText);

@@ -1,4 +1,3 @@
-using PelveTra.Resources.Languages;
 
 namespace PelveTra.Views;
 

@@ -1,4 +1,3 @@
-using CommunityToolkit.Maui.Views;
 using PelveTra.Controls;
 using PelveTra.ViewModels;
 

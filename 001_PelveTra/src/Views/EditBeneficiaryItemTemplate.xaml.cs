@@ -9,10 +9,9 @@ using PelveTra.ViewModels;
 
 namespace PelveTra.Views
 {
-	[XamlFilePath("Views/ChangeBeneficiaries/EditBeneficiaryItemTemplate.xaml")]
 	public partial class EditBeneficiaryItemTemplate : ContentView
 	{
-		public static readonly BindableProperty InitializeProperty = BindableProperty.Create(nameof(Initialize), typeof(bool), typeof(EditAllocationItemTemplate));
+		public static readonly BindableProperty InitializeProperty = BindableProperty.Create(nameof(Initialize), typeof(bool), typeof(EditBeneficiaryItemTemplate));
 
 		public bool Initialize
 		{

@@ -3,14 +3,9 @@ using Microsoft.Maui.Controls;
 using Microsoft.Maui.Hosting;
 using Microsoft.Maui.Controls.Xaml;
 using Microsoft.Maui.Graphics;
-using Microsoft.Maui.Graphics.Skia;
 using Microsoft.Maui.Storage;
 using Microsoft.Maui.Layouts;
 using Microsoft.Maui.Media;
-using PelveTra.ViewModel;
-using CommunityToolkit.Maui.Alerts;
-using CommunityToolkit.Maui.Core;
-using PelveTra.Utility;
 
 namespace PelveTra.Views
 {

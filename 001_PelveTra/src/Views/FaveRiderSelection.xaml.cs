@@ -1,4 +1,3 @@
-using PelveTra.Utility;
 
 using Microsoft.Maui;
 using Microsoft.Maui.Controls;

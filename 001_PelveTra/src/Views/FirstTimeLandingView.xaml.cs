@@ -1,5 +1,3 @@
-using PelveTra.Model;
-using PelveTra.ViewModel;
 
 namespace PelveTra.Views;
 

@@ -1,5 +1,4 @@
 using System.Runtime.CompilerServices;
-using PelveTra.ViewModel;
 
 namespace PelveTra.Views;
 

@@ -1,4 +1,3 @@
-using PelveTra.Model;
 
 namespace PelveTra.Views;
 public partial class GoPaperlessStep : ContentView

@@ -1,6 +1,3 @@
-using PelveTra.Model;
-using PelveTra.Utility;
-using PelveTra.ViewModel;
 
 namespace PelveTra.Views;
 public partial class InboxNotificationView : LoggedInBaseView

@@ -1,7 +1,5 @@
-using CommunityToolkit.Maui.Core.Extensions;
 using Microsoft.Maui.Controls;
 using PelveTra.Controls;
-using PelveTra.Utility;
 using PelveTra.ViewModels;
 using System.ComponentModel;
 

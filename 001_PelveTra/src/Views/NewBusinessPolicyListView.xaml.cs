@@ -1,7 +1,6 @@
 using PelveTra.Business;
 using PelveTra.Controls;
 using PelveTra.Models;
-using PelveTra.Resources;
 using PelveTra.Utilities;
 using PelveTra.ViewModels;
 using Microsoft.Maui.Controls;

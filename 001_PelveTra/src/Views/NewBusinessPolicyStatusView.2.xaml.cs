@@ -1,7 +1,6 @@
-using PelveTra.Views.BasePages;
-using PelveTra.ViewModel;
 using PelveTra;
 using PelveTra.Controls;
+using PelveTra.Models;
 using Microsoft.Maui.Controls;
 using Microsoft.Maui.Graphics;
 
@@ -9,11 +8,6 @@ namespace PelveTra.Views;
 
 public partial class NewBusinessPolicyStatusView : BaseView
 {
-    public NewBusinessPolicyStatusView()
-    {
-        InitializeComponent();
-    }
-
     /// <summary>
     /// Builds the template for one status step: the icon and connector line go in column 0, and the
     /// text, attention box and sub-tasks go in column 1.
@@ -43,7 +37,7 @@ public partial class NewBusinessPolicyStatusView : BaseView
             HorizontalOptions = LayoutOptions.Center
         };
         statusImage.SetBinding(Image.SourceProperty, "StatusImage");
-        statusImage.BindingContextChanged += OnBindingContextChanged;
+        statusImage.BindingContextChanged += OnStatusImageBindingContextChanged;
         indicatorStack.Children.Add(statusImage);
 
         // FillAndExpand stretches the line down the row's full height, including the content's
@@ -140,7 +134,7 @@ public partial class NewBusinessPolicyStatusView : BaseView
         };
         subTaskList.SetBinding(CustomListView.ItemSourceProperty, "SubTaskDetails");
         // The factory builds a fresh sub-task view for each item in SubTaskDetails.
-        subTaskList.SetValue(CustomListView.ItemTemplateProperty, new DataTemplate(CreateSubTaskItemView));
+        subTaskList.SetValue(CustomListView.ItemTemplateProperty, new DataTemplate(LoadSubTaskTemplate));
         contentStack.Children.Add(subTaskList);
 
         grid.Children.Add(contentStack);
@@ -149,15 +143,13 @@ public partial class NewBusinessPolicyStatusView : BaseView
     }
 
     /// <summary>
-    /// Lookup goes to the view's own resources first, then the application's. A missing key returns
-    /// null, and the casting callers then get a null style or color without any error.
+    /// The status icon alone tells the step's state, so a screen reader gets the status name.
     /// </summary>
-    private object GetStaticResource(string key)
+    private void OnStatusImageBindingContextChanged(object sender, EventArgs e)
     {
-        if (Resources != null && Resources.TryGetValue(key, out var value))
-            return value;
-        if (Application.Current != null && Application.Current.Resources.TryGetValue(key, out var appValue))
-            return appValue;
-        return null;
+        if (sender is Image statusImage && statusImage.BindingContext is NewBusinessPolicyStatus step)
+        {
+            SemanticProperties.SetDescription(statusImage, step.CustomerPolicyStatus);
+        }
     }
 }

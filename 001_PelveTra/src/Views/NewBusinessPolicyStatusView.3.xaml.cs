@@ -22,7 +22,7 @@ public partial class NewBusinessPolicyStatusView : global::PelveTra.Views.BaseVi
 
 		connector.SetValue(Grid.RowProperty, 0);
 		connector.SetValue(Grid.ColumnProperty, 0);
-		connector.SetValue(BoxView.ColorProperty, FindStaticResource("SILVER"));
+		connector.SetValue(BoxView.ColorProperty, GetStaticResource("SILVER"));
 		connector.SetValue(VisualElement.HeightRequestProperty, 1.0);
 		connector.SetValue(VisualElement.WidthRequestProperty, 15.0);
 		connector.SetValue(View.VerticalOptionsProperty, LayoutOptions.Center);
@@ -42,34 +42,18 @@ public partial class NewBusinessPolicyStatusView : global::PelveTra.Views.BaseVi
 
 		subTaskLabel.SetValue(Grid.RowProperty, 0);
 		subTaskLabel.SetValue(Grid.ColumnProperty, 2);
-		subTaskLabel.SetValue(VisualElement.StyleProperty, FindStaticResource("LabelBaseHeadingBoldStyle"));
+		subTaskLabel.SetValue(VisualElement.StyleProperty, GetStaticResource("LabelBaseHeadingBoldStyle"));
 		subTaskLabel.SetBinding(Label.TextProperty, new Binding("SubTask"));
 		subTaskLabel.SetValue(View.VerticalOptionsProperty, LayoutOptions.Center);
 		grid.Children.Add(subTaskLabel);
 
 		descriptionLabel.SetValue(Grid.RowProperty, 1);
 		descriptionLabel.SetValue(Grid.ColumnProperty, 2);
-		descriptionLabel.SetValue(VisualElement.StyleProperty, FindStaticResource("LabelBaseHeadingRegularStyleSlateGray"));
+		descriptionLabel.SetValue(VisualElement.StyleProperty, GetStaticResource("LabelBaseHeadingRegularStyleSlateGray"));
 		descriptionLabel.SetBinding(Label.TextProperty, new Binding("SubTaskDescription"));
 		descriptionLabel.SetValue(View.VerticalOptionsProperty, LayoutOptions.Center);
 		grid.Children.Add(descriptionLabel);
 
 		return grid;
-	}
-
-	private object FindStaticResource(string key)
-	{
-		for (Element element = this; element != null; element = element.Parent)
-		{
-			// IsResourcesCreated is checked first so that reading Resources does not create an
-			// empty dictionary on each ancestor.
-			if (element is IResourcesProvider provider && provider.IsResourcesCreated && provider.Resources.TryGetValue(key, out object value))
-				return value;
-		}
-		// If the parent chain has no match, application resources are searched. A missing key
-		// throws instead of returning null.
-		if (Application.Current != null && Application.Current.Resources.TryGetValue(key, out object appValue))
-			return appValue;
-		throw new KeyNotFoundException($"StaticResource not found for key {key}");
 	}
 }

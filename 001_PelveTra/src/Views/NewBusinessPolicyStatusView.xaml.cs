@@ -2,16 +2,14 @@ using System.Net.Http.Headers;
 using Microsoft.Maui;
 using Microsoft.Maui.Controls;
 using Microsoft.Maui.Graphics;
-using PelveTra.Utility;
-using PelveTra.ViewModel;
+using PelveTra.Business;
 using PelveTra.Controls;
-using PelveTra.Model;
+using PelveTra.Utilities;
 #if ANDROID
 using Microsoft.Maui.Platform;
 using static Android.Media.MediaPlayer;
 using static Microsoft.Maui.ApplicationModel.Permissions;
 #endif
-using static PelveTra.ViewModel.MaintenanceVM;
 #if IOS
 using PelveTra.iOS.DependencyService;
 #endif
@@ -27,6 +25,8 @@ namespace PelveTra.Views
         public NewBusinessPolicyStatusView()
         {
             InitializeComponent();
+            // The settings menu starts one screen width to the right, off screen.
+            appMenu.TranslationX = App.ScreenWidth;
         }
 
         private object GetStaticResource(string key)
@@ -110,7 +110,7 @@ namespace PelveTra.Views
             var statusListView = new CustomListView();
             statusListView.SetBinding(CustomListView.ItemSourceProperty, "ApplicationStatusList");
             statusListView.ItemSpacing = 3;
-            var statusTemplate = new DataTemplate(LoadApplicationStatusItem);
+            var statusTemplate = new DataTemplate(CreateStatusStepView);
             statusListView.SetValue(CustomListView.ItemTemplateProperty, statusTemplate);
             statusStack.Children.Add(statusListView);
 
@@ -218,6 +218,23 @@ namespace PelveTra.Views
             rootGrid.Children.Add(appMenu);
 
             PageContent = rootGrid;
+        }
+
+        private void OnPageRightNavigationTapped(object sender, EventArgs e)
+        {
+            // Slides the settings menu in from the right edge, as NewBusinessPolicyListView does.
+            appMenu.TranslateTo(0, 0, 250, Easing.Linear);
+            DependencyProvider.Instance.GetInstance<IUserActivityDataManager>().LogUAEvent(4, "", "", null);
+        }
+
+        private void OnHideAppMenuTapped(object sender, EventArgs e)
+        {
+            appMenu.TranslateTo(App.ScreenWidth, 0, 250, Easing.Linear);
+        }
+
+        private void OnPageScrolled(object sender, ScrolledEventArgs e)
+        {
+            // The status list scrolls on its own below the fixed header; nothing else follows it.
         }
     }
 }

@@ -1,4 +1,3 @@
-using PelveTra.Utility;
 using PelveTra.ViewModels;
 
 namespace PelveTra.Views;

@@ -3,11 +3,65 @@ using Microsoft.Maui;
 using Microsoft.Maui.Controls;
 using Microsoft.Maui.Graphics;
 using PelveTra.Controls;
+using PelveTra.Models;
+using PelveTra.ViewModels;
 
 namespace PelveTra.Views;
 
 public partial class PaymentInfoItemTemplate : ContentView
 {
+	public static readonly BindableProperty ParentContextProperty = BindableProperty.Create(nameof(ParentContext), typeof(object), typeof(PaymentInfoItemTemplate));
+
+	/// <summary>
+	/// Gets or sets the binding context of the list page (the payments view model), whose
+	/// country-restriction message and payment actions the card uses.
+	/// </summary>
+	public object ParentContext
+	{
+		get => GetValue(ParentContextProperty);
+		set => SetValue(ParentContextProperty, value);
+	}
+
+	/// <summary>
+	/// The root of the card, named "this" as in the XAML it was made from; bindings with
+	/// <c>source: this</c> read ParentContext through it.
+	/// </summary>
+	private PaymentInfoItemTemplate @this;
+
+	public PaymentInfoItemTemplate()
+	{
+		InitializeComponent();
+	}
+
+	private async void OnMakePaymentClicked(object sender, EventArgs e)
+	{
+		// A one-time payment of this card's policy, on the payment screen.
+		if (ParentContext is BaseViewModel baseVM && BindingContext is PaymentInfo paymentInfo)
+		{
+			paymentInfo.IsMakePayment = true;
+			await baseVM.Navigator.NavigateTo(PageName.ProcessPaymentView, paymentInfo, "make-payment");
+		}
+	}
+
+	private async void OnEditAutoPaymentClicked(object sender, EventArgs e)
+	{
+		// The automatic payment of this card's policy, set up or changed on the payment screen.
+		if (ParentContext is BaseViewModel baseVM && BindingContext is PaymentInfo paymentInfo)
+		{
+			paymentInfo.IsMakePayment = false;
+			await baseVM.Navigator.NavigateTo(PageName.ProcessPaymentView, paymentInfo, "make-payment");
+		}
+	}
+
+	private void OnPhoneNumberTapped(object sender, TappedEventArgs e)
+	{
+		// The tapped span holds the number to dial.
+		if (ParentContext is BaseViewModel baseVM && sender is Span phoneSpan)
+		{
+			baseVM.PhoneDiallerCommand.Execute(phoneSpan.Text);
+		}
+	}
+
 	[MemberNotNull(nameof(@this))]
 	private void InitializeComponent()
 	{

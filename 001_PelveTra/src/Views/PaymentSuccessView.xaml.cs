@@ -1,9 +1,5 @@
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Maui.Controls.Xaml;
-using PelveTra.Model;
-using PelveTra.Utility;
-using PelveTra.Utility.Helpers;
-using PelveTra.ViewModel;
 
 namespace PelveTra.Views;
 

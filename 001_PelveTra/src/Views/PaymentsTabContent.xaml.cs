@@ -1,5 +1,4 @@
 using PelveTra.Models;
-using PelveTra.Utility;
 using PelveTra.ViewModels;
 
 namespace PelveTra.Views;

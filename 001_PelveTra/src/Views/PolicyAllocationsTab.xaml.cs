@@ -7,16 +7,25 @@ using Microsoft.Maui.Graphics;
 
 using PelveTra.Controls;
 using PelveTra.Models;
-using PelveTra.Utility;
-using PelveTra.ViewModel;
 
 public partial class PolicyAllocationsTab : ContentView
 {
     private ScrollView scrollView;
     private CustomListView fundInfoList;
 
-    public event EventHandler? StartDateTapped;
-    public event EventHandler? EndDateTapped;
+    public event EventHandler<DateTimeEventArgs>? StartDateTapped;
+    public event EventHandler<DateTimeEventArgs>? EndDateTapped;
+
+    /// <summary>
+    /// Raised when "Accumulated Value" is tapped; the sender is the HorizontalStackLayout holding
+    /// the caption Label and the info Image.
+    /// </summary>
+    public event EventHandler<TappedEventArgs>? TooltipTapped;
+
+    /// <summary>
+    /// Gets the scroll view of the tab, so the host can place tooltips and calendars over it.
+    /// </summary>
+    public ScrollView ContentScrollView => this.scrollView;
 
     public PolicyAllocationsTab()
     {
@@ -290,24 +299,73 @@ public partial class PolicyAllocationsTab : ContentView
 
     private void OnTooltipTapped(object? sender, TappedEventArgs e)
     {
-        var message = "Earnings for strategies other than the Basic or Fixed Strategy are calculated at the end of " +
-            "your crediting period. Upon policy termination, we guarantee that you will receive the greater of the minimum amount or" +
-            " the minimum return calculation. This may result in a portion of your indexed (non-Basic or Fixed) strategy interest " +
-            "earnings being reallocated to your Basic Strategy balance.";
-
-        ToolTipUtility.ShowToolTip("Interest Earned Not Final", message, Colors.White, -1);
+        this.TooltipTapped?.Invoke(sender, e);
     }
 
     /// <summary>
-    /// Forwards the tap without the picked date; the host decides how to choose the date.
+    /// Forwards the tap with the date shown in the picker, so the host opens its calendar on it.
     /// </summary>
     private void OnStartDateTapped(object? sender, DateTimeEventArgs e)
     {
-        this.StartDateTapped?.Invoke(this, EventArgs.Empty);
+        this.StartDateTapped?.Invoke(this, e);
     }
 
     private void OnEndDateTapped(object? sender, DateTimeEventArgs e)
     {
-        this.EndDateTapped?.Invoke(this, EventArgs.Empty);
+        this.EndDateTapped?.Invoke(this, e);
+    }
+
+    /// <summary>
+    /// Builds one fund card of FundInfoList; its bindings resolve against the FundAllocationInfo
+    /// item (colour mark, name, value, current and requested allocation).
+    /// </summary>
+    private object LoadFundInfoTemplate()
+    {
+        var card = new Grid
+        {
+            BackgroundColor = Colors.White,
+            Padding = new Thickness(0, 0, 20, 0),
+            ColumnDefinitions = { new ColumnDefinition(new GridLength(5)), new ColumnDefinition(GridLength.Star), new ColumnDefinition(GridLength.Auto) },
+            RowDefinitions = { new RowDefinition(GridLength.Auto), new RowDefinition(GridLength.Auto), new RowDefinition(GridLength.Auto) },
+            ColumnSpacing = 15,
+            RowSpacing = 5,
+        };
+        card.SetBinding(AutomationProperties.NameProperty, new Binding("AccessbilityFundStack"));
+
+        var identifier = new BoxView();
+        Grid.SetRowSpan(identifier, 3);
+        identifier.SetBinding(BoxView.ColorProperty, new Binding("IdentifierColor"));
+        card.Children.Add(identifier);
+
+        var fundName = new Label { Style = (Style?)FindResource("LabelBaseHeadingBoldStyle"), Margin = new Thickness(0, 15, 0, 0) };
+        Grid.SetColumn(fundName, 1);
+        fundName.SetBinding(Label.TextProperty, new Binding("FundName"));
+        card.Children.Add(fundName);
+
+        var fundValue = new Label { Style = (Style?)FindResource("LabelBaseHeadingBoldStyle"), Margin = new Thickness(0, 15, 0, 0) };
+        Grid.SetColumn(fundValue, 2);
+        fundValue.SetBinding(Label.TextProperty, new Binding("FundValue"));
+        card.Children.Add(fundValue);
+
+        var fundDescription = new Label { Style = (Style?)FindResource("LabelSubTextRegularStyle") };
+        Grid.SetRow(fundDescription, 1);
+        Grid.SetColumn(fundDescription, 1);
+        Grid.SetColumnSpan(fundDescription, 2);
+        fundDescription.SetBinding(Label.TextProperty, new Binding("FundDescription"));
+        card.Children.Add(fundDescription);
+
+        var allocation = new Label { Style = (Style?)FindResource("LabelSubTextRegularCharcoalStyle"), Margin = new Thickness(0, 0, 0, 15) };
+        Grid.SetRow(allocation, 2);
+        Grid.SetColumn(allocation, 1);
+        allocation.SetBinding(Label.TextProperty, new Binding("FundAllocation", stringFormat: "Current Allocation {0}%"));
+        card.Children.Add(allocation);
+
+        var requested = new Label { Style = (Style?)FindResource("LabelSubTextRegularCharcoalStyle"), Margin = new Thickness(0, 0, 0, 15) };
+        Grid.SetRow(requested, 2);
+        Grid.SetColumn(requested, 2);
+        requested.SetBinding(Label.TextProperty, new Binding("RequestedAllocation", stringFormat: "Future {0}%"));
+        card.Children.Add(requested);
+
+        return card;
     }
 }

@@ -1,11 +1,6 @@
 // This file contains the PolicyBeneficiariesTab view which displays all beneficiaries
 
 using PelveTra.Controls;
-using PelveTra.Model.PolicyDetails;
-using PelveTra.Resources.Lang;
-using PelveTra.Resources.Styles;
-using PelveTra.Utility;
-using PelveTra.ViewModel.PolicyDetails.Beneficiaries;
 
 namespace PelveTra.Views;
 

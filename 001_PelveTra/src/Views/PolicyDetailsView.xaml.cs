@@ -2,7 +2,6 @@ using PelveTra.Business;
 using PelveTra.Controls;
 using PelveTra.Models;
 using PelveTra.Utilities;
-using CommunityToolkit.Maui.Core;
 using PelveTra.ViewModels;
 
 namespace PelveTra.Views;

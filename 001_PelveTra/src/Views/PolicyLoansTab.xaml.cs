@@ -9,6 +9,96 @@ namespace PelveTra.Views;
 
 public partial class PolicyLoansTab : global::Microsoft.Maui.Controls.ContentView
 {
+    private ScrollView scrollView;
+
+    /// <summary>
+    /// Raised when a figure caption with an info icon is tapped; the sender is the
+    /// HorizontalStackLayout holding the caption Label and the info Image.
+    /// </summary>
+    public event EventHandler<TappedEventArgs> TooltipTapped;
+
+    /// <summary>
+    /// Gets the scroll view of the tab, so the host can place tooltips over it.
+    /// </summary>
+    public ScrollView ContentScrollView => scrollView;
+
+    public PolicyLoansTab()
+    {
+        InitializeComponent();
+    }
+
+    private void OnTooltipTapped(object? sender, TappedEventArgs e)
+    {
+        TooltipTapped?.Invoke(sender, e);
+    }
+
+    /// <summary>
+    /// Builds one loan card of LoansList; its bindings resolve against the Loan item.
+    /// </summary>
+    private object LoadLoanItemTemplate()
+    {
+        Label StyledLabel(string styleKey, string path, bool alignEnd = false)
+        {
+            var label = new Label();
+            label.SetValue(VisualElement.StyleProperty, GetStaticResource(styleKey));
+            label.SetBinding(Label.TextProperty, new Binding(path));
+            if (alignEnd)
+                label.HorizontalOptions = LayoutOptions.End;
+            return label;
+        }
+
+        var card = new Grid
+        {
+            BackgroundColor = Colors.White,
+            Padding = new Thickness(20d, 15d),
+            ColumnDefinitions = new ColumnDefinitionCollection(new ColumnDefinition(GridLength.Star), new ColumnDefinition(GridLength.Auto)),
+            ColumnSpacing = 10d,
+            RowSpacing = 10d
+        };
+        card.SetBinding(AutomationProperties.NameProperty, new Binding("AccessbiltyLoanStatus"));
+
+        void AddRow(string caption, string valuePath, string? visiblePath = null)
+        {
+            var row = card.RowDefinitions.Count;
+            card.RowDefinitions.Add(new RowDefinition(GridLength.Auto));
+
+            var captionLabel = new Label();
+            captionLabel.SetValue(VisualElement.StyleProperty, GetStaticResource("LabelBaseHeadingRegularStyleSlateGray"));
+            captionLabel.Text = caption;
+            Grid.SetRow(captionLabel, row);
+            card.Children.Add(captionLabel);
+
+            var valueLabel = StyledLabel("LabelBaseHeadingSemiBoldStyle", valuePath, true);
+            Grid.SetRow(valueLabel, row);
+            Grid.SetColumn(valueLabel, 1);
+            card.Children.Add(valueLabel);
+
+            if (visiblePath != null)
+            {
+                captionLabel.SetBinding(VisualElement.IsVisibleProperty, new Binding(visiblePath));
+                valueLabel.SetBinding(VisualElement.IsVisibleProperty, new Binding(visiblePath));
+            }
+        }
+
+        card.RowDefinitions.Add(new RowDefinition(GridLength.Auto));
+        var loanCode = new Label();
+        loanCode.SetValue(VisualElement.StyleProperty, GetStaticResource("LabelBaseHeadingBoldStyle"));
+        loanCode.SetBinding(Label.TextProperty, new Binding("LoanCode", stringFormat: "Loan #{0}"));
+        card.Children.Add(loanCode);
+        var loanStatus = StyledLabel("LabelBaseHeadingBoldOrangeStyle", "LoanStatusName", true);
+        Grid.SetColumn(loanStatus, 1);
+        card.Children.Add(loanStatus);
+
+        AddRow("Loan Amount", "OriginalAmountFormatted");
+        AddRow("Loan Taken On", "LoanTakenDateFormatted", "IsLoanTakenOnVisible");
+        AddRow("Amount Due", "DueAmountFormatted");
+        AddRow("Next Payment Date", "NextpaymentDateFormatted");
+        AddRow("Payment Mode", "PaymentFrequency", "IsPaymentModeVisible");
+        AddRow("Pay-off Amount", "PayoffAmountFormatted", "IsPayOffAmountVisible");
+
+        return card;
+    }
+
     /// <summary>
     /// Builds the loans tab in code; bindings resolve against whatever BindingContext the view
     /// receives.
@@ -102,14 +192,7 @@ public partial class PolicyLoansTab : global::Microsoft.Maui.Controls.ContentVie
         loansList.SetBinding(VisualElement.IsVisibleProperty, new Binding("IsLoansRepeaterViewVisible"));
         loansList.SetBinding(CustomListView.ItemSourceProperty, new Binding("LoansList"));
         loansList.ItemSpacing = 10d;
-        var loansTemplate = new DataTemplate();
-        var loansTemplateLoader = new LoansItemTemplate
-        {
-            root = this,
-            parentValues = new object[] { loansTemplate, loansList, loansSection, content, scrollView, this }
-        };
-        loansTemplate.LoadTemplate = loansTemplateLoader.LoadDataTemplate;
-        loansList.SetValue(CustomListView.ItemTemplateProperty, loansTemplate);
+        loansList.SetValue(CustomListView.ItemTemplateProperty, new DataTemplate(LoadLoanItemTemplate));
         loansSection.Children.Add(loansList);
 
         // Active loan details
@@ -241,17 +324,10 @@ public partial class PolicyLoansTab : global::Microsoft.Maui.Controls.ContentVie
 
         var transactionsList = new CustomListView();
         Grid.SetRow(transactionsList, 2);
-        transactionsList.SetValue(Layout.PaddingProperty, new Thickness(0d));
+        transactionsList.SetValue(Microsoft.Maui.Controls.Layout.PaddingProperty, new Thickness(0d));
         transactionsList.SetBinding(CustomListView.ItemSourceProperty, new Binding("LoanTransactionsList"));
         transactionsList.ItemSpacing = 10d;
-        var transactionsTemplate = new DataTemplate();
-        var transactionsTemplateLoader = new TransactionsItemTemplate
-        {
-            root = this,
-            parentValues = new object[] { transactionsTemplate, transactionsList, activityGrid, loansSection, content, scrollView, this }
-        };
-        transactionsTemplate.LoadTemplate = transactionsTemplateLoader.LoadDataTemplate;
-        transactionsList.SetValue(CustomListView.ItemTemplateProperty, transactionsTemplate);
+        transactionsList.SetValue(CustomListView.ItemTemplateProperty, new DataTemplate(typeof(TransactionItemTemplate)));
         activityGrid.Children.Add(transactionsList);
 
         var seeAllLink = new CustomLink();

@@ -1,6 +1,3 @@
-using CommunityToolkit.Maui.Views;
-using PelveTra.Data;
-using PelveTra.Utility;
 using Plugin.Fingerprint;
 using Microsoft.Maui.Controls.Compatibility;
 namespace PelveTra.Views;

@@ -2,7 +2,6 @@ using Microsoft.Maui;
 using Microsoft.Maui.Controls;
 using Microsoft.Maui.Controls.Xaml;
 
-using PelveTra.Utility;
 
 
 namespace PelveTra.Views

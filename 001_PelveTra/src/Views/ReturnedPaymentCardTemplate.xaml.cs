@@ -1,5 +1,4 @@
 using Microsoft.Maui.Controls;
-using PelveTra.ViewModel.Home;
 using System;
 
 namespace PelveTra.Views;

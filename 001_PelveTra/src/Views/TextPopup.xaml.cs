@@ -3,7 +3,6 @@ using Microsoft.Maui.Controls;
 using Microsoft.Maui.Controls.Compatibility;
 using Microsoft.Maui.Controls.Xaml;
 
-using CommunityToolkit.Maui.Views;
 
 namespace PelveTra.Views;
 

@@ -1,7 +1,4 @@
 using PelveTra.Controls;
-using PelveTra.ViewModel.ANP;
-using PelveTra.ViewModel.Custom;
-using PelveTra.ViewModel.PolicyDetails;
 
 namespace PelveTra.Views
 {

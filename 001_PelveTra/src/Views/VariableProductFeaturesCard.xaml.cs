@@ -1,9 +1,5 @@
 using Microsoft.Maui.Platform;
-using PelveTra.Utility.Constants;
-using PelveTra.ViewModel.LoginViewModel;
-using PelveTra.ViewModel.DetailViewModel;
 using Microsoft.VisualBasic;
-using PelveTra.Utility.Config.Models;
 using PelveTra.Controls;
 
 namespace PelveTra.Views;

@@ -1,0 +1,329 @@
+// The phone's stand-in: starts the app as MAUI's platform does (the built app, its application
+// and window, their handlers and lifecycle), holds the dialogs that DisplayAlert hands to the
+// platform, and carries out a person's commands: tap, type, back, sleep, link, finger.
+using System.Text;
+using Microsoft.Extensions.DependencyInjection;
+using PelveTra.Business;
+using Plugin.Fingerprint;
+
+namespace PelveTra.Host;
+
+/// <summary>
+/// The host. Start it once per process: MAUI's dispatcher, Essentials and the platform
+/// application are process-wide.
+/// </summary>
+public sealed class PhoneHost : IPlatformApplication
+{
+    #region VARIABLES
+
+    private readonly List<(string Title, string Message, string[] Buttons, TaskCompletionSource<string> Answer)> dialogs = [];
+    private readonly List<string> events = [];
+    private readonly object commandLock = new();
+    private volatile bool commandRunning;
+    private string lastDrawn;
+
+    #endregion
+
+    #region PROPERTIES
+
+    /// <summary>
+    /// The phone's main thread.
+    /// </summary>
+    public static MainLoop Loop { get; } = new();
+
+    /// <summary>
+    /// Screen size in device-independent units (a common Android phone).
+    /// </summary>
+    public int ScreenWidth { get; init; } = 412;
+
+    public int ScreenHeight { get; init; } = 915;
+
+    /// <summary>
+    /// The folder of the phone's storage: $PELVETRA_HOME, else ~/.pelvetra.
+    /// </summary>
+    public string Home { get; init; } = Environment.GetEnvironmentVariable("PELVETRA_HOME") is { Length: > 0 } home
+        ? home
+        : Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), ".pelvetra");
+
+    /// <summary>
+    /// Gets the drawing of the screen whenever it changes on its own (not after a command).
+    /// </summary>
+    public Action<string> ScreenChanged { get; set; }
+
+    public IServiceProvider Services { get; private set; }
+
+    public IApplication Application { get; private set; }
+
+    public Window Window { get; private set; }
+
+    /// <summary>
+    /// The page on top: the last modal page, else the navigation stack's top.
+    /// </summary>
+    public Page TopPage => Window?.Navigation.ModalStack.LastOrDefault()
+        ?? (Window?.Page as NavigationPage)?.CurrentPage ?? Window?.Page;
+
+    #endregion
+
+    #region START
+
+    /// <summary>
+    /// Builds the app and opens its window on the host's main thread.
+    /// </summary>
+    public PhoneHost Start()
+    {
+        Loop.Crashed = e => Report("crash: " + e);
+        Loop.Settled = OnSettled;
+        Loop.Start();
+        Loop.Invoke(() =>
+        {
+            Directory.CreateDirectory(Home);
+            DispatcherProvider.SetCurrent(Loop);
+            new DeviceServices(Home, typeof(App).Assembly, Report).Install(Loop);
+            App.ScreenWidth = ScreenWidth;
+            App.ScreenHeight = ScreenHeight;
+
+            MauiApp mauiApp = MauiProgram.CreateMauiApp();
+            Services = new HostServices(mauiApp.Services, this);
+            IPlatformApplication.Current = this;
+            var context = new MauiContext(Services);
+            Application = Services.GetRequiredService<IApplication>();
+            Attach((Element)Application, context);
+
+            Window = (Window)Application.CreateWindow(new ActivationState(context));
+            Attach(Window, context);
+            Attach(Window.Page, context);
+            IWindow window = Window;
+            window.FrameChanged(new Rect(0, 0, ScreenWidth, ScreenHeight));
+            window.Created();
+            window.Activated();
+            return true;
+        });
+        return this;
+    }
+
+    /// <summary>
+    /// Gives an element a handler with the host's MAUI context, as the platform does when it
+    /// shows the element.
+    /// </summary>
+    internal static void Attach(Element element, IMauiContext context)
+    {
+        if (element == null || ((IElement)element).Handler != null)
+        {
+            return;
+        }
+        IElementHandler handler = element is VisualElement ? new HostPageHandler() : new HostElementHandler();
+        handler.SetMauiContext(context);
+        if (element is VisualElement visual)
+        {
+            visual.Handler = (IViewHandler)handler;
+        }
+        else
+        {
+            element.Handler = handler;
+        }
+    }
+
+    #endregion
+
+    #region COMMANDS
+
+    /// <summary>
+    /// Carries out one command, waits until the app has settled, and returns the screen.
+    /// </summary>
+    public string Execute(string command)
+    {
+        lock (commandLock)
+        {
+            commandRunning = true;
+            try
+            {
+                string answer = Loop.Invoke(() =>
+                {
+                    try { return Run(command.Trim()); }
+                    catch (Exception e) { return "crash: " + e; }
+                });
+                if (answer == "quit")
+                {
+                    return answer;
+                }
+                if (answer != null)
+                {
+                    Report(answer);
+                }
+                WaitIdle(TimeSpan.FromSeconds(20));
+                return Loop.Invoke(() => lastDrawn = Render());
+            }
+            finally
+            {
+                commandRunning = false;
+            }
+        }
+    }
+
+    /// <summary>
+    /// Waits until the app has settled and no loading indicator shows, or until the time is up.
+    /// </summary>
+    public void WaitIdle(TimeSpan max)
+    {
+        var end = DateTime.UtcNow + max;
+        do
+        {
+            Loop.WaitIdle(end - DateTime.UtcNow);
+        }
+        while (DateTime.UtcNow < end && Loop.Invoke(() => TopPage != null && Screen.Read(TopPage).Any(i => i.Line == "(loading...)")) && Sleep());
+    }
+
+    /// <summary>
+    /// Waits until the page on top is one of the given pages (by type name); returns its name.
+    /// </summary>
+    public string WaitForPage(TimeSpan max, params string[] pageNames)
+    {
+        var end = DateTime.UtcNow + max;
+        string name;
+        while (!pageNames.Contains(name = Loop.Invoke(() => TopPage?.GetType().Name)) && DateTime.UtcNow < end)
+        {
+            Thread.Sleep(50);
+        }
+        return name;
+    }
+
+    private static bool Sleep()
+    {
+        Thread.Sleep(50);
+        return true;
+    }
+
+    private string Run(string command)
+    {
+        string[] parts = command.Split(' ', 2, StringSplitOptions.RemoveEmptyEntries);
+        string verb = parts.FirstOrDefault()?.ToLowerInvariant() ?? "";
+        string rest = parts.Length > 1 ? parts[1].Trim() : "";
+        IWindow window = Window;
+        switch (verb)
+        {
+            case "":
+                return null;
+            case "tap":
+                return Tap(rest);
+            case "type":
+                return TypeInto(rest);
+            case "back":
+                return window.BackButtonClicked() ? null : "back: nothing to go back to; the app would close";
+            case "sleep":
+                if (!double.TryParse(rest, out double minutes)) return "sleep MINUTES";
+                window.Deactivated();
+                window.Stopped();
+                BusinessFacade.Instance.SleepTime = BusinessFacade.Instance.SleepTime.AddMinutes(-minutes);
+                window.Resumed();
+                window.Activated();
+                return null;
+            case "link":
+                App.RespondToDeepLink(rest).ContinueWith(t => Report("crash: " + t.Exception), TaskContinuationOptions.OnlyOnFaulted);
+                return null;
+            case "finger":
+                CrossFingerprint.SetNextReading(rest.Equals("yes", StringComparison.OrdinalIgnoreCase));
+                return null;
+            case "quit":
+                return "quit";
+            default:
+                return $"unknown command: {verb} (tap TEXT, type FIELD TEXT, back, sleep MINUTES, link URL, finger yes|no, quit)";
+        }
+    }
+
+    private string Tap(string text)
+    {
+        if (dialogs.Count > 0)
+        {
+            var dialog = dialogs[^1];
+            string button = dialog.Buttons.FirstOrDefault(b => string.Equals(b, text, StringComparison.OrdinalIgnoreCase));
+            if (button == null) return $"the alert is open: tap one of {string.Join(", ", dialog.Buttons)}";
+            dialogs.RemoveAt(dialogs.Count - 1);
+            dialog.Answer.SetResult(button);
+            return null;
+        }
+        var items = Screen.Read(TopPage).Where(i => i.Text != null && i.Element is not InputView).ToList();
+        var item = items.LastOrDefault(i => string.Equals(i.Text.Trim(), text, StringComparison.OrdinalIgnoreCase))
+            ?? items.LastOrDefault(i => i.Text.Contains(text, StringComparison.OrdinalIgnoreCase));
+        return item == null ? "nothing to tap: " + text : Screen.Tap(item);
+    }
+
+    private string TypeInto(string rest)
+    {
+        // A field's name may have spaces: take the longest name that starts the text.
+        var match = Screen.Read(TopPage).Where(i => i.Element is InputView or Picker or DatePicker)
+            .SelectMany(f => Screen.FieldNames(f.Element).Select(name => (Field: f, Name: name)))
+            .Where(f => rest.StartsWith(f.Name + " ", StringComparison.OrdinalIgnoreCase) || rest.Equals(f.Name, StringComparison.OrdinalIgnoreCase))
+            .OrderByDescending(f => f.Name.Length).FirstOrDefault();
+        return match.Field == null
+            ? "no such field: " + rest
+            : Screen.Type(match.Field, rest.Length > match.Name.Length ? rest[(match.Name.Length + 1)..] : "");
+    }
+
+    #endregion
+
+    #region SCREEN
+
+    /// <summary>
+    /// Shows a dialog that the app asked the platform for (DisplayAlert, DisplayActionSheet) and
+    /// returns the button a person taps.
+    /// </summary>
+    internal Task<string> ShowDialog(string title, string message, string[] buttons)
+    {
+        var answer = new TaskCompletionSource<string>(TaskCreationOptions.RunContinuationsAsynchronously);
+        Loop.Dispatch(() => dialogs.Add((title, message, buttons.Where(b => b != null).ToArray(), answer)));
+        return answer.Task;
+    }
+
+    /// <summary>
+    /// Notes what the phone did outside the app (opened a link, a dialler...); shown with the next screen.
+    /// </summary>
+    internal void Report(string text)
+    {
+        lock (events)
+        {
+            events.Add(text);
+        }
+    }
+
+    /// <summary>
+    /// Draws the top page, the open alert, a waiting fingerprint scan and what the phone did.
+    /// </summary>
+    public string Render()
+    {
+        var text = new StringBuilder(TopPage == null ? "== (no page) ==\n" : Screen.Draw(TopPage));
+        if (CrossFingerprint.PendingRequest is { } scan)
+        {
+            text.Append($"(( fingerprint: {scan.Title}: {scan.Reason} -- finger yes|no ))\n");
+        }
+        if (dialogs.Count > 0)
+        {
+            var (title, message, buttons, _) = dialogs[^1];
+            text.Append($"+-- ALERT: {title}\n| {message}\n| {string.Join("  ", buttons.Select(b => $"( {b} )"))}\n+--\n");
+        }
+        lock (events)
+        {
+            events.ForEach(e => text.Append(">> ").Append(e).Append('\n'));
+            events.Clear();
+        }
+        return text.ToString();
+    }
+
+    /// <summary>
+    /// Redraws the screen when it changed on its own (a page pushed after loading, an alert).
+    /// </summary>
+    private void OnSettled()
+    {
+        if (commandRunning || ScreenChanged == null || Window == null)
+        {
+            return;
+        }
+        string drawn = Render();
+        if (drawn != lastDrawn)
+        {
+            lastDrawn = drawn;
+            ScreenChanged(drawn);
+        }
+    }
+
+    #endregion
+}

@@ -1,0 +1,22 @@
+// Starts the app in the host and reads a person's commands from standard input, one a line;
+// the screen is drawn after each command and whenever it changes on its own.
+using PelveTra.Host;
+
+var host = new PhoneHost();
+var output = new object();
+host.ScreenChanged = screen =>
+{
+    lock (output) Console.Write(screen);
+};
+host.Start();
+Console.WriteLine("commands: tap TEXT | type FIELD TEXT | back | sleep MINUTES | link URL | finger yes|no | quit");
+string line;
+while ((line = Console.ReadLine()) != null)
+{
+    string screen = host.Execute(line);
+    if (screen == "quit")
+    {
+        break;
+    }
+    lock (output) Console.Write(screen);
+}

@@ -1,0 +1,303 @@
+// Reads the top page as a person would see it and finds what a person would touch: walks the
+// visual tree of visible elements (labels, entries, buttons, switches, pickers, item lists and
+// popups) and writes one line for each.
+using System.Reflection;
+using System.Runtime.CompilerServices;
+using System.Text;
+
+namespace PelveTra.Host;
+
+/// <summary>
+/// One thing shown on the screen: its text and the element behind it.
+/// </summary>
+public sealed record ScreenItem(string Text, Element Element, string Line);
+
+/// <summary>
+/// The text drawing of a page.
+/// </summary>
+public static class Screen
+{
+    #region VARIABLES
+
+    /// <summary>
+    /// The views made from item templates, kept per list so that taps reach the same views.
+    /// </summary>
+    private static readonly ConditionalWeakTable<Element, Dictionary<object, View>> itemViews = new();
+
+    private static readonly MethodInfo sendTapped = typeof(TapGestureRecognizer).GetMethod("SendTapped", BindingFlags.Instance | BindingFlags.NonPublic);
+
+    #endregion
+
+    #region READING
+
+    /// <summary>
+    /// Lists the visible items of a page in tree order.
+    /// </summary>
+    public static List<ScreenItem> Read(Page page)
+    {
+        var items = new List<ScreenItem>();
+        Walk(page, items);
+        return items;
+    }
+
+    /// <summary>
+    /// Draws a page as text.
+    /// </summary>
+    public static string Draw(Page page)
+    {
+        var text = new StringBuilder($"== {page.GetType().Name} ==\n");
+        foreach (var item in Read(page).Where(i => i.Line != null))
+        {
+            text.Append(item.Line).Append('\n');
+        }
+        return text.ToString();
+    }
+
+    private static void Walk(Element element, List<ScreenItem> items)
+    {
+        if (element is VisualElement visual && (!visual.IsVisible || visual.Opacity <= 0 || OffScreen(visual)))
+        {
+            return;
+        }
+        string name = element.GetType().Name;
+        if (name.Contains("LoadingIndicator"))
+        {
+            items.Add(new ScreenItem("", element, "(loading...)"));
+            return;
+        }
+        if (name.EndsWith("Popup"))
+        {
+            items.Add(new ScreenItem("", element, $"--- {name} ---"));
+        }
+        switch (element)
+        {
+            case Label label:
+                AddLabel(label, items);
+                return;
+            case Entry or Editor or SearchBar:
+                var input = (InputView)element;
+                string value = input is Entry { IsPassword: true } ? new string('*', input.Text?.Length ?? 0) : input.Text;
+                items.Add(new ScreenItem(FieldName(input), element, $"[{FieldName(input)}: {value}]"));
+                return;
+            case Button button:
+                items.Add(new ScreenItem(button.Text, element, $"( {button.Text} ){(button.IsEnabled ? "" : " (disabled)")}"));
+                return;
+            case ImageButton imageButton:
+                items.Add(new ScreenItem(FileName(imageButton.Source), element, $"( {FileName(imageButton.Source)} )"));
+                return;
+            case Switch toggle:
+                items.Add(new ScreenItem(FieldName(toggle), element, $"[{(toggle.IsToggled ? "on" : "off")}] {FieldName(toggle)}"));
+                return;
+            case CheckBox check:
+                items.Add(new ScreenItem(FieldName(check), element, $"[{(check.IsChecked ? "x" : " ")}] {FieldName(check)}"));
+                return;
+            case RadioButton radio:
+                items.Add(new ScreenItem(radio.Content?.ToString(), element, $"({(radio.IsChecked ? "o" : " ")}) {radio.Content}"));
+                return;
+            case Picker picker:
+                items.Add(new ScreenItem(FieldName(picker), element, $"{{{FieldName(picker)}: {(picker.SelectedIndex >= 0 ? picker.Items[picker.SelectedIndex] : "")}}} options: {string.Join(" | ", picker.Items)}"));
+                return;
+            case DatePicker date:
+                items.Add(new ScreenItem(FieldName(date), element, $"{{{FieldName(date)}: {date.Date:yyyy-MM-dd}}}"));
+                return;
+            case Image image when Tappable(image) != null:
+                items.Add(new ScreenItem(FileName(image.Source), element, $"<{FileName(image.Source)}>"));
+                return;
+            case ItemsView list:
+                WalkItems(list, list.ItemsSource, list.ItemTemplate, items, list is CarouselView carousel ? carousel.Position : -1);
+                return;
+            case ListView list:
+                WalkItems(list, list.ItemsSource, list.ItemTemplate, items, -1);
+                return;
+        }
+        foreach (var child in ((IVisualTreeElement)element).GetVisualChildren().OfType<Element>().ToList())
+        {
+            Walk(child, items);
+        }
+    }
+
+    private static void AddLabel(Label label, List<ScreenItem> items)
+    {
+        var spans = label.FormattedText?.Spans;
+        string text = spans?.Count > 0
+            ? string.Concat(spans.Select(s => s.GestureRecognizers.OfType<TapGestureRecognizer>().Any() ? $"<{s.Text}>" : s.Text))
+            : label.Text;
+        if (string.IsNullOrWhiteSpace(text))
+        {
+            return;
+        }
+        text = text.Replace("\r", "").Replace("\n", " / ");
+        items.Add(new ScreenItem(text.Replace("<", "").Replace(">", ""), label, Tappable(label) != null && spans is not { Count: > 0 } ? $"<{text}>" : text));
+        foreach (var span in spans?.Where(s => s.GestureRecognizers.OfType<TapGestureRecognizer>().Any()) ?? [])
+        {
+            items.Add(new ScreenItem(span.Text, span, null));
+        }
+    }
+
+    /// <summary>
+    /// Lists the items of a list as its platform would: one view per item from the item template.
+    /// </summary>
+    private static void WalkItems(Element list, System.Collections.IEnumerable source, DataTemplate template, List<ScreenItem> items, int onlyIndex)
+    {
+        var views = itemViews.GetOrCreateValue(list);
+        var shown = new List<object>();
+        int index = 0;
+        foreach (var item in source ?? Array.Empty<object>())
+        {
+            if (onlyIndex < 0 || index == onlyIndex)
+            {
+                shown.Add(item);
+            }
+            index++;
+        }
+        foreach (var item in shown)
+        {
+            if (!views.TryGetValue(item, out var view))
+            {
+                var chosen = template is DataTemplateSelector selector ? selector.SelectTemplate(item, list) : template;
+                var content = chosen?.CreateContent();
+                view = content as View ?? (content as ViewCell)?.View ?? new Label { Text = (content as TextCell)?.Text ?? item?.ToString() };
+                view.BindingContext = item;
+                list.AddLogicalChild(view);
+                views[item] = view;
+            }
+            Walk(view, items);
+        }
+        foreach (var gone in views.Keys.Except(shown).ToList())
+        {
+            list.RemoveLogicalChild(views[gone]);
+            views.Remove(gone);
+        }
+    }
+
+    private static bool OffScreen(VisualElement visual) =>
+        Math.Abs(visual.TranslationX) >= Math.Max(App.ScreenWidth, 1) || Math.Abs(visual.TranslationY) >= Math.Max(App.ScreenHeight, 1);
+
+    /// <summary>
+    /// The names a person reads for a field, joined by " / ": its placeholder or title, its own
+    /// or its wrapper's (a custom entry), and its automation id.
+    /// </summary>
+    public static string FieldName(Element element) => string.Join(" / ", FieldNames(element));
+
+    /// <summary>
+    /// The names of a field, see <see cref="FieldName"/>.
+    /// </summary>
+    public static List<string> FieldNames(Element element)
+    {
+        var names = new List<string>();
+        int depth = 0;
+        for (Element e = element; e != null && e is not Page && depth < 4; e = e.Parent, depth++)
+        {
+            foreach (var property in new[] { "Title", "Placeholder", "AutomationId" })
+            {
+                if (e.GetType().GetProperty(property)?.GetValue(e) is string { Length: > 0 } value && !names.Contains(value))
+                {
+                    names.Add(value);
+                }
+            }
+        }
+        return names;
+    }
+
+    private static string FileName(ImageSource source) => source is FileImageSource file ? Path.GetFileNameWithoutExtension(file.File) : "image";
+
+    #endregion
+
+    #region TOUCHING
+
+    /// <summary>
+    /// The nearest element, this one or one holding it, with a tap gesture.
+    /// </summary>
+    private static View Tappable(Element element)
+    {
+        int depth = 0;
+        for (Element e = element; e != null && e is not Page && depth < 4; e = e.Parent, depth++)
+        {
+            if (e is View view && view.GestureRecognizers.OfType<TapGestureRecognizer>().Any())
+            {
+                return view;
+            }
+        }
+        return null;
+    }
+
+    /// <summary>
+    /// Touches an item: clicks a button, toggles a switch, or sends the tap of the nearest tap
+    /// gesture (a span's own first), or selects a list item.
+    /// </summary>
+    public static string Tap(ScreenItem item)
+    {
+        switch (item.Element)
+        {
+            case Button button:
+                if (!button.IsEnabled) return "the button is disabled";
+                button.SendClicked();
+                return null;
+            case ImageButton imageButton:
+                imageButton.SendClicked();
+                return null;
+            case Switch toggle:
+                toggle.IsToggled = !toggle.IsToggled;
+                return null;
+            case CheckBox check:
+                check.IsChecked = !check.IsChecked;
+                return null;
+            case RadioButton radio:
+                radio.IsChecked = true;
+                return null;
+            case Span span:
+                foreach (var tap in span.GestureRecognizers.OfType<TapGestureRecognizer>().ToList())
+                {
+                    sendTapped.Invoke(tap, [span.Parent?.Parent as View, null]);
+                }
+                return null;
+        }
+        var target = Tappable(item.Element);
+        if (target != null)
+        {
+            foreach (var tap in target.GestureRecognizers.OfType<TapGestureRecognizer>().ToList())
+            {
+                sendTapped.Invoke(tap, [target, null]);
+            }
+            return null;
+        }
+        for (Element e = item.Element; e?.Parent != null; e = e.Parent)
+        {
+            if (e.Parent is SelectableItemsView list && list.SelectionMode != SelectionMode.None)
+            {
+                list.SelectedItem = e.BindingContext;
+                return null;
+            }
+            if (e.Parent is ListView listView)
+            {
+                listView.SelectedItem = e.BindingContext;
+                return null;
+            }
+        }
+        return "nothing happens: it is not tappable";
+    }
+
+    /// <summary>
+    /// Types into a field: sets an entry's text, or picks a picker's option or a date.
+    /// </summary>
+    public static string Type(ScreenItem item, string text)
+    {
+        switch (item.Element)
+        {
+            case InputView input:
+                input.Text = text;
+                return null;
+            case Picker picker:
+                int index = picker.Items.ToList().FindIndex(o => string.Equals(o, text, StringComparison.OrdinalIgnoreCase));
+                if (index < 0) return "no such option: " + text;
+                picker.SelectedIndex = index;
+                return null;
+            case DatePicker date:
+                date.Date = DateTime.Parse(text);
+                return null;
+        }
+        return "not a field";
+    }
+
+    #endregion
+}
