@@ -1,3 +1,4 @@
+using System.Net;
 using System.Text;
 using Newtonsoft.Json;
 using Plugin.Fingerprint;
@@ -32,16 +33,32 @@ namespace PelveTra.Business
         /// </summary>
         public async Task<ServiceResponse<AuthToken>> Authenticate(string username, string password, string refreshToken)
         {
-            var request = new { username, password, refresh_token = refreshToken };
-            var response = await SendSignInRequest<AuthToken>(ServiceType.Login, WebServiceRequestType.POST, "auth/token", request);
-            if (!response.IsSuccess || string.IsNullOrWhiteSpace(response.Result?.AccessToken))
+            try
             {
-                return new ServiceResponse<AuthToken> { ErrorMessage = response.IsSuccess ? null : response.ErrorMessage };
-            }
+                var serviceUrlInfo = new ServiceUrlInfo { Operation = ServiceType.Login, RequestType = WebServiceRequestType.POST };
+                var request = new { username, password, refresh_token = refreshToken };
+                using var response = await WebServiceHandler.SendAsync("auth/token", serviceUrlInfo, JsonConvert.SerializeObject(request));
+                // Refused credentials carry no message, so the caller shows its own.
+                if (response.StatusCode is HttpStatusCode.BadRequest or HttpStatusCode.Unauthorized or HttpStatusCode.Forbidden)
+                {
+                    return new ServiceResponse<AuthToken>();
+                }
 
-            BusinessFacade.Instance.AuthenticationToken = response.Result;
-            BusinessFacade.Instance.SessionID = Guid.NewGuid().ToString("N");
-            return response;
+                var tokenResponse = await ReadServiceResponse<AuthToken>(response);
+                if (!tokenResponse.IsSuccess || string.IsNullOrWhiteSpace(tokenResponse.Result?.AccessToken))
+                {
+                    return new ServiceResponse<AuthToken> { ErrorMessage = tokenResponse.ErrorMessage ?? GENERIC_ERROR };
+                }
+
+                BusinessFacade.Instance.AuthenticationToken = tokenResponse.Result;
+                BusinessFacade.Instance.SessionID = Guid.NewGuid().ToString("N");
+                return tokenResponse;
+            }
+            catch (Exception ex)
+            {
+                Logger.LogError(ex);
+                return new ServiceResponse<AuthToken> { ErrorMessage = GENERIC_ERROR };
+            }
         }
 
         /// <summary>

@@ -699,7 +699,7 @@ namespace PelveTra.Business
         /// <param name="policy">policy</param>
         private static async Task WaitForPolicySerivce(Policy policy)
         {
-            var policyTask = BusinessFacade.Instance.PolicyTasks[policy.PolicyNumber];
+            var policyTask = BusinessFacade.Instance.PolicyTasks.GetValueOrDefault(policy.PolicyNumber);
             if (policyTask != null && !policyTask.IsCompleted)
             {
                 // Task.Run moves the blocking Wait onto a thread-pool thread so the calling thread
@@ -1706,7 +1706,7 @@ namespace PelveTra.Business
                 return false;
             }
 
-            if (await IsEligibleForFundsBasedonIssueDate(policy))
+            if (!await IsEligibleForFundsBasedonIssueDate(policy))
             {
                 return false;
             }

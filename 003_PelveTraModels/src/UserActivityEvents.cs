@@ -59,3 +59,11 @@ public static class ActivityEventType
 {
     public const int MENUOPEN = (int)UserActivityEventId.MenuOpen;
 }
+
+/// <summary>
+/// User-activity event ids as the app log service names them.
+/// </summary>
+public static class AuditUsages
+{
+    public const int Exception = (int)UserActivityEventId.Exception;
+}

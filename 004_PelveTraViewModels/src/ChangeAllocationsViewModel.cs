@@ -46,6 +46,7 @@ namespace PelveTra.ViewModels
         private bool isTotalAllocationAlertVisible;
         private string policyNumber;
         private string step1Image;
+        private string step2Image;
         private int totalAllocation;
         private Color totalAllocationColor;
         private List<object> updatedAllocationOptionList;
@@ -81,6 +82,7 @@ namespace PelveTra.ViewModels
         public bool IsTotalAllocationAlertVisible { get => isTotalAllocationAlertVisible; set { isTotalAllocationAlertVisible = value; OnPropertyChanged(nameof(IsTotalAllocationAlertVisible)); } }
         public string PolicyNumber { get => policyNumber; set { policyNumber = value; OnPropertyChanged(nameof(PolicyNumber)); } }
         public string Step1Image { get => step1Image; set { step1Image = value; OnPropertyChanged(nameof(Step1Image)); } }
+        public string Step2Image { get => step2Image; set { step2Image = value; OnPropertyChanged(nameof(Step2Image)); } }
         public int TotalAllocation { get => totalAllocation; set { totalAllocation = value; OnPropertyChanged(nameof(TotalAllocation)); } }
         public Color TotalAllocationColor { get => totalAllocationColor; set { totalAllocationColor = value; OnPropertyChanged(nameof(TotalAllocationColor)); } }
         public List<object> UpdatedAllocationOptionList { get => updatedAllocationOptionList; set { updatedAllocationOptionList = value; OnPropertyChanged(nameof(UpdatedAllocationOptionList)); } }

@@ -1,11 +1,7 @@
 using System;
-using System.Collections.Generic;
-using System.Collections.ObjectModel;
-using System.Linq;
 using System.Threading.Tasks;
 using System.Windows.Input;
 using Microsoft.Maui.Controls;
-using Microsoft.Maui.Graphics;
 using PelveTra.Business;
 using PelveTra.Models;
 using PelveTra.Utilities;
@@ -17,33 +13,56 @@ namespace PelveTra.ViewModels
     /// </summary>
     public class ContactUsViewModel : BaseViewModel
     {
-        #region Private Members
-        #endregion Private Members
-
-        #region Properties
-
-        #endregion Properties
-
         #region Overridable Methods
+        /// <summary>
+        /// Fills the agent card and the TPA card (loading the TPA details when home has not).
+        /// </summary>
+        public override async void Init(params object[] args)
+        {
+            try
+            {
+                base.Init(args);
+                PageHeader = "Contact Us";
+                PageHeaderLeftButton = "navigate_back_icon.png";
+
+                SetAgentCardVisibility(PageName.ContactUsView);
+
+                var customer = BusinessFacade.Instance.CurrentCustomer;
+                if (customer != null && customer.TPAAgentCardList == null)
+                {
+                    var response = await CustomerManagerHandler.GetTPADetails();
+                    if (response != null && response.IsSuccess)
+                    {
+                        customer.TPAAgentCardList = response.Result?.TPAResponseArray;
+                    }
+                }
+                SetTPAAgentCardVisibility(PageName.ContactUsView);
+            }
+            catch (Exception ex)
+            {
+                Logger.LogError(ex);
+            }
+        }
+
         public override void OnAppearing()
         {
             base.OnAppearing();
             Navigator.CurrentPage = PageName.ContactUsView;
+            AnalyticsService.LogScreenToGoogleAnalytics("Contact Us");
         }
         #endregion Overridable Methods
 
         #region Commands
         private ICommand onMessageClickCommand;
-        public ICommand OnMessageClickCommand => onMessageClickCommand ??= new Command<object>(async (parameter) => await ExecuteOnMessageClickCommand(parameter));
-
         /// <summary>
-        /// Part of the screen's job (job 12 of PLAN.md), filled when that job is done.
+        /// Opens the message page.
         /// </summary>
-        private Task ExecuteOnMessageClickCommand(object parameter)
+        public ICommand OnMessageClickCommand => onMessageClickCommand ??= new Command(async () =>
         {
-            return Task.CompletedTask;
-        }
-
+            if (Navigator.IsBusy) return;
+            AnalyticsService.LogEventsToGoogleAnalytics("Message", "Contact Us", "Contact Us - Message");
+            await Navigator.NavigateTo(PageName.SendEmailView);
+        });
         #endregion Commands
     }
 }

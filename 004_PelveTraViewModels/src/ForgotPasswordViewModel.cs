@@ -1,11 +1,8 @@
 using System;
-using System.Collections.Generic;
-using System.Collections.ObjectModel;
-using System.Linq;
+using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 using System.Windows.Input;
 using Microsoft.Maui.Controls;
-using Microsoft.Maui.Graphics;
 using PelveTra.Business;
 using PelveTra.Models;
 using PelveTra.Utilities;
@@ -13,12 +10,13 @@ using PelveTra.Utilities;
 namespace PelveTra.ViewModels
 {
     /// <summary>
-    /// Verifies the user (username, e-mail and a one-time code) before a new password is set.
+    /// Verifies the user (username, e-mail and a one-time code) and opens the reset-password page
+    /// with them.
     /// </summary>
     public class ForgotPasswordViewModel : UserAccountBaseViewModel
     {
         #region Private Members
-        private string accessibilityValidateCode;
+        private string accessibilityValidateCode = "Validate and send code";
         private string email;
         private string emailError;
         private string userNameError;
@@ -38,10 +36,62 @@ namespace PelveTra.ViewModels
         {
             base.OnAppearing();
             Navigator.CurrentPage = PageName.ForgotPasswordView;
+            AnalyticsService.LogScreenToGoogleAnalytics("Forgot Password");
+        }
+
+        /// <summary>
+        /// The code was accepted: the new password is set on the reset page.
+        /// </summary>
+        protected override async Task OnPasscodeValidated(string passcode, string result)
+        {
+            await Navigator.NavigateTo(PageName.ResetPasswordView, Username.Trim(), Email.Trim(), string.IsNullOrWhiteSpace(result) ? passcode : result);
         }
         #endregion Overridable Methods
 
         #region Commands
+        private ICommand validateAndSendCodeCommand;
+        public ICommand ValidateAndSendCodeCommand => validateAndSendCodeCommand ??= new Command(async () => await ExecuteValidateAndSendCodeCommand());
+
+        private async Task ExecuteValidateAndSendCodeCommand()
+        {
+            if (Navigator.IsBusy)
+            {
+                return;
+            }
+
+            UserNameError = string.IsNullOrWhiteSpace(Username) ? "Please enter your username" : string.Empty;
+            EmailError = string.IsNullOrWhiteSpace(Email) ? "Please enter your Email ID"
+                         : Regex.IsMatch(Email.Trim(), @"^([\w\.\-]+)@([\w\-]+)((\.(\w){2,3})+)$") ? string.Empty : "Please enter a valid Email ID";
+            if (!string.IsNullOrWhiteSpace(UserNameError) || !string.IsNullOrWhiteSpace(EmailError))
+            {
+                AccessibilityValidateCode = string.IsNullOrWhiteSpace(UserNameError) ? EmailError : UserNameError;
+                return;
+            }
+
+            if (!IsNetworkAvailable(true))
+            {
+                return;
+            }
+
+            Navigator.IsBusy = IsLoading = true;
+            try
+            {
+                Navigator.IsBusy = false;
+                if (!await StartMFA(ServiceType.ForgotPassword, Username.Trim(), Email.Trim()))
+                {
+                    DisplayError = true;
+                }
+            }
+            catch (Exception ex)
+            {
+                Logger.LogError(ex);
+            }
+            finally
+            {
+                Navigator.IsBusy = IsLoading = false;
+            }
+        }
+
         private ICommand cancelCommand;
         public ICommand CancelCommand => cancelCommand ??= new Command(async () =>
         {
@@ -49,18 +99,6 @@ namespace PelveTra.ViewModels
             var task = Navigator.NavigateBack();
             if (task != null) await task;
         });
-
-        private ICommand validateAndSendCodeCommand;
-        public ICommand ValidateAndSendCodeCommand => validateAndSendCodeCommand ??= new Command<object>(async (parameter) => await ExecuteValidateAndSendCodeCommand(parameter));
-
-        /// <summary>
-        /// Part of the screen's job (job 3 of PLAN.md), filled when that job is done.
-        /// </summary>
-        private Task ExecuteValidateAndSendCodeCommand(object parameter)
-        {
-            return Task.CompletedTask;
-        }
-
         #endregion Commands
     }
 }

@@ -1,11 +1,8 @@
 using System;
-using System.Collections.Generic;
-using System.Collections.ObjectModel;
-using System.Linq;
+using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 using System.Windows.Input;
 using Microsoft.Maui.Controls;
-using Microsoft.Maui.Graphics;
 using PelveTra.Business;
 using PelveTra.Models;
 using PelveTra.Utilities;
@@ -13,12 +10,13 @@ using PelveTra.Utilities;
 namespace PelveTra.ViewModels
 {
     /// <summary>
-    /// E-mails users their username after checking their last name and e-mail address.
+    /// E-mails users their username after checking their last name and e-mail address; closing
+    /// the confirmation returns to the login page.
     /// </summary>
     public class ForgotUsernameViewModel : BaseViewModel
     {
         #region Private Members
-        private string accessibilityForgotUsername;
+        private string accessibilityForgotUsername = "validate and send code";
         private string email;
         private string emailError;
         private string lastName;
@@ -27,7 +25,19 @@ namespace PelveTra.ViewModels
 
         #region Properties
         public string AccessibilityForgotUsername { get => accessibilityForgotUsername; set { accessibilityForgotUsername = value; OnPropertyChanged(nameof(AccessibilityForgotUsername)); } }
-        public string Email { get => email; set { email = value; OnPropertyChanged(nameof(Email)); } }
+        /// <summary>
+        /// Setting it checks the address format, shown as the entry's tick.
+        /// </summary>
+        public string Email
+        {
+            get => email;
+            set
+            {
+                email = value;
+                OnPropertyChanged(nameof(Email));
+                IsEmailAvailableForRegistration = IsValidEmail = !string.IsNullOrWhiteSpace(value) && Regex.IsMatch(value.Trim(), @"^([\w\.\-]+)@([\w\-]+)((\.(\w){2,3})+)$");
+            }
+        }
         public string EmailError { get => emailError; set { emailError = value; OnPropertyChanged(nameof(EmailError)); } }
         public string LastName { get => lastName; set { lastName = value; OnPropertyChanged(nameof(LastName)); } }
         public string LastNameError { get => lastNameError; set { lastNameError = value; OnPropertyChanged(nameof(LastNameError)); } }
@@ -38,10 +48,67 @@ namespace PelveTra.ViewModels
         {
             base.OnAppearing();
             Navigator.CurrentPage = PageName.ForgotUsernameView;
+            AnalyticsService.LogScreenToGoogleAnalytics("Forgot Username");
+        }
+
+        /// <summary>
+        /// The confirmation was read: back to the login page.
+        /// </summary>
+        protected override async void ExecuteCloseAlertPopupCommand()
+        {
+            base.ExecuteCloseAlertPopupCommand();
+            await Navigator.NavigateTo(PageName.LoginView);
         }
         #endregion Overridable Methods
 
         #region Commands
+        private ICommand validateAndSendEmailCommand;
+        public ICommand ValidateAndSendEmailCommand => validateAndSendEmailCommand ??= new Command(async () => await ExecuteValidateAndSendEmailCommand());
+
+        private async Task ExecuteValidateAndSendEmailCommand()
+        {
+            if (Navigator.IsBusy)
+            {
+                return;
+            }
+
+            EmailError = string.IsNullOrWhiteSpace(Email) ? "Please enter your Email ID" : IsValidEmail ? string.Empty : "Please enter a valid Email ID";
+            LastNameError = string.IsNullOrWhiteSpace(LastName) ? "Please enter your Last Name" : string.Empty;
+            if (!string.IsNullOrWhiteSpace(EmailError) || !string.IsNullOrWhiteSpace(LastNameError))
+            {
+                AccessibilityForgotUsername = string.IsNullOrWhiteSpace(EmailError) ? LastNameError : EmailError;
+                return;
+            }
+
+            if (!IsNetworkAvailable(true))
+            {
+                return;
+            }
+
+            Navigator.IsBusy = IsLoading = true;
+            try
+            {
+                var response = await CredentialsHandler.ResetUsername(ServiceType.ForgotUsername, LastName.Trim(), Email.Trim());
+                if (response == null || !response.IsSuccess)
+                {
+                    ErrorMessage = response?.ErrorMessage;
+                    DisplayError = true;
+                    return;
+                }
+
+                AnalyticsService.LogEventsToGoogleAnalytics("Forgot Username", "Forgot Username", "Forgot Username - Success");
+                DisplayAlertPopup("tick_large.png", "Username Sent", "We have sent your username to your email address.", true);
+            }
+            catch (Exception ex)
+            {
+                Logger.LogError(ex);
+            }
+            finally
+            {
+                Navigator.IsBusy = IsLoading = false;
+            }
+        }
+
         private ICommand cancelCommand;
         public ICommand CancelCommand => cancelCommand ??= new Command(async () =>
         {
@@ -49,18 +116,6 @@ namespace PelveTra.ViewModels
             var task = Navigator.NavigateBack();
             if (task != null) await task;
         });
-
-        private ICommand validateAndSendEmailCommand;
-        public ICommand ValidateAndSendEmailCommand => validateAndSendEmailCommand ??= new Command<object>(async (parameter) => await ExecuteValidateAndSendEmailCommand(parameter));
-
-        /// <summary>
-        /// Part of the screen's job (job 3 of PLAN.md), filled when that job is done.
-        /// </summary>
-        private Task ExecuteValidateAndSendEmailCommand(object parameter)
-        {
-            return Task.CompletedTask;
-        }
-
         #endregion Commands
     }
 }

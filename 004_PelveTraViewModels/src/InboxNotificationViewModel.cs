@@ -1,11 +1,8 @@
 using System;
 using System.Collections.Generic;
-using System.Collections.ObjectModel;
-using System.Linq;
 using System.Threading.Tasks;
 using System.Windows.Input;
 using Microsoft.Maui.Controls;
-using Microsoft.Maui.Graphics;
 using PelveTra.Business;
 using PelveTra.Models;
 using PelveTra.Utilities;
@@ -13,7 +10,7 @@ using PelveTra.Utilities;
 namespace PelveTra.ViewModels
 {
     /// <summary>
-    /// Shows one inbox message (marked read on opening) and deletes it.
+    /// Shows one inbox message, marking it read, and deletes it. Arg: the InboxMessageInfo.
     /// </summary>
     public class InboxNotificationViewModel : BaseViewModel
     {
@@ -26,25 +23,82 @@ namespace PelveTra.ViewModels
         #endregion Properties
 
         #region Overridable Methods
+        public override async void Init(params object[] args)
+        {
+            try
+            {
+                base.Init(args);
+                PageHeader = "Inbox";
+                PageHeaderLeftButton = "navigate_back_icon.png";
+                if (!args.HasValidItem(true) || args[0] is not InboxMessageInfo message)
+                {
+                    return;
+                }
+
+                InboxNotification = message;
+                if (message.IsRead)
+                {
+                    return;
+                }
+
+                var response = await InboxHandler.UpdateInboxNotifications(new List<string> { message.QueueId }, InboxUpdateMode.Read);
+                if (response != null && response.IsSuccess)
+                {
+                    message.IsRead = true;
+                }
+            }
+            catch (Exception ex)
+            {
+                Logger.LogError(ex);
+            }
+        }
+
         public override void OnAppearing()
         {
             base.OnAppearing();
             Navigator.CurrentPage = PageName.InboxNotificationView;
+            AnalyticsService.LogScreenToGoogleAnalytics("Inbox Message");
         }
         #endregion Overridable Methods
 
         #region Commands
         private ICommand deleteNotificationCommand;
-        public ICommand DeleteNotificationCommand => deleteNotificationCommand ??= new Command<object>(async (parameter) => await ExecuteDeleteNotificationCommand(parameter));
+        public ICommand DeleteNotificationCommand => deleteNotificationCommand ??= new Command(async () => await ExecuteDeleteNotificationCommand());
 
-        /// <summary>
-        /// Part of the screen's job (job 11 of PLAN.md), filled when that job is done.
-        /// </summary>
-        private Task ExecuteDeleteNotificationCommand(object parameter)
+        private async Task ExecuteDeleteNotificationCommand()
         {
-            return Task.CompletedTask;
-        }
+            if (InboxNotification == null || Navigator.IsBusy)
+            {
+                return;
+            }
 
+            Navigator.IsBusy = IsLoading = true;
+            try
+            {
+                var response = await InboxHandler.UpdateInboxNotifications(new List<string> { InboxNotification.QueueId }, InboxUpdateMode.Delete);
+                if (response == null || !response.IsSuccess)
+                {
+                    ErrorMessage = response?.ErrorMessage;
+                    DisplayError = true;
+                    return;
+                }
+
+                Navigator.IsBusy = false;
+                var task = Navigator.NavigateBack();
+                if (task != null)
+                {
+                    await task;
+                }
+            }
+            catch (Exception ex)
+            {
+                Logger.LogError(ex);
+            }
+            finally
+            {
+                Navigator.IsBusy = IsLoading = false;
+            }
+        }
         #endregion Commands
     }
 }

@@ -19,7 +19,6 @@ namespace PelveTra.ViewModels
     {
         #region Constants
         private const string REMEMBER_ME = "REMEMBER_ME";
-        private const string LAST_CREDS_LOGIN_DATE = "LAST_CREDS_LOGIN_DATE";
         private const string LAST_MFA_DATE = "LAST_MFA_DATE";
         private const string USERNAME_REQUIRED = "Please enter your username";
         private const string PASSWORD_REQUIRED = "Please enter your password";
@@ -202,7 +201,6 @@ namespace PelveTra.ViewModels
                 if (isCredentialLogin)
                 {
                     ConfigurationHandler.SaveConfigurationItem(REMEMBER_ME, isRememberMe ? user : string.Empty);
-                    ConfigurationHandler.SaveConfigurationItem(LAST_CREDS_LOGIN_DATE, DateTime.Now.ToString());
 
                     if (user.ToLower() != "demo")
                     {
@@ -233,7 +231,7 @@ namespace PelveTra.ViewModels
         /// The passcode of a credential login was accepted: the login is stored (for fingerprint
         /// login) and the user goes on into the app.
         /// </summary>
-        protected override async Task OnPasscodeValidated(string result)
+        protected override async Task OnPasscodeValidated(string passcode, string result)
         {
             ConfigurationHandler.SaveConfigurationItem(LAST_MFA_DATE, DateTime.Now.ToString());
             AuthenticationHandler.StoreUserLoginData(BusinessFacade.Instance.UserName, authToken?.RefreshToken, true);

@@ -40,6 +40,7 @@ namespace PelveTra.ViewModels
         private List<object> scheduledPaymentsList;
         private string sheduledPaymentShowMoreLinkText;
         private bool isScheduledPaymentInfoPopupVisible;
+        private bool isEditPaymentAlertVisible;
         #endregion Private Members
 
         #region Properties
@@ -65,6 +66,7 @@ namespace PelveTra.ViewModels
         public List<object> ScheduledPaymentsList { get => scheduledPaymentsList; set { scheduledPaymentsList = value; OnPropertyChanged(nameof(ScheduledPaymentsList)); } }
         public string SheduledPaymentShowMoreLinkText { get => sheduledPaymentShowMoreLinkText; set { sheduledPaymentShowMoreLinkText = value; OnPropertyChanged(nameof(SheduledPaymentShowMoreLinkText)); } }
         public bool IsScheduledPaymentInfoPopupVisible { get => isScheduledPaymentInfoPopupVisible; set { isScheduledPaymentInfoPopupVisible = value; OnPropertyChanged(nameof(IsScheduledPaymentInfoPopupVisible)); } }
+        public bool IsEditPaymentAlertVisible { get => isEditPaymentAlertVisible; set { isEditPaymentAlertVisible = value; OnPropertyChanged(nameof(IsEditPaymentAlertVisible)); } }
         #endregion Properties
 
         #region Overridable Methods

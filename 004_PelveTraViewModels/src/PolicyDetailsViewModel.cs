@@ -80,6 +80,8 @@ namespace PelveTra.ViewModels
         private bool isVariableAnnuity;
         private bool isVariableProductDetailsVisible;
         private bool isVariableProductFeaturesVisible;
+        private List<Document> policyDocumentList;
+        private bool hasPolicyDocuments;
         private bool isVariableUniversalLife;
         private bool isViewLatestBillStatementLinkVisible;
         private bool isWeightedAverageCreditVisible;
@@ -182,6 +184,8 @@ namespace PelveTra.ViewModels
         public bool IsVariableAnnuity { get => isVariableAnnuity; set { isVariableAnnuity = value; OnPropertyChanged(nameof(IsVariableAnnuity)); } }
         public bool IsVariableProductDetailsVisible { get => isVariableProductDetailsVisible; set { isVariableProductDetailsVisible = value; OnPropertyChanged(nameof(IsVariableProductDetailsVisible)); } }
         public bool IsVariableProductFeaturesVisible { get => isVariableProductFeaturesVisible; set { isVariableProductFeaturesVisible = value; OnPropertyChanged(nameof(IsVariableProductFeaturesVisible)); } }
+        public List<Document> PolicyDocumentList { get => policyDocumentList; set { policyDocumentList = value; OnPropertyChanged(nameof(PolicyDocumentList)); } }
+        public bool HasPolicyDocuments { get => hasPolicyDocuments; set { hasPolicyDocuments = value; OnPropertyChanged(nameof(HasPolicyDocuments)); } }
         public bool IsVariableUniversalLife { get => isVariableUniversalLife; set { isVariableUniversalLife = value; OnPropertyChanged(nameof(IsVariableUniversalLife)); } }
         public bool IsViewLatestBillStatementLinkVisible { get => isViewLatestBillStatementLinkVisible; set { isViewLatestBillStatementLinkVisible = value; OnPropertyChanged(nameof(IsViewLatestBillStatementLinkVisible)); } }
         public bool IsWeightedAverageCreditVisible { get => isWeightedAverageCreditVisible; set { isWeightedAverageCreditVisible = value; OnPropertyChanged(nameof(IsWeightedAverageCreditVisible)); } }

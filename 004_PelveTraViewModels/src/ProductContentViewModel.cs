@@ -1,11 +1,5 @@
 using System;
-using System.Collections.Generic;
-using System.Collections.ObjectModel;
-using System.Linq;
-using System.Threading.Tasks;
-using System.Windows.Input;
 using Microsoft.Maui.Controls;
-using Microsoft.Maui.Graphics;
 using PelveTra.Business;
 using PelveTra.Models;
 using PelveTra.Utilities;
@@ -13,7 +7,8 @@ using PelveTra.Utilities;
 namespace PelveTra.ViewModels
 {
     /// <summary>
-    /// The overview page of the policy's product.
+    /// The overview page of a policy's product: the configuration's HTML for the product class
+    /// (the navigation argument).
     /// </summary>
     public class ProductContentViewModel : BaseViewModel
     {
@@ -26,15 +21,39 @@ namespace PelveTra.ViewModels
         #endregion Properties
 
         #region Overridable Methods
+        public override async void Init(params object[] args)
+        {
+            try
+            {
+                base.Init(args);
+                PageHeaderLeftButton = "navigate_back_icon.png";
+                if (!args.HasValidItem(true))
+                {
+                    return;
+                }
+
+                var productClass = args[0].ToString();
+                PageHeader = productClass;
+                IsLoading = true;
+                var html = await ConfigurationHandler.GetProductContent(productClass);
+                ProductContentSource = new HtmlWebViewSource { Html = html ?? string.Empty };
+            }
+            catch (Exception ex)
+            {
+                Logger.LogError(ex);
+            }
+            finally
+            {
+                IsLoading = false;
+            }
+        }
+
         public override void OnAppearing()
         {
             base.OnAppearing();
             Navigator.CurrentPage = PageName.ProductContentView;
+            AnalyticsService.LogScreenToGoogleAnalytics("Product Content");
         }
         #endregion Overridable Methods
-
-        #region Commands
-
-        #endregion Commands
     }
 }

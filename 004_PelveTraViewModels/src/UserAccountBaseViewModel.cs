@@ -166,7 +166,7 @@ namespace PelveTra.ViewModels
         /// <summary>
         /// Called once the passcode was accepted; result is what the validation returned.
         /// </summary>
-        protected virtual Task OnPasscodeValidated(string result)
+        protected virtual Task OnPasscodeValidated(string passcode, string result)
         {
             return Task.CompletedTask;
         }
@@ -203,11 +203,12 @@ namespace PelveTra.ViewModels
                     return;
                 }
 
+                var validatedPasscode = Passcode.Trim();
                 IsMFAPopupVisible = false;
                 IsInvalidPasscodeErrorVisible = false;
                 Passcode = string.Empty;
                 Navigator.IsBusy = false;
-                await OnPasscodeValidated(response.Result);
+                await OnPasscodeValidated(validatedPasscode, response.Result);
             }
             catch (Exception ex)
             {

@@ -300,7 +300,7 @@ public static class Program
     /// <summary>
     /// Registration check: the party with the SSN (or trust TIN) and birth year, holding the
     /// policy when one is given; markers for a registered party, no active policy, or only
-    /// balanced-opportunity policies.
+    /// balanced-opportunity policies; JSON null when no party matches.
     /// </summary>
     private static IResult ValidateCustomer(Store store, JToken body, bool hasPolicyNumber)
     {
@@ -312,7 +312,7 @@ public static class Program
         var policyNumber = Str(body, "PolicyNo")?.Trim();
         if (customer is null || (hasPolicyNumber && !customer["PolicyNumbers"]!.Values<string>().Contains(policyNumber)))
         {
-            return Results.StatusCode(404);
+            return Json(JValue.CreateNull());
         }
 
         if (store.Users.Any(u => u["PartyIds"]!.Values<string>().Contains((string?)customer["PartyId"])))
@@ -1011,7 +1011,7 @@ public static class Program
 
     private static void MapPayments(RouteGroupBuilder api, Store store, Payments payments)
     {
-        api.MapPost("/customers/{u}/policies/paymentsearch/v3", async (HttpContext context, string u) =>
+        api.MapPost("/customers/{u}/policies/paymentsearch/v3", async (HttpContext context) =>
             Json(payments.Search((string)Me(context)["Username"]!, await Body(context.Request))));
 
         api.MapMethods("/customers/{u}/policies/payments/v1", ["POST", "PUT"], async (HttpContext context) =>
@@ -1090,7 +1090,7 @@ public static class Program
             return Json(store["transactions"]["ReturnedPayments"]!.Children().Where(r => asked.Contains((string?)r["PolicyNumber"])));
         });
 
-        api.MapGet("/banks/v1", (string? routingNumber, string? searchScope) =>
+        api.MapGet("/banks/v1", (string? routingNumber) =>
             Json(new { Banks = Banks(store, routingNumber).Select(b => new { BankName = b["BankName"], RoutingNumber = b["RoutingNumber"] }) }));
 
         api.MapPost("/customers/policies/verifybankdetails/v1", async (HttpContext context) =>

@@ -71,17 +71,20 @@ public sealed partial class Store
 
     /// <summary>
     /// Seed dates are written relative to the day the data is first loaded: {d+30} is a yyyyMMdd
-    /// date 30 days on, {iso-12} an ISO 8601 time 12 days back.
+    /// date 30 days on, {mdy+30} the same as MM/dd/yyyy, {iso-12} an ISO 8601 time 12 days back.
     /// </summary>
     private static string ResolveDates(string json) => DateToken().Replace(json, match =>
     {
         var days = int.Parse(match.Groups[2].Value, CultureInfo.InvariantCulture);
-        return match.Groups[1].Value == "d"
-            ? DateTime.Today.AddDays(days).ToString("yyyyMMdd", CultureInfo.InvariantCulture)
-            : DateTime.Now.AddDays(days).ToString("s", CultureInfo.InvariantCulture);
+        return match.Groups[1].Value switch
+        {
+            "d" => DateTime.Today.AddDays(days).ToString("yyyyMMdd", CultureInfo.InvariantCulture),
+            "mdy" => DateTime.Today.AddDays(days).ToString("MM/dd/yyyy", CultureInfo.InvariantCulture),
+            _ => DateTime.Now.AddDays(days).ToString("s", CultureInfo.InvariantCulture)
+        };
     });
 
-    [GeneratedRegex(@"\{(d|iso)([+-]\d+)\}")]
+    [GeneratedRegex(@"\{(d|mdy|iso)([+-]\d+)\}")]
     private static partial Regex DateToken();
 
     #endregion

@@ -36,7 +36,7 @@ namespace PelveTra.Tests
             var services = new ServiceCollection();
             services.AddSingleton<IAppLogService, TestLog>();
             services.AddTransient<IWebServiceHandler, WebServiceHandler>();
-            services.AddSingleton<IAuthenticationManager, AuthenticationManager>();
+            services.AddSingleton<IAuthenticationManager, PelveTra.Business.AuthenticationManager>();
             services.AddSingleton<IConfigurationManager, ConfigurationManager>();
             services.AddSingleton<ICredentialsManager, CredentialsManager>();
             services.AddSingleton<ICustomerManager, CustomerManager>();
@@ -51,7 +51,10 @@ namespace PelveTra.Tests
         {
             await server.StopAsync();
             await server.DisposeAsync();
-            Directory.Delete(stateDirectory, true);
+            if (Directory.Exists(stateDirectory))
+            {
+                Directory.Delete(stateDirectory, true);
+            }
         }
 
         private static T Get<T>() => DependencyProvider.Instance.GetInstance<T>();

@@ -7,6 +7,7 @@ using System;
 using System.Collections.Generic;
 using System.Text;
 using PelveTra.Business;
+using PelveTra.Models;
 
 namespace PelveTra.Framework
 {
@@ -37,6 +38,8 @@ namespace PelveTra.Framework
                     builder.Append($"\n{item.Key}: {item.Value}");
                 }
             }
+            // Written to the standard error stream, the device log here.
+            Console.Error.WriteLine(builder.ToString());
         }
 
         /// <summary>
@@ -53,6 +56,7 @@ namespace PelveTra.Framework
             // The inner message is blank when there is no inner exception; only one level is read.
             builder.Append($"\nInner Exception: {exception.InnerException?.Message}");
             builder.Append($"\nStack Trace: {exception.StackTrace}");
+            Console.Error.WriteLine(builder.ToString());
 
             // Forwards the same three fields to the user-activity log as an Exception event.
             if (trackUnderUserActivity)

@@ -1,3 +1,5 @@
+using PelveTra.Controls;
+
 namespace PelveTra.Views;
 
 /// <summary>
