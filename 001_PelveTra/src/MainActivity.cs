@@ -56,7 +56,7 @@ public class MainActivity : MauiAppCompatActivity
 
         // The MAUI Essentials permission handler must receive the adjusted results first, ahead of
         // the base class.
-        Platform.OnRequestPermissionsResult(requestCode, permissions, grantResults);
+        Microsoft.Maui.ApplicationModel.Platform.OnRequestPermissionsResult(requestCode, permissions, grantResults);
         base.OnRequestPermissionsResult(requestCode, permissions, grantResults);
     }
 }

@@ -1,4 +1,5 @@
 using System.Globalization;
+using Microsoft.Maui.Graphics;
 using Newtonsoft.Json;
 
 namespace PelveTra.Models;
@@ -29,6 +30,18 @@ public class PolicyTransaction
     /// </summary>
     [JsonIgnore]
     public DateTime TransactionDateFormatted => TransactionDates.Parse(this.TransactionDate);
+
+    /// <summary>
+    /// Amount as shown in the transaction lists: "$150.00", or "($150.00)" when negative.
+    /// </summary>
+    [JsonIgnore]
+    public string TransactionAmountBraceFormat => this.TransactionAmount.ToAmountFormatInModel(0);
+
+    /// <summary>
+    /// Negative amounts show in red, others in charcoal gray.
+    /// </summary>
+    [JsonIgnore]
+    public Color TransactionAmountColor => Color.FromArgb(this.TransactionAmount < 0 ? "#D0021B" : "#3F403C");
 }
 
 /// <summary>

@@ -217,11 +217,9 @@ namespace PelveTra.Platform
             var openIntent = Intent.CreateChooser(intent, title ?? string.Empty);
             // Lets the chosen app read the content URI handed over by SharePdf.
             openIntent.AddFlags(ActivityFlags.GrantReadUriPermission);
-            // SetFlags replaces every flag set so far, so after the next line only NewTask
-            // remains.
-            openIntent.SetFlags(ActivityFlags.ClearTop);
+            openIntent.AddFlags(ActivityFlags.ClearTop);
             // NewTask is needed when the chooser is started from a non-activity context.
-            openIntent.SetFlags(ActivityFlags.NewTask);
+            openIntent.AddFlags(ActivityFlags.NewTask);
             CurrentContext.StartActivity(openIntent);
         }
     }

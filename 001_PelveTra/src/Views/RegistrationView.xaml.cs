@@ -9,7 +9,7 @@ public partial class RegistrationView : BaseView
 	/// When BindingContext is not a RegistrationViewModel, each read returns a fresh instance, so
 	/// assignments made through this property are lost.
 	/// </summary>
-	new ViewModels.RegistrationViewModel RegistrationVM
+	ViewModels.RegistrationViewModel RegistrationVM
 	{
 		get => (BindingContext is ViewModels.RegistrationViewModel) ? BindingContext as ViewModels.RegistrationViewModel : new ViewModels.RegistrationViewModel();
 	}
