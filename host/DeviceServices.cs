@@ -11,17 +11,13 @@ using Microsoft.Maui.Storage;
 
 namespace PelveTra.Host;
 
-/// <summary>
-/// The device services of the host machine.
-/// </summary>
+/// <summary>The device services of the host machine.</summary>
 public sealed class DeviceServices(string home, Assembly appAssembly, Action<string> report)
     : ISecureStorage, IPreferences, IFileSystem, IAppInfo, IDeviceInfo, IConnectivity, ILauncher, IBrowser, IEmail, IPhoneDialer, IShare
 {
     #region METHODS
 
-    /// <summary>
-    /// Hands every service to Essentials, and the main thread to MainThread.
-    /// </summary>
+    /// <summary>Hands every service to Essentials, and the main thread to MainThread.</summary>
     public void Install(MainLoop loop)
     {
         Directory.CreateDirectory(AppDataDirectory);
@@ -48,34 +44,25 @@ public sealed class DeviceServices(string home, Assembly appAssembly, Action<str
     #region STORAGE
 
     private readonly object sync = new();
-
     private string StoreFile(string name) => Path.Combine(home, name + ".json");
-
     private Dictionary<string, string> Load(string name)
     {
-        lock (sync)
-        {
-            return File.Exists(StoreFile(name)) ? JsonSerializer.Deserialize<Dictionary<string, string>>(File.ReadAllText(StoreFile(name))) : [];
-        }
+        lock (sync) return File.Exists(StoreFile(name)) ? JsonSerializer.Deserialize<Dictionary<string, string>>(File.ReadAllText(StoreFile(name))) : [];
     }
 
-    private void Save(string name, Action<Dictionary<string, string>> change)
+    private bool Save(string name, Action<Dictionary<string, string>> change)
     {
         lock (sync)
         {
             var values = Load(name);
             change(values);
             File.WriteAllText(StoreFile(name), JsonSerializer.Serialize(values));
+            return true;
         }
     }
 
     public Task<string> GetAsync(string key) => Task.FromResult(Load("secure-storage").GetValueOrDefault(key));
-
-    public Task SetAsync(string key, string value)
-    {
-        Save("secure-storage", v => v[key] = value);
-        return Task.CompletedTask;
-    }
+    public Task SetAsync(string key, string value) => Task.FromResult(Save("secure-storage", v => v[key] = value));
 
     public bool Remove(string key)
     {
@@ -85,15 +72,10 @@ public sealed class DeviceServices(string home, Assembly appAssembly, Action<str
     }
 
     public void RemoveAll() => Save("secure-storage", v => v.Clear());
-
     private static string PreferencesName(string sharedName) => "preferences" + (string.IsNullOrEmpty(sharedName) ? "" : "-" + sharedName);
-
     public bool ContainsKey(string key, string sharedName = null) => Load(PreferencesName(sharedName)).ContainsKey(key);
-
     public void Remove(string key, string sharedName = null) => Save(PreferencesName(sharedName), v => v.Remove(key));
-
     public void Clear(string sharedName = null) => Save(PreferencesName(sharedName), v => v.Clear());
-
     public void Set<T>(string key, T value, string sharedName = null) =>
         Save(PreferencesName(sharedName), v =>
         {
@@ -101,21 +83,13 @@ public sealed class DeviceServices(string home, Assembly appAssembly, Action<str
             else v[key] = value is DateTime date ? date.ToBinary().ToString() : JsonSerializer.Serialize(value);
         });
 
-    public T Get<T>(string key, T defaultValue, string sharedName = null)
-    {
-        if (!Load(PreferencesName(sharedName)).TryGetValue(key, out var text))
-        {
-            return defaultValue;
-        }
-        return typeof(T) == typeof(DateTime) ? (T)(object)DateTime.FromBinary(long.Parse(text)) : JsonSerializer.Deserialize<T>(text);
-    }
+    public T Get<T>(string key, T defaultValue, string sharedName = null) =>
+        !Load(PreferencesName(sharedName)).TryGetValue(key, out var text) ? defaultValue
+        : typeof(T) == typeof(DateTime) ? (T)(object)DateTime.FromBinary(long.Parse(text)) : JsonSerializer.Deserialize<T>(text);
 
     public string CacheDirectory => Path.Combine(home, "cache");
-
     public string AppDataDirectory => Path.Combine(home, "data");
-
     public Task<Stream> OpenAppPackageFileAsync(string filename) => Task.FromResult<Stream>(File.OpenRead(Path.Combine(AppContext.BaseDirectory, filename)));
-
     public Task<bool> AppPackageFileExistsAsync(string filename) => Task.FromResult(File.Exists(Path.Combine(AppContext.BaseDirectory, filename)));
 
     #endregion
@@ -123,103 +97,52 @@ public sealed class DeviceServices(string home, Assembly appAssembly, Action<str
     #region APP AND DEVICE
 
     public string PackageName => appAssembly.GetName().Name;
-
     public string Name => appAssembly.GetName().Name;
-
     public string VersionString => Version.ToString(3);
-
     public Version Version => appAssembly.GetName().Version ?? new Version(1, 0, 0);
-
     public string BuildString => Version.Revision.ToString();
-
     public AppTheme RequestedTheme => AppTheme.Light;
-
     public AppPackagingModel PackagingModel => AppPackagingModel.Unpackaged;
-
     public LayoutDirection RequestedLayoutDirection => LayoutDirection.LeftToRight;
-
     public void ShowSettingsUI() => report("settings: the app's settings page");
-
     public string Model => Environment.MachineName;
-
     public string Manufacturer => "PelveTra host";
-
     string IDeviceInfo.Name => Environment.MachineName;
-
     string IDeviceInfo.VersionString => Environment.OSVersion.Version.ToString();
-
     Version IDeviceInfo.Version => Environment.OSVersion.Version;
 
     /// <summary>
     /// The app is built for Android phones (MainActivity), so the host reports that platform.
     /// </summary>
     public DevicePlatform Platform => DevicePlatform.Android;
-
     public DeviceIdiom Idiom => DeviceIdiom.Phone;
-
     public DeviceType DeviceType => DeviceType.Virtual;
-
     public IEnumerable<ConnectionProfile> ConnectionProfiles => [ConnectionProfile.Ethernet];
-
     public NetworkAccess NetworkAccess => NetworkAccess.Internet;
-
     public event EventHandler<ConnectivityChangedEventArgs> ConnectivityChanged { add { } remove { } }
 
     #endregion
 
     #region OUTSIDE APPS
 
+    private Task<bool> Did(string what)
+    {
+        report(what);
+        return Task.FromResult(true);
+    }
+
     public Task<bool> CanOpenAsync(Uri uri) => Task.FromResult(true);
-
-    public Task<bool> OpenAsync(Uri uri)
-    {
-        report("launcher: open " + uri);
-        return Task.FromResult(true);
-    }
-
-    public Task<bool> OpenAsync(OpenFileRequest request)
-    {
-        report($"launcher: open file {request.File?.FullPath} ({request.Title})");
-        return Task.FromResult(true);
-    }
-
+    public Task<bool> OpenAsync(Uri uri) => Did("launcher: open " + uri);
+    public Task<bool> OpenAsync(OpenFileRequest request) => Did($"launcher: open file {request.File?.FullPath} ({request.Title})");
     public Task<bool> TryOpenAsync(Uri uri) => OpenAsync(uri);
-
-    public Task<bool> OpenAsync(Uri uri, BrowserLaunchOptions options)
-    {
-        report("browser: open " + uri);
-        return Task.FromResult(true);
-    }
-
+    public Task<bool> OpenAsync(Uri uri, BrowserLaunchOptions options) => Did("browser: open " + uri);
     public bool IsComposeSupported => true;
-
-    public Task ComposeAsync(EmailMessage message)
-    {
-        report($"e-mail: to {string.Join(", ", message?.To ?? [])}, subject \"{message?.Subject}\", body \"{message?.Body}\"");
-        return Task.CompletedTask;
-    }
-
+    public Task ComposeAsync(EmailMessage message) => Did($"e-mail: to {string.Join(", ", message?.To ?? [])}, subject \"{message?.Subject}\", body \"{message?.Body}\"");
     public bool IsSupported => true;
-
-    public void Open(string number) => report("dialler: call " + number);
-
-    public Task RequestAsync(ShareTextRequest request)
-    {
-        report($"share: {request.Title} {request.Text} {request.Uri}".TrimEnd());
-        return Task.CompletedTask;
-    }
-
-    public Task RequestAsync(ShareFileRequest request)
-    {
-        report($"share: file {request.File?.FullPath} ({request.Title})");
-        return Task.CompletedTask;
-    }
-
-    public Task RequestAsync(ShareMultipleFilesRequest request)
-    {
-        report($"share: files {string.Join(", ", request.Files?.Select(f => f.FullPath) ?? [])} ({request.Title})");
-        return Task.CompletedTask;
-    }
+    public void Open(string number) => Did("dialler: call " + number);
+    public Task RequestAsync(ShareTextRequest request) => Did($"share: {request.Title} {request.Text} {request.Uri}".TrimEnd());
+    public Task RequestAsync(ShareFileRequest request) => Did($"share: file {request.File?.FullPath} ({request.Title})");
+    public Task RequestAsync(ShareMultipleFilesRequest request) => Did($"share: files {string.Join(", ", request.Files?.Select(f => f.FullPath) ?? [])} ({request.Title})");
 
     #endregion
 }

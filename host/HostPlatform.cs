@@ -9,9 +9,7 @@ using Microsoft.Maui.Handlers;
 
 namespace PelveTra.Host;
 
-/// <summary>
-/// Handler for the application and the window: connects them to the host's MAUI context.
-/// </summary>
+/// <summary>Handler for the application and the window: connects them to the host's MAUI context.</summary>
 public sealed class HostElementHandler() : ElementHandler<IElement, object>(new PropertyMapper<IElement>(), new CommandMapper<IElement>())
 {
     protected override object CreatePlatformElement() => new();

@@ -6,91 +6,56 @@ using Microsoft.Maui.Dispatching;
 
 namespace PelveTra.Host;
 
-/// <summary>
-/// A single main thread pumping a queue of work items.
-/// </summary>
+/// <summary>A single main thread pumping a queue of work items.</summary>
 public sealed class MainLoop : SynchronizationContext, IDispatcher, IDispatcherProvider
 {
-    #region VARIABLES
-
     private readonly BlockingCollection<Action> queue = new();
     private readonly Thread thread;
     private long lastWork = Environment.TickCount64;
     private volatile bool running;
     private volatile bool dirty;
 
-    #endregion
-
-    #region CONSTRUCTORS
-
     public MainLoop()
     {
         thread = new Thread(Run) { IsBackground = true, Name = "main" };
     }
 
-    #endregion
-
     #region PROPERTIES
 
-    /// <summary>
-    /// Called on the main thread with each exception that escapes a work item (a crash on a phone).
-    /// </summary>
+    /// <summary>Gets each exception that escapes a work item (a crash on a phone).</summary>
     public Action<Exception> Crashed { get; set; }
 
-    /// <summary>
-    /// Called on the main thread once work has run and the queue then stayed empty for <see cref="Settle"/>.
-    /// </summary>
+    /// <summary>Called on the main thread once work has run and the queue then stayed empty for <see cref="Settle"/>.</summary>
     public Action Settled { get; set; }
 
-    /// <summary>
-    /// How long the queue must stay empty before the work counts as done.
-    /// </summary>
     public TimeSpan Settle { get; set; } = TimeSpan.FromMilliseconds(300);
 
-    /// <summary>
-    /// True when called on any thread but the main one.
-    /// </summary>
     public bool IsDispatchRequired => Thread.CurrentThread != thread;
 
-    /// <summary>
-    /// True while the queue is empty and has been for <see cref="Settle"/>.
-    /// </summary>
     public bool IsIdle => queue.Count == 0 && !running && Environment.TickCount64 - Interlocked.Read(ref lastWork) >= Settle.TotalMilliseconds;
 
     #endregion
 
     #region METHODS
 
-    /// <summary>
-    /// Starts the main thread.
-    /// </summary>
     public void Start() => thread.Start();
 
-    /// <summary>
-    /// Queues an action on the main thread.
-    /// </summary>
     public bool Dispatch(Action action)
     {
         queue.Add(action);
         return true;
     }
 
-    /// <summary>
-    /// Queues an action on the main thread after a delay.
-    /// </summary>
     public bool DispatchDelayed(TimeSpan delay, Action action)
     {
         Task.Delay(delay).ContinueWith(_ => Dispatch(action));
         return true;
     }
 
-    /// <summary>
-    /// Creates a timer whose ticks run on the main thread.
-    /// </summary>
     public IDispatcherTimer CreateTimer() => new LoopTimer(this);
 
     /// <summary>
-    /// Every thread gets the main thread's dispatcher, as a phone's single UI thread would serve them.
+    /// Every thread gets the main thread's dispatcher, as a phone's single UI thread serves them all.
     /// </summary>
     public IDispatcher GetForCurrentThread() => this;
 
@@ -100,15 +65,10 @@ public sealed class MainLoop : SynchronizationContext, IDispatcher, IDispatcherP
 
     public override SynchronizationContext CreateCopy() => this;
 
-    /// <summary>
-    /// Runs a function on the main thread and waits for its result.
-    /// </summary>
+    /// <summary>Runs a function on the main thread and waits for its result.</summary>
     public T Invoke<T>(Func<T> func)
     {
-        if (!IsDispatchRequired)
-        {
-            return func();
-        }
+        if (!IsDispatchRequired) return func();
         var done = new TaskCompletionSource<T>(TaskCreationOptions.RunContinuationsAsynchronously);
         Dispatch(() =>
         {
@@ -118,16 +78,11 @@ public sealed class MainLoop : SynchronizationContext, IDispatcher, IDispatcherP
         return done.Task.GetAwaiter().GetResult();
     }
 
-    /// <summary>
-    /// Waits until the queue has settled, or until the time is up.
-    /// </summary>
+    /// <summary>Waits until the queue has settled, or until the time is up.</summary>
     public void WaitIdle(TimeSpan max)
     {
         var end = Environment.TickCount64 + (long)max.TotalMilliseconds;
-        while (!IsIdle && Environment.TickCount64 < end)
-        {
-            Thread.Sleep(20);
-        }
+        while (!IsIdle && Environment.TickCount64 < end) Thread.Sleep(20);
     }
 
     private void Run()
@@ -140,12 +95,9 @@ public sealed class MainLoop : SynchronizationContext, IDispatcher, IDispatcherP
                 running = true;
                 try { action(); }
                 catch (Exception e) { Crashed?.Invoke(e); }
-                finally
-                {
-                    Interlocked.Exchange(ref lastWork, Environment.TickCount64);
-                    running = false;
-                    dirty = true;
-                }
+                Interlocked.Exchange(ref lastWork, Environment.TickCount64);
+                running = false;
+                dirty = true;
             }
             else if (dirty && IsIdle)
             {
@@ -158,9 +110,7 @@ public sealed class MainLoop : SynchronizationContext, IDispatcher, IDispatcherP
 
     #endregion
 
-    /// <summary>
-    /// A dispatcher timer whose ticks are queued on the main thread.
-    /// </summary>
+    /// <summary>A dispatcher timer whose ticks are queued on the main thread.</summary>
     private sealed class LoopTimer(MainLoop loop) : IDispatcherTimer
     {
         private Timer timer;

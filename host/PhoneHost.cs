@@ -9,8 +9,8 @@ using Plugin.Fingerprint;
 namespace PelveTra.Host;
 
 /// <summary>
-/// The host. Start it once per process: MAUI's dispatcher, Essentials and the platform
-/// application are process-wide.
+/// The host. Start one per process: MAUI's dispatcher, Essentials and the platform application
+/// are process-wide.
 /// </summary>
 public sealed class PhoneHost : IPlatformApplication
 {
@@ -26,48 +26,35 @@ public sealed class PhoneHost : IPlatformApplication
 
     #region PROPERTIES
 
-    /// <summary>
-    /// The phone's main thread.
-    /// </summary>
+    /// <summary>Gets the phone's main thread.</summary>
     public static MainLoop Loop { get; } = new();
 
-    /// <summary>
-    /// Screen size in device-independent units (a common Android phone).
-    /// </summary>
+    /// <summary>Gets the screen size in device-independent units (a common Android phone).</summary>
     public int ScreenWidth { get; init; } = 412;
-
     public int ScreenHeight { get; init; } = 915;
 
-    /// <summary>
-    /// The folder of the phone's storage: $PELVETRA_HOME, else ~/.pelvetra.
-    /// </summary>
+    /// <summary>Gets the folder of the phone's storage: $PELVETRA_HOME, else ~/.pelvetra.</summary>
     public string Home { get; init; } = Environment.GetEnvironmentVariable("PELVETRA_HOME") is { Length: > 0 } home
         ? home
         : Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), ".pelvetra");
 
-    /// <summary>
-    /// Gets the drawing of the screen whenever it changes on its own (not after a command).
-    /// </summary>
+    /// <summary>Gets the drawing of the screen each time it changes on its own (not after a command).</summary>
     public Action<string> ScreenChanged { get; set; }
 
     public IServiceProvider Services { get; private set; }
-
     public IApplication Application { get; private set; }
-
     public Window Window { get; private set; }
 
-    /// <summary>
-    /// The page on top: the last modal page, else the navigation stack's top.
-    /// </summary>
-    public Page TopPage => Window?.Navigation.ModalStack.LastOrDefault()
-        ?? (Window?.Page as NavigationPage)?.CurrentPage ?? Window?.Page;
+    /// <summary>Gets the page on top: the last modal page, else the navigation stack's top.</summary>
+    public Page TopPage => Window?.Navigation.ModalStack.LastOrDefault() ?? (Window?.Page as NavigationPage)?.CurrentPage ?? Window?.Page;
 
     #endregion
 
     #region START
 
     /// <summary>
-    /// Builds the app and opens its window on the host's main thread.
+    /// Builds the app and opens its window on the host's main thread, as MAUI's Android platform
+    /// does: application, window from Application.CreateWindow, handlers, then Created and Activated.
     /// </summary>
     public PhoneHost Start()
     {
@@ -88,7 +75,6 @@ public sealed class PhoneHost : IPlatformApplication
             var context = new MauiContext(Services);
             Application = Services.GetRequiredService<IApplication>();
             Attach((Element)Application, context);
-
             Window = (Window)Application.CreateWindow(new ActivationState(context));
             Attach(Window, context);
             Attach(Window.Page, context);
@@ -102,34 +88,21 @@ public sealed class PhoneHost : IPlatformApplication
     }
 
     /// <summary>
-    /// Gives an element a handler with the host's MAUI context, as the platform does when it
-    /// shows the element.
+    /// Gives an element a handler with the host's MAUI context, as the platform does when it shows it.
     /// </summary>
     internal static void Attach(Element element, IMauiContext context)
     {
-        if (element == null || ((IElement)element).Handler != null)
-        {
-            return;
-        }
+        if (element == null || ((IElement)element).Handler != null) return;
         IElementHandler handler = element is VisualElement ? new HostPageHandler() : new HostElementHandler();
         handler.SetMauiContext(context);
-        if (element is VisualElement visual)
-        {
-            visual.Handler = (IViewHandler)handler;
-        }
-        else
-        {
-            element.Handler = handler;
-        }
+        element.Handler = handler;
     }
 
     #endregion
 
     #region COMMANDS
 
-    /// <summary>
-    /// Carries out one command, waits until the app has settled, and returns the screen.
-    /// </summary>
+    /// <summary>Carries out one command, waits until the app has settled, and returns the screen.</summary>
     public string Execute(string command)
     {
         lock (commandLock)
@@ -142,15 +115,16 @@ public sealed class PhoneHost : IPlatformApplication
                     try { return Run(command.Trim()); }
                     catch (Exception e) { return "crash: " + e; }
                 });
-                if (answer == "quit")
+                if (answer == "quit") return answer;
+                if (answer != null) Report(answer);
+                // Settled, and no loading indicator left on the screen (or 20 s passed).
+                var end = DateTime.UtcNow.AddSeconds(20);
+                Loop.WaitIdle(end - DateTime.UtcNow);
+                while (DateTime.UtcNow < end && Loop.Invoke(() => TopPage != null && Screen.Read(TopPage).Any(i => i.Line == Screen.LOADING)))
                 {
-                    return answer;
+                    Thread.Sleep(50);
+                    Loop.WaitIdle(end - DateTime.UtcNow);
                 }
-                if (answer != null)
-                {
-                    Report(answer);
-                }
-                WaitIdle(TimeSpan.FromSeconds(20));
                 return Loop.Invoke(() => lastDrawn = Render());
             }
             finally
@@ -161,20 +135,7 @@ public sealed class PhoneHost : IPlatformApplication
     }
 
     /// <summary>
-    /// Waits until the app has settled and no loading indicator shows, or until the time is up.
-    /// </summary>
-    public void WaitIdle(TimeSpan max)
-    {
-        var end = DateTime.UtcNow + max;
-        do
-        {
-            Loop.WaitIdle(end - DateTime.UtcNow);
-        }
-        while (DateTime.UtcNow < end && Loop.Invoke(() => TopPage != null && Screen.Read(TopPage).Any(i => i.Line == "(loading...)")) && Sleep());
-    }
-
-    /// <summary>
-    /// Waits until the page on top is one of the given pages (by type name); returns its name.
+    /// Waits until the page on top is one of the given pages (by type name); returns the top page's name.
     /// </summary>
     public string WaitForPage(TimeSpan max, params string[] pageNames)
     {
@@ -187,19 +148,12 @@ public sealed class PhoneHost : IPlatformApplication
         return name;
     }
 
-    private static bool Sleep()
-    {
-        Thread.Sleep(50);
-        return true;
-    }
-
     private string Run(string command)
     {
         string[] parts = command.Split(' ', 2, StringSplitOptions.RemoveEmptyEntries);
-        string verb = parts.FirstOrDefault()?.ToLowerInvariant() ?? "";
         string rest = parts.Length > 1 ? parts[1].Trim() : "";
         IWindow window = Window;
-        switch (verb)
+        switch (parts.FirstOrDefault()?.ToLowerInvariant() ?? "")
         {
             case "":
                 return null;
@@ -210,6 +164,8 @@ public sealed class PhoneHost : IPlatformApplication
             case "back":
                 return window.BackButtonClicked() ? null : "back: nothing to go back to; the app would close";
             case "sleep":
+                // Android's order: pause, stop; then restart and resume. The time asleep is
+                // moved back as if that many minutes had passed.
                 if (!double.TryParse(rest, out double minutes)) return "sleep MINUTES";
                 window.Deactivated();
                 window.Stopped();
@@ -226,10 +182,14 @@ public sealed class PhoneHost : IPlatformApplication
             case "quit":
                 return "quit";
             default:
-                return $"unknown command: {verb} (tap TEXT, type FIELD TEXT, back, sleep MINUTES, link URL, finger yes|no, quit)";
+                return "commands: tap TEXT | type FIELD TEXT | back | sleep MINUTES | link URL | finger yes|no | quit";
         }
     }
 
+    /// <summary>
+    /// Taps an alert's button, else the last item on the screen with that text (overlays come
+    /// last), else the last whose text holds it.
+    /// </summary>
     private string Tap(string text)
     {
         if (dialogs.Count > 0)
@@ -241,17 +201,20 @@ public sealed class PhoneHost : IPlatformApplication
             dialog.Answer.SetResult(button);
             return null;
         }
-        var items = Screen.Read(TopPage).Where(i => i.Text != null && i.Element is not InputView).ToList();
+        var items = Screen.Read(TopPage).Where(i => !string.IsNullOrEmpty(i.Text) && i.Element is not InputView).ToList();
         var item = items.LastOrDefault(i => string.Equals(i.Text.Trim(), text, StringComparison.OrdinalIgnoreCase))
             ?? items.LastOrDefault(i => i.Text.Contains(text, StringComparison.OrdinalIgnoreCase));
         return item == null ? "nothing to tap: " + text : Screen.Tap(item);
     }
 
+    /// <summary>
+    /// Types into the field whose name starts the text (the longest such name, as names have
+    /// spaces; a required field's " *" may be left out).
+    /// </summary>
     private string TypeInto(string rest)
     {
-        // A field's name may have spaces: take the longest name that starts the text.
         var match = Screen.Read(TopPage).Where(i => i.Element is InputView or Picker or DatePicker)
-            .SelectMany(f => Screen.FieldNames(f.Element).Select(name => (Field: f, Name: name)))
+            .SelectMany(f => Screen.FieldNames(f.Element).SelectMany(name => new[] { name, name.TrimEnd('*', ':', ' ') }).Select(name => (Field: f, Name: name)))
             .Where(f => rest.StartsWith(f.Name + " ", StringComparison.OrdinalIgnoreCase) || rest.Equals(f.Name, StringComparison.OrdinalIgnoreCase))
             .OrderByDescending(f => f.Name.Length).FirstOrDefault();
         return match.Field == null
@@ -275,18 +238,16 @@ public sealed class PhoneHost : IPlatformApplication
     }
 
     /// <summary>
-    /// Notes what the phone did outside the app (opened a link, a dialler...); shown with the next screen.
+    /// Notes what the phone did outside the app (opened a link, the dialler...); shown with the next screen.
     /// </summary>
     internal void Report(string text)
     {
-        lock (events)
-        {
-            events.Add(text);
-        }
+        lock (events) events.Add(text);
     }
 
     /// <summary>
-    /// Draws the top page, the open alert, a waiting fingerprint scan and what the phone did.
+    /// Draws the top page, a waiting fingerprint scan, the open alert and what the phone did.
+    /// Call it on the main thread.
     /// </summary>
     public string Render()
     {
@@ -313,10 +274,7 @@ public sealed class PhoneHost : IPlatformApplication
     /// </summary>
     private void OnSettled()
     {
-        if (commandRunning || ScreenChanged == null || Window == null)
-        {
-            return;
-        }
+        if (commandRunning || ScreenChanged == null || Window == null) return;
         string drawn = Render();
         if (drawn != lastDrawn)
         {

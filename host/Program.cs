@@ -4,9 +4,15 @@ using PelveTra.Host;
 
 var host = new PhoneHost();
 var output = new object();
+bool quitting = false;
 host.ScreenChanged = screen =>
 {
     lock (output) Console.Write(screen);
+};
+// The app may end the process itself (as its Android build does on back from the login page).
+AppDomain.CurrentDomain.ProcessExit += (_, _) =>
+{
+    if (!quitting) Console.WriteLine("(the app has closed)");
 };
 host.Start();
 Console.WriteLine("commands: tap TEXT | type FIELD TEXT | back | sleep MINUTES | link URL | finger yes|no | quit");
@@ -20,3 +26,4 @@ while ((line = Console.ReadLine()) != null)
     }
     lock (output) Console.Write(screen);
 }
+quitting = true;

@@ -3,26 +3,22 @@
 // popups) and writes one line for each.
 using System.Reflection;
 using System.Runtime.CompilerServices;
-using System.Text;
 
 namespace PelveTra.Host;
 
-/// <summary>
-/// One thing shown on the screen: its text and the element behind it.
-/// </summary>
+/// <summary>One thing shown on the screen: its text and the element behind it.</summary>
 public sealed record ScreenItem(string Text, Element Element, string Line);
 
-/// <summary>
-/// The text drawing of a page.
-/// </summary>
+/// <summary>The text drawing of a page.</summary>
 public static class Screen
 {
     #region VARIABLES
 
-    /// <summary>
-    /// The views made from item templates, kept per list so that taps reach the same views.
-    /// </summary>
-    private static readonly ConditionalWeakTable<Element, Dictionary<object, View>> itemViews = new();
+    /// <summary>The line of a loading indicator.</summary>
+    public const string LOADING = "(loading...)";
+
+    /// <summary>The views made from item templates, kept per list so that taps reach the same views.</summary>
+    private static readonly ConditionalWeakTable<ItemsView, Dictionary<object, View>> itemViews = new();
 
     private static readonly MethodInfo sendTapped = typeof(TapGestureRecognizer).GetMethod("SendTapped", BindingFlags.Instance | BindingFlags.NonPublic);
 
@@ -30,9 +26,7 @@ public static class Screen
 
     #region READING
 
-    /// <summary>
-    /// Lists the visible items of a page in tree order.
-    /// </summary>
+    /// <summary>Lists the visible items of a page in tree order.</summary>
     public static List<ScreenItem> Read(Page page)
     {
         var items = new List<ScreenItem>();
@@ -40,74 +34,52 @@ public static class Screen
         return items;
     }
 
-    /// <summary>
-    /// Draws a page as text.
-    /// </summary>
-    public static string Draw(Page page)
-    {
-        var text = new StringBuilder($"== {page.GetType().Name} ==\n");
-        foreach (var item in Read(page).Where(i => i.Line != null))
-        {
-            text.Append(item.Line).Append('\n');
-        }
-        return text.ToString();
-    }
+    /// <summary>Draws a page as text.</summary>
+    public static string Draw(Page page) =>
+        $"== {page.GetType().Name} ==\n" + string.Concat(Read(page).Where(i => i.Line != null).Select(i => i.Line + "\n"));
 
     private static void Walk(Element element, List<ScreenItem> items)
     {
-        if (element is VisualElement visual && (!visual.IsVisible || visual.Opacity <= 0 || OffScreen(visual)))
-        {
-            return;
-        }
+        if (element is VisualElement visual && (!visual.IsVisible || visual.Opacity <= 0 || OffScreen(visual))) return;
         string name = element.GetType().Name;
         if (name.Contains("LoadingIndicator"))
         {
-            items.Add(new ScreenItem("", element, "(loading...)"));
+            items.Add(new ScreenItem("", element, LOADING));
             return;
         }
-        if (name.EndsWith("Popup"))
+        if (name.EndsWith("Popup")) items.Add(new ScreenItem("", element, $"--- {name} ---"));
+        (string Text, string Line)? shown = element switch
         {
-            items.Add(new ScreenItem("", element, $"--- {name} ---"));
+            Entry or Editor or SearchBar => (FieldName(element), $"[{FieldName(element)}: {(element is Entry { IsPassword: true } entry ? new string('*', entry.Text?.Length ?? 0) : ((InputView)element).Text)}]"),
+            Button button => (button.Text, $"( {button.Text} ){(button.IsEnabled ? "" : " (disabled)")}"),
+            ImageButton button => (FileName(button.Source), $"( {FileName(button.Source)} )"),
+            Switch toggle => (FieldName(toggle), $"[{(toggle.IsToggled ? "on" : "off")}] {FieldName(toggle)}"),
+            CheckBox check => (FieldName(check), $"[{(check.IsChecked ? "x" : " ")}] {FieldName(check)}"),
+            RadioButton radio => (radio.Content?.ToString(), $"({(radio.IsChecked ? "o" : " ")}) {radio.Content}"),
+            Picker picker => (FieldName(picker), $"{{{FieldName(picker)}: {(picker.SelectedIndex >= 0 ? picker.Items[picker.SelectedIndex] : "")}}} options: {string.Join(" | ", picker.Items)}"),
+            DatePicker date => (FieldName(date), $"{{{FieldName(date)}: {date.Date:yyyy-MM-dd}}}"),
+            Image image when Tappable(image) != null => (FileName(image.Source), $"<{FileName(image.Source)}>"),
+            _ => null,
+        };
+        if (shown is { } item)
+        {
+            items.Add(new ScreenItem(item.Text, element, item.Line));
+            return;
         }
         switch (element)
         {
             case Label label:
                 AddLabel(label, items);
                 return;
-            case Entry or Editor or SearchBar:
-                var input = (InputView)element;
-                string value = input is Entry { IsPassword: true } ? new string('*', input.Text?.Length ?? 0) : input.Text;
-                items.Add(new ScreenItem(FieldName(input), element, $"[{FieldName(input)}: {value}]"));
-                return;
-            case Button button:
-                items.Add(new ScreenItem(button.Text, element, $"( {button.Text} ){(button.IsEnabled ? "" : " (disabled)")}"));
-                return;
-            case ImageButton imageButton:
-                items.Add(new ScreenItem(FileName(imageButton.Source), element, $"( {FileName(imageButton.Source)} )"));
-                return;
-            case Switch toggle:
-                items.Add(new ScreenItem(FieldName(toggle), element, $"[{(toggle.IsToggled ? "on" : "off")}] {FieldName(toggle)}"));
-                return;
-            case CheckBox check:
-                items.Add(new ScreenItem(FieldName(check), element, $"[{(check.IsChecked ? "x" : " ")}] {FieldName(check)}"));
-                return;
-            case RadioButton radio:
-                items.Add(new ScreenItem(radio.Content?.ToString(), element, $"({(radio.IsChecked ? "o" : " ")}) {radio.Content}"));
-                return;
-            case Picker picker:
-                items.Add(new ScreenItem(FieldName(picker), element, $"{{{FieldName(picker)}: {(picker.SelectedIndex >= 0 ? picker.Items[picker.SelectedIndex] : "")}}} options: {string.Join(" | ", picker.Items)}"));
-                return;
-            case DatePicker date:
-                items.Add(new ScreenItem(FieldName(date), element, $"{{{FieldName(date)}: {date.Date:yyyy-MM-dd}}}"));
-                return;
-            case Image image when Tappable(image) != null:
-                items.Add(new ScreenItem(FileName(image.Source), element, $"<{FileName(image.Source)}>"));
-                return;
             case ItemsView list:
-                WalkItems(list, list.ItemsSource, list.ItemTemplate, items, list is CarouselView carousel ? carousel.Position : -1);
+                WalkItems(list, items, list is CarouselView carousel ? carousel.Position : -1);
                 return;
             case ListView list:
-                WalkItems(list, list.ItemsSource, list.ItemTemplate, items, -1);
+                foreach (var cell in ((ITemplatedItemsView<Cell>)list).TemplatedItems)
+                {
+                    if (cell is ViewCell { View: { } view }) Walk(view, items);
+                    else if (cell is TextCell { Text: { } text }) items.Add(new ScreenItem(text, cell, text));
+                }
                 return;
         }
         foreach (var child in ((IVisualTreeElement)element).GetVisualChildren().OfType<Element>().ToList())
@@ -122,10 +94,7 @@ public static class Screen
         string text = spans?.Count > 0
             ? string.Concat(spans.Select(s => s.GestureRecognizers.OfType<TapGestureRecognizer>().Any() ? $"<{s.Text}>" : s.Text))
             : label.Text;
-        if (string.IsNullOrWhiteSpace(text))
-        {
-            return;
-        }
+        if (string.IsNullOrWhiteSpace(text)) return;
         text = text.Replace("\r", "").Replace("\n", " / ");
         items.Add(new ScreenItem(text.Replace("<", "").Replace(">", ""), label, Tappable(label) != null && spans is not { Count: > 0 } ? $"<{text}>" : text));
         foreach (var span in spans?.Where(s => s.GestureRecognizers.OfType<TapGestureRecognizer>().Any()) ?? [])
@@ -135,26 +104,18 @@ public static class Screen
     }
 
     /// <summary>
-    /// Lists the items of a list as its platform would: one view per item from the item template.
+    /// Lists the items of a collection or carousel view (the item at its position) as its
+    /// platform would: one view per item from the item template.
     /// </summary>
-    private static void WalkItems(Element list, System.Collections.IEnumerable source, DataTemplate template, List<ScreenItem> items, int onlyIndex)
+    private static void WalkItems(ItemsView list, List<ScreenItem> items, int onlyIndex)
     {
         var views = itemViews.GetOrCreateValue(list);
-        var shown = new List<object>();
-        int index = 0;
-        foreach (var item in source ?? Array.Empty<object>())
-        {
-            if (onlyIndex < 0 || index == onlyIndex)
-            {
-                shown.Add(item);
-            }
-            index++;
-        }
+        var shown = (list.ItemsSource ?? Array.Empty<object>()).Cast<object>().Where((_, index) => onlyIndex < 0 || index == onlyIndex).ToList();
         foreach (var item in shown)
         {
             if (!views.TryGetValue(item, out var view))
             {
-                var chosen = template is DataTemplateSelector selector ? selector.SelectTemplate(item, list) : template;
+                var chosen = list.ItemTemplate is DataTemplateSelector selector ? selector.SelectTemplate(item, list) : list.ItemTemplate;
                 var content = chosen?.CreateContent();
                 view = content as View ?? (content as ViewCell)?.View ?? new Label { Text = (content as TextCell)?.Text ?? item?.ToString() };
                 view.BindingContext = item;
@@ -179,9 +140,7 @@ public static class Screen
     /// </summary>
     public static string FieldName(Element element) => string.Join(" / ", FieldNames(element));
 
-    /// <summary>
-    /// The names of a field, see <see cref="FieldName"/>.
-    /// </summary>
+    /// <summary>The names of a field, see <see cref="FieldName"/>.</summary>
     public static List<string> FieldNames(Element element)
     {
         var names = new List<string>();
@@ -205,9 +164,7 @@ public static class Screen
 
     #region TOUCHING
 
-    /// <summary>
-    /// The nearest element, this one or one holding it, with a tap gesture.
-    /// </summary>
+    /// <summary>The nearest element, this one or one holding it, with a tap gesture.</summary>
     private static View Tappable(Element element)
     {
         int depth = 0;
@@ -229,12 +186,13 @@ public static class Screen
     {
         switch (item.Element)
         {
+            case Button { IsEnabled: false }:
+                return "the button is disabled";
             case Button button:
-                if (!button.IsEnabled) return "the button is disabled";
                 button.SendClicked();
                 return null;
-            case ImageButton imageButton:
-                imageButton.SendClicked();
+            case ImageButton button:
+                button.SendClicked();
                 return null;
             case Switch toggle:
                 toggle.IsToggled = !toggle.IsToggled;
@@ -246,19 +204,13 @@ public static class Screen
                 radio.IsChecked = true;
                 return null;
             case Span span:
-                foreach (var tap in span.GestureRecognizers.OfType<TapGestureRecognizer>().ToList())
-                {
-                    sendTapped.Invoke(tap, [span.Parent?.Parent as View, null]);
-                }
+                span.GestureRecognizers.OfType<TapGestureRecognizer>().ToList().ForEach(tap => sendTapped.Invoke(tap, [span.Parent?.Parent as View, null]));
                 return null;
         }
         var target = Tappable(item.Element);
         if (target != null)
         {
-            foreach (var tap in target.GestureRecognizers.OfType<TapGestureRecognizer>().ToList())
-            {
-                sendTapped.Invoke(tap, [target, null]);
-            }
+            target.GestureRecognizers.OfType<TapGestureRecognizer>().ToList().ForEach(tap => sendTapped.Invoke(tap, [target, null]));
             return null;
         }
         for (Element e = item.Element; e?.Parent != null; e = e.Parent)
@@ -268,18 +220,16 @@ public static class Screen
                 list.SelectedItem = e.BindingContext;
                 return null;
             }
-            if (e.Parent is ListView listView)
+            if (e is Cell cell && e.Parent is ListView listView)
             {
-                listView.SelectedItem = e.BindingContext;
+                listView.NotifyRowTapped(((ITemplatedItemsView<Cell>)listView).TemplatedItems.GetGlobalIndexOfItem(cell.BindingContext), cell);
                 return null;
             }
         }
         return "nothing happens: it is not tappable";
     }
 
-    /// <summary>
-    /// Types into a field: sets an entry's text, or picks a picker's option or a date.
-    /// </summary>
+    /// <summary>Types into a field: sets an entry's text, or picks a picker's option or a date.</summary>
     public static string Type(ScreenItem item, string text)
     {
         switch (item.Element)

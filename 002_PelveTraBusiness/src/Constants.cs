@@ -220,7 +220,12 @@ namespace PelveTra.Utilities
                 { "current value vul", "The value of your policy today, made up of the values of the funds it is allocated to." },
                 { "cash surrender value", "The amount you would receive if you surrendered the policy today." },
                 { "death benefit", "The amount paid to your beneficiaries." },
-                { "payment mode", "How often your premium is due." }
+                { "payment mode", "How often your premium is due." },
+                // The "Accumulated Value" info of the allocations tab (life policies only).
+                { "accumulated value", "Earnings for strategies other than the Basic or Fixed Strategy are calculated at the end of " +
+                    "your crediting period. Upon policy termination, we guarantee that you will receive the greater of the minimum amount or" +
+                    " the minimum return calculation. This may result in a portion of your indexed (non-Basic or Fixed) strategy interest " +
+                    "earnings being reallocated to your Basic Strategy balance." }
             };
 
             /// <summary>

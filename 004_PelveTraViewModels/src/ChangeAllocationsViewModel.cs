@@ -129,6 +129,9 @@ namespace PelveTra.ViewModels
         private ICommand step1ContinueCommand;
         public ICommand Step1ContinueCommand => step1ContinueCommand ??= new Command<object>(async (parameter) => await ExecuteStep1ContinueCommand(parameter));
 
+        private ICommand step2ContinueCommand;
+        public ICommand Step2ContinueCommand => step2ContinueCommand ??= new Command<object>(async (parameter) => await ExecuteStep2ContinueCommand(parameter));
+
         private ICommand submitCommand;
         public ICommand SubmitCommand => submitCommand ??= new Command<object>(async (parameter) => await ExecuteSubmitCommand(parameter));
 
@@ -152,6 +155,14 @@ namespace PelveTra.ViewModels
         /// Part of the screen's job (job 8 of PLAN.md), filled when that job is done.
         /// </summary>
         private Task ExecuteStep1ContinueCommand(object parameter)
+        {
+            return Task.CompletedTask;
+        }
+
+        /// <summary>
+        /// Part of the screen's job (job 8 of PLAN.md), filled when that job is done.
+        /// </summary>
+        private Task ExecuteStep2ContinueCommand(object parameter)
         {
             return Task.CompletedTask;
         }

@@ -31,7 +31,7 @@ namespace PelveTra.ViewModels
         private List<object> contingentBeneficiaryList;
         private string contributionFrequency;
         private List<object> currentTransactionsList;
-        private bool detailInfo;
+        private DetailsViewInfo detailInfo;
         private List<object> fundInfoList;
         private bool gifLoadingText;
         private bool hasReturnedPayment;
@@ -91,6 +91,8 @@ namespace PelveTra.ViewModels
         private string loanBalanceAmount;
         private string loanInterestRate;
         private string loanInterestStatus;
+        private string nextLoanInterestDueDate;
+        private string nextLoanInterestDueAmount;
         private string loanOrWithdrawalIneligibleError;
         private string loanPayoff;
         private List<object> loanTransactionsList;
@@ -104,7 +106,7 @@ namespace PelveTra.ViewModels
         private string policyNumber;
         private List<object> primaryBeneficiaryList;
         private string productType;
-        private FontAttributes projections;
+        private ProjectionsResponse projections;
         private string returnedPaymentType;
         private bool showIndexStrategyDisclosure;
         private List<object> summaryAccordianList;
@@ -135,7 +137,7 @@ namespace PelveTra.ViewModels
         public List<object> ContingentBeneficiaryList { get => contingentBeneficiaryList; set { contingentBeneficiaryList = value; OnPropertyChanged(nameof(ContingentBeneficiaryList)); } }
         public string ContributionFrequency { get => contributionFrequency; set { contributionFrequency = value; OnPropertyChanged(nameof(ContributionFrequency)); } }
         public List<object> CurrentTransactionsList { get => currentTransactionsList; set { currentTransactionsList = value; OnPropertyChanged(nameof(CurrentTransactionsList)); } }
-        public bool DetailInfo { get => detailInfo; set { detailInfo = value; OnPropertyChanged(nameof(DetailInfo)); } }
+        public DetailsViewInfo DetailInfo { get => detailInfo; set { detailInfo = value; OnPropertyChanged(nameof(DetailInfo)); } }
         public List<object> FundInfoList { get => fundInfoList; set { fundInfoList = value; OnPropertyChanged(nameof(FundInfoList)); } }
         public bool GifLoadingText { get => gifLoadingText; set { gifLoadingText = value; OnPropertyChanged(nameof(GifLoadingText)); } }
         public bool HasReturnedPayment { get => hasReturnedPayment; set { hasReturnedPayment = value; OnPropertyChanged(nameof(HasReturnedPayment)); } }
@@ -195,6 +197,8 @@ namespace PelveTra.ViewModels
         public string LoanBalanceAmount { get => loanBalanceAmount; set { loanBalanceAmount = value; OnPropertyChanged(nameof(LoanBalanceAmount)); } }
         public string LoanInterestRate { get => loanInterestRate; set { loanInterestRate = value; OnPropertyChanged(nameof(LoanInterestRate)); } }
         public string LoanInterestStatus { get => loanInterestStatus; set { loanInterestStatus = value; OnPropertyChanged(nameof(LoanInterestStatus)); } }
+        public string NextLoanInterestDueDate { get => nextLoanInterestDueDate; set { nextLoanInterestDueDate = value; OnPropertyChanged(nameof(NextLoanInterestDueDate)); } }
+        public string NextLoanInterestDueAmount { get => nextLoanInterestDueAmount; set { nextLoanInterestDueAmount = value; OnPropertyChanged(nameof(NextLoanInterestDueAmount)); } }
         public string LoanOrWithdrawalIneligibleError { get => loanOrWithdrawalIneligibleError; set { loanOrWithdrawalIneligibleError = value; OnPropertyChanged(nameof(LoanOrWithdrawalIneligibleError)); } }
         public string LoanPayoff { get => loanPayoff; set { loanPayoff = value; OnPropertyChanged(nameof(LoanPayoff)); } }
         public List<object> LoanTransactionsList { get => loanTransactionsList; set { loanTransactionsList = value; OnPropertyChanged(nameof(LoanTransactionsList)); } }
@@ -208,7 +212,7 @@ namespace PelveTra.ViewModels
         public string PolicyNumber { get => policyNumber; set { policyNumber = value; OnPropertyChanged(nameof(PolicyNumber)); } }
         public List<object> PrimaryBeneficiaryList { get => primaryBeneficiaryList; set { primaryBeneficiaryList = value; OnPropertyChanged(nameof(PrimaryBeneficiaryList)); } }
         public string ProductType { get => productType; set { productType = value; OnPropertyChanged(nameof(ProductType)); } }
-        public FontAttributes Projections { get => projections; set { projections = value; OnPropertyChanged(nameof(Projections)); } }
+        public ProjectionsResponse Projections { get => projections; set { projections = value; OnPropertyChanged(nameof(Projections)); } }
         public string ReturnedPaymentType { get => returnedPaymentType; set { returnedPaymentType = value; OnPropertyChanged(nameof(ReturnedPaymentType)); } }
         public bool ShowIndexStrategyDisclosure { get => showIndexStrategyDisclosure; set { showIndexStrategyDisclosure = value; OnPropertyChanged(nameof(ShowIndexStrategyDisclosure)); } }
         public List<object> SummaryAccordianList { get => summaryAccordianList; set { summaryAccordianList = value; OnPropertyChanged(nameof(SummaryAccordianList)); } }
@@ -301,6 +305,12 @@ namespace PelveTra.ViewModels
         private ICommand viewLatestBillStatementCommand;
         public ICommand ViewLatestBillStatementCommand => viewLatestBillStatementCommand ??= new Command<object>(async (parameter) => await ExecuteViewLatestBillStatementCommand(parameter));
 
+        private ICommand viewDocumentCommand;
+        /// <summary>
+        /// Parameter: the Document tapped on the documents tab.
+        /// </summary>
+        public ICommand ViewDocumentCommand => viewDocumentCommand ??= new Command<object>(async (parameter) => await ExecuteViewDocumentCommand(parameter));
+
         /// <summary>
         /// Part of the screen's job (job 6 of PLAN.md), filled when that job is done.
         /// </summary>
@@ -377,6 +387,14 @@ namespace PelveTra.ViewModels
         /// Part of the screen's job (job 6 of PLAN.md), filled when that job is done.
         /// </summary>
         private Task ExecuteViewLatestBillStatementCommand(object parameter)
+        {
+            return Task.CompletedTask;
+        }
+
+        /// <summary>
+        /// Part of the screen's job (job 6 of PLAN.md), filled when that job is done.
+        /// </summary>
+        private Task ExecuteViewDocumentCommand(object parameter)
         {
             return Task.CompletedTask;
         }
