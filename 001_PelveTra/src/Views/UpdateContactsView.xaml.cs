@@ -61,7 +61,7 @@ public partial class UpdateContactsView : LoggedInBaseView
   {
     // Non-digits are stripped first, so reformatting text that is already formatted gives the same
     // string. For example, "555-1234" stays "555-1234".
-    value = new Regex("\\D").Replace(value ?? string.Empty, string.Empty);
+    value = new Regex("\\D").Replace(value, string.Empty);
 
     if (value.Length > 3 && value.Length < 7)
       return $"{value[..3]}-{value[3..]}";
