@@ -1,6 +1,7 @@
 // The phone's stand-in: starts the app as MAUI's platform does (the built app, its application
 // and window, their handlers and lifecycle), holds the dialogs that DisplayAlert hands to the
 // platform, and carries out a person's commands: tap, type, back, sleep, link, finger.
+using System.Globalization;
 using System.Text;
 using Microsoft.Extensions.DependencyInjection;
 using PelveTra.Business;
@@ -63,6 +64,12 @@ public sealed class PhoneHost : IPlatformApplication
         Loop.Start();
         Loop.Invoke(() =>
         {
+            // The phone's locale: a machine without one (LANG=C) gets a US phone's.
+            if (string.IsNullOrEmpty(CultureInfo.CurrentCulture.Name))
+            {
+                CultureInfo.DefaultThreadCurrentCulture = CultureInfo.DefaultThreadCurrentUICulture =
+                    CultureInfo.CurrentCulture = CultureInfo.CurrentUICulture = new CultureInfo("en-US");
+            }
             Directory.CreateDirectory(Home);
             DispatcherProvider.SetCurrent(Loop);
             new DeviceServices(Home, typeof(App).Assembly, Report).Install(Loop);

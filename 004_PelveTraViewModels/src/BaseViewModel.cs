@@ -964,6 +964,7 @@ namespace PelveTra.ViewModels
             if (accounts.Count > 1)
             {
                 await Navigator.NavigateTo(PageName.ChooseAccountView);
+                Navigator.ResetRootView();
                 return;
             }
 

@@ -1,3 +1,5 @@
+using Microsoft.Maui.Animations;
+
 namespace PelveTra.Controls;
 
 public partial class SkeletonLoader : ContentView
@@ -70,6 +72,12 @@ public partial class SkeletonLoader : ContentView
             loadingView.TranslationX = -loadingView.Width;
             await loadingView.TranslateTo(containerGrid.Width, 0, 600, Easing.Linear);
         }
-        while (IsAnimating);
+        while (IsAnimating && AnimationsEnabled);
     }
+
+    /// <summary>
+    /// False when the system's animations are switched off: each pass then ends at once, so the
+    /// loop would run without a pause and hold the main thread; the band stays put instead.
+    /// </summary>
+    private bool AnimationsEnabled => Handler?.MauiContext?.Services.GetService<IAnimationManager>()?.Ticker.SystemEnabled != false;
 }
