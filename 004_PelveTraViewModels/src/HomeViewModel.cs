@@ -167,6 +167,8 @@ namespace PelveTra.ViewModels
 
                 SetAgentCardVisibility(PageName.Home);
 
+                await FillRSSFeeds();
+
                 await FillTPAAgentCardDetails();
             }
             catch (Exception ex)

@@ -79,5 +79,5 @@ public partial class SkeletonLoader : ContentView
     /// False when the system's animations are switched off: each pass then ends at once, so the
     /// loop would run without a pause and hold the main thread; the band stays put instead.
     /// </summary>
-    private bool AnimationsEnabled => Handler?.MauiContext?.Services.GetService<IAnimationManager>()?.Ticker.SystemEnabled != false;
+    private bool AnimationsEnabled => (Handler?.MauiContext ?? Application.Current?.Handler?.MauiContext)?.Services.GetService<IAnimationManager>()?.Ticker.SystemEnabled != false;
 }
