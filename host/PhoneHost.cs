@@ -216,12 +216,16 @@ public sealed class PhoneHost : IPlatformApplication
 
     /// <summary>
     /// Types into the field whose name starts the text (the longest such name, as names have
-    /// spaces; a required field's " *" may be left out).
+    /// spaces; a required field's " *" may be left out). A field with no name of its own goes by
+    /// the text just before it on the screen, as a person reads it.
     /// </summary>
     private string TypeInto(string rest)
     {
-        var match = Screen.Read(TopPage).Where(i => i.Element is InputView or Picker or DatePicker)
-            .SelectMany(f => Screen.FieldNames(f.Element).SelectMany(name => new[] { name, name.TrimEnd('*', ':', ' ') }).Select(name => (Field: f, Name: name)))
+        string before = null;
+        var match = Screen.Read(TopPage).Select(i => (Item: i, Before: i.Element is InputView or Picker or DatePicker ? before : before = string.IsNullOrWhiteSpace(i.Text) ? before : i.Text.Trim()))
+            .Where(i => i.Item.Element is InputView or Picker or DatePicker)
+            .SelectMany(f => (Screen.FieldNames(f.Item.Element) is { Count: > 0 } names ? names : f.Before == null ? [] : [f.Before])
+                .SelectMany(name => new[] { name, name.TrimEnd('*', ':', ' ') }).Select(name => (Field: f.Item, Name: name)))
             .Where(f => rest.StartsWith(f.Name + " ", StringComparison.OrdinalIgnoreCase) || rest.Equals(f.Name, StringComparison.OrdinalIgnoreCase))
             .OrderByDescending(f => f.Name.Length).FirstOrDefault();
         return match.Field == null

@@ -53,7 +53,7 @@ public static class Screen
             Entry or Editor or SearchBar => (FieldName(element), $"[{FieldName(element)}: {(element is Entry { IsPassword: true } entry ? new string('*', entry.Text?.Length ?? 0) : ((InputView)element).Text)}]"),
             Button button => (button.Text, $"( {button.Text} ){(button.IsEnabled ? "" : " (disabled)")}"),
             ImageButton button => (FileName(button.Source), $"( {FileName(button.Source)} )"),
-            Switch toggle => (FieldName(toggle), $"[{(toggle.IsToggled ? "on" : "off")}] {FieldName(toggle)}"),
+            Switch toggle => (SwitchName(toggle, items), $"[{(toggle.IsToggled ? "on" : "off")}] {SwitchName(toggle, items)}"),
             CheckBox check => (FieldName(check), $"[{(check.IsChecked ? "x" : " ")}] {FieldName(check)}"),
             RadioButton radio => (radio.Content?.ToString(), $"({(radio.IsChecked ? "o" : " ")}) {radio.Content}"),
             Picker picker => (FieldName(picker), $"{{{FieldName(picker)}: {(picker.SelectedIndex >= 0 ? picker.Items[picker.SelectedIndex] : "")}}} options: {string.Join(" | ", picker.Items)}"),
@@ -157,6 +157,13 @@ public static class Screen
         }
         return names;
     }
+
+    /// <summary>
+    /// A switch's name, else the text of the label just before it, as a person reads a row of a
+    /// caption and a switch.
+    /// </summary>
+    private static string SwitchName(Switch toggle, List<ScreenItem> items) =>
+        FieldName(toggle) is { Length: > 0 } name ? name : items.LastOrDefault(i => i.Element is Label)?.Text ?? "";
 
     private static string FileName(ImageSource source) => source is FileImageSource file ? Path.GetFileNameWithoutExtension(file.File) : "image";
 

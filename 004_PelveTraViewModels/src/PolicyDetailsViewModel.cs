@@ -250,11 +250,25 @@ namespace PelveTra.ViewModels
         }
 
         /// <summary>
-        /// Part of the screen's job (job 6 of PLAN.md), filled when that job is done.
+        /// Part of the screen's job (job 6 of PLAN.md), filled when that job is done. For now only
+        /// the allocations tab's link to change allocations (job 8).
         /// </summary>
-        public Task PopulatePolicyTabData(string tabTitle)
+        public async Task PopulatePolicyTabData(string tabTitle)
         {
-            return Task.CompletedTask;
+            var policy = BusinessFacade.Instance.CurrentCustomer?.PolicyList?.FirstOrDefault(item => item.IsCurrentPolicy);
+            if (tabTitle != "ALLOCATIONS" || policy == null)
+            {
+                return;
+            }
+
+            if (BusinessFacade.Instance.PolicyTasks != null && BusinessFacade.Instance.PolicyTasks.TryGetValue(policy.PolicyNumber, out var policyTask) && policyTask != null)
+            {
+                await policyTask;
+            }
+
+            var configuration = await ConfigurationHandler.GetCustomerAppMasterConfiguration(false);
+            CanChangeAllocations = policy.PolicyDetails != null && await FundAllocationsHandler.IsEligibleForAllocationChange(policy)
+                                   && (policy.SystemCode?.Trim().ToUpper() != "LSWVTG" || configuration?.ChangeAllocationConfiguration?.IsAnnuityChangeAllocationsEnabled == true);
         }
 
         /// <summary>
@@ -328,11 +342,12 @@ namespace PelveTra.ViewModels
         }
 
         /// <summary>
-        /// Part of the screen's job (job 6 of PLAN.md), filled when that job is done.
+        /// Opens change allocations for the current policy.
         /// </summary>
-        private Task ExecuteChangeAllocationsCommand(object parameter)
+        private async Task ExecuteChangeAllocationsCommand(object parameter)
         {
-            return Task.CompletedTask;
+            if (Navigator.IsBusy) return;
+            await Navigator.NavigateTo(PageName.ChangeAllocationsView);
         }
 
         /// <summary>

@@ -830,7 +830,12 @@ public static class Program
             }
 
             record["SARStatus"] = Str(body.SelectToken("SARChanges"), "SARStatusChange") ?? record["SARStatus"];
-            record["FaveElection"] = Str(body, "NewFaveElection") ?? record["FaveElection"];
+            // The FAVE rider's election is kept in its rider type ("FAVE Rider - Enhancer Plus"), where the app reads it.
+            if (Str(body, "NewFaveElection") is { Length: > 0 } fave
+                && details["RiderList"]?.Children<JObject>().FirstOrDefault(r => ((string?)r["RiderType"])?.StartsWith("FAVE", StringComparison.OrdinalIgnoreCase) == true) is JObject faveRider)
+            {
+                faveRider["RiderType"] = "FAVE Rider - " + fave;
+            }
             store.Save("policies");
             store.AddHistory((string)user["Username"]!, "ChangeAllocationRequests", new JObject { ["PolicyNumber"] = record["Policy"]!["PolicyNumber"], ["RequestDate"] = Now() });
             return Text("SUCCESS");
