@@ -155,6 +155,12 @@ public static class Screen
                 }
             }
         }
+        // A switch or check box with no name of its own is read by the label before it.
+        if (names.Count == 0 && element is Switch or CheckBox && element.Parent is Layout layout
+            && layout.Children.TakeWhile(child => child != element).OfType<Label>().LastOrDefault()?.Text is { Length: > 0 } label)
+        {
+            names.Add(label);
+        }
         return names;
     }
 
@@ -229,13 +235,18 @@ public static class Screen
         return "nothing happens: it is not tappable";
     }
 
-    /// <summary>Types into a field: sets an entry's text, or picks a picker's option or a date.</summary>
+    /// <summary>
+    /// Types into a field: sets an entry's text (it gains the focus first and loses it after, as
+    /// when a person moves on to the next field), or picks a picker's option or a date.
+    /// </summary>
     public static string Type(ScreenItem item, string text)
     {
         switch (item.Element)
         {
             case InputView input:
+                ((IView)input).IsFocused = true;
                 input.Text = text;
+                ((IView)input).IsFocused = false;
                 return null;
             case Picker picker:
                 int index = picker.Items.ToList().FindIndex(o => string.Equals(o, text, StringComparison.OrdinalIgnoreCase));

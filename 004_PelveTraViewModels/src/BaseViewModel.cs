@@ -1140,6 +1140,46 @@ namespace PelveTra.ViewModels
                 Logger.LogError(ex);
             }
         }
+
+        /// <summary>
+        /// The error of an e-mail address to register with, blank when it is valid and free; the
+        /// registration service is asked again when the field's own check has not passed.
+        /// </summary>
+        protected async Task<string> GetRegistrationEmailError(string email)
+        {
+            if (string.IsNullOrWhiteSpace(email))
+            {
+                return "Please enter your Email Address";
+            }
+
+            IsValidEmail = System.Text.RegularExpressions.Regex.IsMatch(email.Trim(), @"^([\w\.\-]+)@([\w\-]+)((\.(\w){2,3})+)$");
+            if (!IsValidEmail)
+            {
+                return "Please enter a valid Email Address";
+            }
+
+            if (!IsEmailAvailableForRegistration)
+            {
+                var response = await RegistrationHandler.ValidateEmail(email.Trim());
+                IsEmailAvailableForRegistration = response != null && response.IsSuccess;
+            }
+            return IsEmailAvailableForRegistration ? string.Empty : "This Email Address is already registered or can't be used";
+        }
+
+        /// <summary>
+        /// The message for a failed registration check: the markers the registration service
+        /// answers with ("bop", "already registered", "no active policies found"), else its error.
+        /// </summary>
+        protected string GetRegistrationErrorMessage(string errorMessage)
+        {
+            return errorMessage switch
+            {
+                "bop" => $"Policies of the Balanced Opportunity product can't be registered online. For assistance, please call us at {SERVICE_PHONE_NUMBER}.",
+                "already registered" => "You are already registered. Please login with your username and password, or use Forgot Username / Forgot Password.",
+                "no active policies found" => $"We could not find an active policy for you. For assistance, please call us at {SERVICE_PHONE_NUMBER}.",
+                _ => string.IsNullOrWhiteSpace(errorMessage) ? GENERIC_ERROR_MESSAGE : errorMessage
+            };
+        }
         #endregion Text Helpers
 
         #region Preferences Methods

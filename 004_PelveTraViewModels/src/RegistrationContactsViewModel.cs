@@ -23,6 +23,7 @@ namespace PelveTra.ViewModels
         private bool isValidMobileNumber;
         private string mobileError;
         private string mobileNumber;
+        private RegistrationRequest registrationRequest;
         #endregion Private Members
 
         #region Properties
@@ -30,14 +31,28 @@ namespace PelveTra.ViewModels
         public string EmailId { get => emailId; set { emailId = value; OnPropertyChanged(nameof(EmailId)); } }
         public bool IsValidMobileNumber { get => isValidMobileNumber; set { isValidMobileNumber = value; OnPropertyChanged(nameof(IsValidMobileNumber)); } }
         public string MobileError { get => mobileError; set { mobileError = value; OnPropertyChanged(nameof(MobileError)); } }
-        public string MobileNumber { get => mobileNumber; set { mobileNumber = value; OnPropertyChanged(nameof(MobileNumber)); } }
+        public string MobileNumber { get => mobileNumber; set { mobileNumber = value; OnPropertyChanged(nameof(MobileNumber)); IsValidMobile = value?.Count(char.IsDigit) == 10; } }
         #endregion Properties
 
         #region Overridable Methods
+        /// <summary>
+        /// Args: the verified RegistrationRequest; the contacts given in the first step are shown
+        /// to be confirmed or changed.
+        /// </summary>
+        public override void Init(params object[] args)
+        {
+            base.Init(args);
+            registrationRequest = args.HasValidItem() ? args[0] as RegistrationRequest : null;
+            registrationRequest ??= new RegistrationRequest();
+            EmailId = registrationRequest.Email;
+            MobileNumber = registrationRequest.MobileNo.ToPhoneNumberFormat();
+        }
+
         public override void OnAppearing()
         {
             base.OnAppearing();
             Navigator.CurrentPage = PageName.RegistrationContactsView;
+            AnalyticsService.LogScreenToGoogleAnalytics("Registration Contacts");
         }
         #endregion Overridable Methods
 
@@ -53,11 +68,40 @@ namespace PelveTra.ViewModels
         public ICommand NextCommand => nextCommand ??= new Command<object>(async (parameter) => await ExecuteNextCommand(parameter));
 
         /// <summary>
-        /// Part of the screen's job (job 4 of PLAN.md), filled when that job is done.
+        /// Keeps the account's e-mail and mobile and goes on to the credentials.
         /// </summary>
-        private Task ExecuteNextCommand(object parameter)
+        private async Task ExecuteNextCommand(object parameter)
         {
-            return Task.CompletedTask;
+            if (Navigator.IsBusy)
+            {
+                return;
+            }
+
+            Navigator.IsBusy = IsLoading = true;
+            try
+            {
+                EmailError = await GetRegistrationEmailError(EmailId);
+                MobileError = string.IsNullOrWhiteSpace(MobileNumber) ? "Please enter your Mobile Number" : IsValidMobile ? string.Empty : "Please enter a valid Mobile Number";
+                IsValidMobileNumber = string.IsNullOrWhiteSpace(MobileError);
+                AccessibilityNext = !string.IsNullOrWhiteSpace(EmailError) ? EmailError : !IsValidMobileNumber ? MobileError : "Next";
+                if (!string.IsNullOrWhiteSpace(EmailError) || !IsValidMobileNumber)
+                {
+                    return;
+                }
+
+                registrationRequest.Email = EmailId.Trim();
+                registrationRequest.MobileNo = MobileNumber.TrimSpecialCharacters(true);
+                Navigator.IsBusy = false;
+                await Navigator.NavigateTo(PageName.RegisterUserView, registrationRequest);
+            }
+            catch (Exception ex)
+            {
+                Logger.LogError(ex);
+            }
+            finally
+            {
+                Navigator.IsBusy = IsLoading = false;
+            }
         }
 
         #endregion Commands

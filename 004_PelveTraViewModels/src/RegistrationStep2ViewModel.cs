@@ -27,6 +27,7 @@ namespace PelveTra.ViewModels
         private string trustEmail;
         private string trustMobile;
         private string trustMobileError;
+        private RegistrationRequest registrationRequest;
         #endregion Private Members
 
         #region Properties
@@ -37,15 +38,27 @@ namespace PelveTra.ViewModels
         public string PolicyNumber { get => policyNumber; set { policyNumber = value; OnPropertyChanged(nameof(PolicyNumber)); } }
         public string PolicyNumberError { get => policyNumberError; set { policyNumberError = value; OnPropertyChanged(nameof(PolicyNumberError)); } }
         public string TrustEmail { get => trustEmail; set { trustEmail = value; OnPropertyChanged(nameof(TrustEmail)); } }
-        public string TrustMobile { get => trustMobile; set { trustMobile = value; OnPropertyChanged(nameof(TrustMobile)); } }
+        public string TrustMobile { get => trustMobile; set { trustMobile = value; OnPropertyChanged(nameof(TrustMobile)); IsValidMobile = value?.Count(char.IsDigit) == 10; } }
         public string TrustMobileError { get => trustMobileError; set { trustMobileError = value; OnPropertyChanged(nameof(TrustMobileError)); } }
         #endregion Properties
 
         #region Overridable Methods
+        /// <summary>
+        /// Args: the RegistrationRequest of the first step, whose trust flag picks the fields shown.
+        /// </summary>
+        public override void Init(params object[] args)
+        {
+            base.Init(args);
+            registrationRequest = args.HasValidItem() ? args[0] as RegistrationRequest : null;
+            registrationRequest ??= new RegistrationRequest();
+            IsTrustRegistration = registrationRequest.IsTrustRegistration;
+        }
+
         public override void OnAppearing()
         {
             base.OnAppearing();
             Navigator.CurrentPage = PageName.RegistrationStep2View;
+            AnalyticsService.LogScreenToGoogleAnalytics("Registration Step 2");
         }
         #endregion Overridable Methods
 
@@ -62,11 +75,73 @@ namespace PelveTra.ViewModels
         public ICommand NextCommand => nextCommand ??= new Command<object>(async (parameter) => await ExecuteNextCommand(parameter));
 
         /// <summary>
-        /// Part of the screen's job (job 4 of PLAN.md), filled when that job is done.
+        /// A trust gives the e-mail and mobile of its account and goes on to the credentials. An
+        /// individual whose contacts did not match the records proves the ownership with a policy
+        /// number, then gives the contacts of the account.
         /// </summary>
-        private Task ExecuteNextCommand(object parameter)
+        private async Task ExecuteNextCommand(object parameter)
         {
-            return Task.CompletedTask;
+            if (Navigator.IsBusy)
+            {
+                return;
+            }
+
+            Navigator.IsBusy = IsLoading = true;
+            try
+            {
+                if (IsTrustRegistration)
+                {
+                    EmailError = await GetRegistrationEmailError(TrustEmail);
+                    TrustMobileError = string.IsNullOrWhiteSpace(TrustMobile) ? "Please enter your Mobile Number" : IsValidMobile ? string.Empty : "Please enter a valid Mobile Number";
+                    IsValidTrustMobile = string.IsNullOrWhiteSpace(TrustMobileError);
+                    AccessibilityNext = !string.IsNullOrWhiteSpace(EmailError) ? EmailError : !IsValidTrustMobile ? TrustMobileError : "Next";
+                    if (!string.IsNullOrWhiteSpace(EmailError) || !IsValidTrustMobile)
+                    {
+                        return;
+                    }
+
+                    registrationRequest.Email = TrustEmail.Trim();
+                    registrationRequest.MobileNo = TrustMobile.TrimSpecialCharacters(true);
+                    Navigator.IsBusy = false;
+                    await Navigator.NavigateTo(PageName.RegisterUserView, registrationRequest);
+                    return;
+                }
+
+                IsPolicyNumberMatched = false;
+                PolicyNumberError = string.IsNullOrWhiteSpace(PolicyNumber) ? "Please enter the Policy Number" : string.Empty;
+                if (!string.IsNullOrWhiteSpace(PolicyNumberError))
+                {
+                    AccessibilityNext = PolicyNumberError;
+                    return;
+                }
+
+                if (!IsNetworkAvailable(true))
+                {
+                    return;
+                }
+
+                registrationRequest.PolicyNo = PolicyNumber.Trim();
+                var response = await RegistrationHandler.ValidateRegistrationData(registrationRequest, true);
+                if (response == null || !response.IsSuccess || response.Result == null)
+                {
+                    ErrorMessage = GetRegistrationErrorMessage(response?.ErrorMessage);
+                    DisplayError = true;
+                    return;
+                }
+
+                IsPolicyNumberMatched = true;
+                registrationRequest.PartyIdentifier = response.Result.PartyIdentifier;
+                Navigator.IsBusy = false;
+                await Navigator.NavigateTo(PageName.RegistrationContactsView, registrationRequest);
+            }
+            catch (Exception ex)
+            {
+                Logger.LogError(ex);
+            }
+            finally
+            {
+                Navigator.IsBusy = IsLoading = false;
+            }
         }
 
         #endregion Commands

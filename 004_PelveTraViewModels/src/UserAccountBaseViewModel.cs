@@ -118,6 +118,13 @@ namespace PelveTra.ViewModels
             Passcode = string.Empty;
             IsInvalidPasscodeErrorVisible = false;
 
+            // A registration code goes to the e-mail given: there is no user to look up yet.
+            if (serviceType == ServiceType.Registration)
+            {
+                BusinessFacade.Instance.MfaUserContacts = new OTPUserContacts { DeliveryMethod = new List<OTPContact> { new OTPContact { Type = "email", Contact = mfaEmail } } };
+                return await SendPasscode(false);
+            }
+
             var contactsResponse = await AuthenticationHandler.ValidateUserAndGetContactInfo(serviceType, username, mfaEmail);
             if (contactsResponse == null || !contactsResponse.IsSuccess || contactsResponse.Result == null)
             {
