@@ -40,11 +40,12 @@ namespace PelveTra.ViewModels
         }
 
         /// <summary>
-        /// The code was accepted: the new password is set on the reset page.
+        /// The code was accepted: the new password is set on the reset page, which sends the same
+        /// code as the reset's verification code.
         /// </summary>
         protected override async Task OnPasscodeValidated(string passcode, string result)
         {
-            await Navigator.NavigateTo(PageName.ResetPasswordView, Username.Trim(), Email.Trim(), string.IsNullOrWhiteSpace(result) ? passcode : result);
+            await Navigator.NavigateTo(PageName.ResetPasswordView, Username.Trim(), Email.Trim(), passcode);
         }
         #endregion Overridable Methods
 

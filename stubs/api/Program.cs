@@ -122,6 +122,12 @@ public static class Program
                 return Results.StatusCode(404);
             }
 
+            // A forgot-password request names the user's e-mail address too: it must be theirs.
+            if (user is not null && Str(body, "connection") is null && !string.IsNullOrWhiteSpace(email) && !Same((string?)user["Email"], email))
+            {
+                return Error(400, "The username or e-mail address is incorrect.");
+            }
+
             var deliverTo = body["DeliverTo"];
             var selected = deliverTo?["DeliveryMethod"]?.ElementAtOrDefault((int?)deliverTo["IsSelected"] ?? 0);
             var channel = Str(body, "connection") ?? Str(selected, "Type") ?? "email";
@@ -168,12 +174,19 @@ public static class Program
                 return Error(400, "The username or e-mail address is incorrect.");
             }
 
-            if (!signIn.VerifyPasscode((string)user["Username"]!, Str(body, "VerificationCode"), consume: true))
+            if (!signIn.VerifyPasscode((string)user["Username"]!, Str(body, "VerificationCode")))
             {
                 return Error(400, "The verification code is incorrect or has expired.");
             }
 
-            return SetPassword(store, user, Str(body, "Password"));
+            // The code is used up only by a reset that succeeds, so a refused password can be retried.
+            var result = SetPassword(store, user, Str(body, "Password"));
+            if (result is Microsoft.AspNetCore.Http.HttpResults.Ok)
+            {
+                signIn.VerifyPasscode((string)user["Username"]!, Str(body, "VerificationCode"), consume: true);
+            }
+
+            return result;
         });
 
         insurer.MapPost("/ChangePassword", async (HttpRequest request) =>
