@@ -77,7 +77,6 @@ namespace PelveTra.ViewModels
             Navigator.IsBusy = IsLoading = true;
             try
             {
-                Navigator.IsBusy = false;
                 if (!await StartMFA(ServiceType.ForgotPassword, Username.Trim(), Email.Trim()))
                 {
                     DisplayError = true;
