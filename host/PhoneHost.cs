@@ -89,6 +89,8 @@ public sealed class PhoneHost : IPlatformApplication
             window.FrameChanged(new Rect(0, 0, ScreenWidth, ScreenHeight));
             window.Created();
             window.Activated();
+            // The phone's push service hands the app its device token once the app has started.
+            Services.GetRequiredService<PelveTra.Utilities.IPlatformUtilities>().RegisterForPushNotifications();
             return true;
         });
         return this;

@@ -74,6 +74,10 @@ public static class Screen
             case ItemsView list:
                 WalkItems(list, items, list is CarouselView carousel ? carousel.Position : -1);
                 return;
+            case SwipeView swipe:
+                // A swipe view at rest shows its content; its swipe items show only while swiped.
+                if (swipe.Content != null) Walk(swipe.Content, items);
+                return;
             case ListView list:
                 foreach (var cell in ((ITemplatedItemsView<Cell>)list).TemplatedItems)
                 {

@@ -986,7 +986,10 @@ namespace PelveTra.ViewModels
                 return false;
             }
 
+            // A deep link kept from before sign-in outlives the cleared account data, for Home to follow.
+            var deepLink = BusinessFacade.Instance.DeepLink;
             ConfigurationHandler.ClearLoginData(false, false);
+            BusinessFacade.Instance.DeepLink = deepLink;
             BusinessFacade.Instance.UserAccountList.ForEach(account => account.IsCurrentUserAccount = account == userAccount);
 
             BusinessFacade.Instance.CustomerTask = GetUserPolicyInformation();

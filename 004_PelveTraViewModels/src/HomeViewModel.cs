@@ -1,4 +1,5 @@
 using CommunityToolkit.Mvvm.Input;
+using CommunityToolkit.Mvvm.Messaging;
 using PelveTra.Business;
 using PelveTra.Models;
 using PelveTra.Utilities;
@@ -158,6 +159,23 @@ namespace PelveTra.ViewModels
                 await FetchPolicyDocuments();
 
                 IsInactivePolicyCardsLoading = IsPolicyCardsLoading = false;
+
+                // A deep link to a policy's statements or bills opens that policy's details.
+                WeakReferenceMessenger.Default.Unregister<StringValueChangedMessage>(this);
+                WeakReferenceMessenger.Default.Register<StringValueChangedMessage>(this, async (r, m) =>
+                {
+                    if (m.Identifier == "statements" || m.Identifier == "bills")
+                    {
+                        try
+                        {
+                            await ExecutePolicyCardCommand(m.Value, m.Identifier);
+                        }
+                        catch (Exception ex)
+                        {
+                            Logger.LogError(ex);
+                        }
+                    }
+                });
 
                 await NavigateToDeepLink();
 

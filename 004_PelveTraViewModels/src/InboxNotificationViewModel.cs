@@ -78,8 +78,15 @@ namespace PelveTra.ViewModels
                 var response = await InboxHandler.UpdateInboxNotifications(new List<string> { InboxNotification.QueueId }, InboxUpdateMode.Delete);
                 if (response == null || !response.IsSuccess)
                 {
-                    ErrorMessage = response?.ErrorMessage;
-                    DisplayError = true;
+                    if (response?.ErrorMessage == SESSION_TIMEOUT)
+                    {
+                        DisplayAuthenticationError = true;
+                    }
+                    else
+                    {
+                        ErrorMessage = response?.ErrorMessage;
+                        DisplayError = true;
+                    }
                     return;
                 }
 

@@ -353,8 +353,8 @@ public static class Program
         app.MapGet("/blog/feed", () => Results.Text(Content.Feed(store["blog"]), "application/rss+xml"));
         app.MapPost("/customers/analytics/postanalytics", async (HttpRequest request) =>
         {
-            var events = (await Body(request))["gtmData"]?.Children().Count() ?? 0;
-            Console.WriteLine($"[analytics] {events} user activity record(s) received.");
+            var events = (await Body(request))["gtmData"]?.Children().ToList() ?? [];
+            Console.WriteLine($"[analytics] {events.Count} user activity record(s) received: {string.Join("; ", events.Select(e => $"{Str(e, "CreatedBy")}: {Str(e, "EventName")}"))}");
             return Text("true");
         });
     }
@@ -657,6 +657,7 @@ public static class Program
 
             ((JArray)Me(context)["Devices"]!).Add(new JObject { ["Platform"] = Str(body, "Platform"), ["Handle"] = handle, ["RegisteredDate"] = Now() });
             store.Save("users");
+            Console.WriteLine($"[push] device {handle} ({Str(body, "Platform")}) registered for {Me(context)["Username"]}.");
             return Text("Registered");
         });
     }
