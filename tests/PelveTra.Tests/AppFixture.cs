@@ -73,6 +73,9 @@ namespace PelveTra.Tests
         /// <summary>Gets the page's view model.</summary>
         public T ViewModel<T>() => PhoneHost.Loop.Invoke(() => (T)Host.TopPage.BindingContext);
 
+        /// <summary>Gets what the stand-in has written to its console.</summary>
+        public string ServerLog => console.ToString();
+
         /// <summary>Gets the last one-time passcode the stand-in sent.</summary>
         public string Passcode() =>
             Regex.Matches(console.ToString(), @"one-time passcode.*: (\d{6})").Last().Groups[1].Value;
