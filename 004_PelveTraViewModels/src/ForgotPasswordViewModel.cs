@@ -40,11 +40,12 @@ namespace PelveTra.ViewModels
         }
 
         /// <summary>
-        /// The code was accepted: the new password is set on the reset page.
+        /// The code was accepted: the new password is set on the reset page, which sends the same
+        /// code as the reset's verification code.
         /// </summary>
         protected override async Task OnPasscodeValidated(string passcode, string result)
         {
-            await Navigator.NavigateTo(PageName.ResetPasswordView, Username.Trim(), Email.Trim(), string.IsNullOrWhiteSpace(result) ? passcode : result);
+            await Navigator.NavigateTo(PageName.ResetPasswordView, Username.Trim(), Email.Trim(), passcode);
         }
         #endregion Overridable Methods
 
@@ -76,7 +77,6 @@ namespace PelveTra.ViewModels
             Navigator.IsBusy = IsLoading = true;
             try
             {
-                Navigator.IsBusy = false;
                 if (!await StartMFA(ServiceType.ForgotPassword, Username.Trim(), Email.Trim()))
                 {
                     DisplayError = true;

@@ -21,7 +21,7 @@ namespace PelveTra.Tests
             try
             {
                 OpenChangeAllocations("U1100011");
-                app.Do("type S&P 500 1-Year Point-to-Point Cap 40", "type S&P 500 1-Year Monthly Average 40", "tap Index Segments", "tap Continue");
+                app.Do("type S&P 500 1-Year Point-to-Point Cap 40", "type S&P 500 1-Year Monthly Average 40", "tap Systematic Allocations on Renewing", "tap Continue");
                 var viewModel = app.ViewModel<ChangeAllocationsViewModel>();
                 Assert.True(viewModel.IsChangeAllocationsStep2Visible);
 
