@@ -27,6 +27,7 @@ namespace PelveTra.Tests
         private readonly StringBuilder console = new();
         private string folder;
         private WebApplication server;
+        private string url;
 
         public PhoneHost Host { get; private set; }
 
@@ -34,7 +35,7 @@ namespace PelveTra.Tests
         {
             var listener = new TcpListener(IPAddress.Loopback, 0);
             listener.Start();
-            string url = $"http://127.0.0.1:{((IPEndPoint)listener.LocalEndpoint).Port}";
+            url = $"http://127.0.0.1:{((IPEndPoint)listener.LocalEndpoint).Port}";
             listener.Stop();
             folder = Path.Combine(Path.GetTempPath(), "pelvetra-app-" + Guid.NewGuid().ToString("N"));
             Console.SetOut(TextWriter.Synchronized(new StringWriter(console)));
@@ -59,8 +60,9 @@ namespace PelveTra.Tests
         /// <summary>Carries out the commands in turn and returns the screen after the last.</summary>
         public string Do(params string[] commands)
         {
-            // Unit tests may have pointed the services at a container of their own.
+            // Unit tests may have pointed the services at a container and a server of their own.
             DependencyProvider.Instance.ServiceProvider = null;
+            Environment.SetEnvironmentVariable("PELVETRA_API_URL", url);
             string screen = null;
             foreach (string command in commands)
             {
