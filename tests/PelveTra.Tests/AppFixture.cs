@@ -3,6 +3,7 @@ using System.Net.Sockets;
 using System.Text;
 using System.Text.RegularExpressions;
 using Microsoft.AspNetCore.Builder;
+using PelveTra.DataAccess;
 using PelveTra.Host;
 using PelveTra.Utilities;
 using Xunit;
@@ -60,9 +61,10 @@ namespace PelveTra.Tests
         /// <summary>Carries out the commands in turn and returns the screen after the last.</summary>
         public string Do(params string[] commands)
         {
-            // Unit tests may have pointed the services at a container and a server of their own.
+            // Unit tests may have pointed the services at a container, a server and a database of their own.
             DependencyProvider.Instance.ServiceProvider = null;
             Environment.SetEnvironmentVariable("PELVETRA_API_URL", url);
+            LocalDatabase.DatabasePath = null;
             string screen = null;
             foreach (string command in commands)
             {
