@@ -895,6 +895,7 @@ namespace PelveTra.ViewModels
                     return;
                 }
 
+                paymentInfo.IsMakePayment = true;
                 await Navigator.NavigateTo(PageName.ProcessPaymentView, paymentInfo, "make-payment");
             }
             catch (Exception ex)

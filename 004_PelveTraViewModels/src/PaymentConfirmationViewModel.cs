@@ -1,4 +1,6 @@
 using System;
+using System.Collections.Generic;
+using System.Linq;
 using System.Threading.Tasks;
 using System.Windows.Input;
 using Microsoft.Maui.Controls;
@@ -61,11 +63,83 @@ namespace PelveTra.ViewModels
         public ICommand SubmitCommand => submitCommand ??= new Command<object>(async (parameter) => await ExecuteSubmitCommand(parameter));
 
         /// <summary>
-        /// Part of the screen's job (job 7 of PLAN.md), filled when that job is done.
+        /// Submits a one-time payment (with its recurring schedule when chosen) or the automatic
+        /// payment, merges the result into the payment cards and shows the success page.
         /// </summary>
-        private Task ExecuteSubmitCommand(object parameter)
+        private async Task ExecuteSubmitCommand(object parameter)
         {
-            return Task.CompletedTask;
+            if (Navigator.IsBusy || CurrentPaymentInfo == null)
+            {
+                return;
+            }
+
+            AnalyticsService.LogEventsToGoogleAnalytics("Submit click", "Make Payment Confirmation", "Payments - Make Payment - Confirmation Submit");
+            Navigator.IsBusy = IsLoading = true;
+            try
+            {
+                var isNewAutoPayment = CurrentPaymentInfo.IsNewAutoPayment;
+                ServiceType serviceType;
+                ServiceResponse<BankMaster> response;
+                if (CurrentPaymentInfo.IsMakePayment)
+                {
+                    serviceType = ServiceType.SAVE_PAYMENT;
+                    response = await PaymentHandler.MakePayment(CurrentPaymentInfo, PaymentAmount, CurrentPaymentInfo.IsRecurringPayment);
+                }
+                else
+                {
+                    serviceType = ServiceType.SAVE_AUTO_PAYMENTS;
+                    CurrentPaymentInfo.BankMasterDetails = CreateAutoPaymentDetails();
+                    response = await PaymentHandler.UpdateAutoPayment(CurrentPaymentInfo, new List<int> { 2 }, isNewAutoPayment);
+                }
+
+                if (response == null || !response.IsSuccess)
+                {
+                    if (response?.ErrorMessage == SESSION_TIMEOUT)
+                    {
+                        DisplayAuthenticationError = true;
+                        return;
+                    }
+                    ErrorTitle = "Payment Not Submitted";
+                    ErrorMessage1 = string.IsNullOrWhiteSpace(response?.ErrorMessage) ? GENERIC_ERROR_MESSAGE : response.ErrorMessage;
+                    IsErrorPopupVisible = true;
+                    return;
+                }
+
+                PaymentHandler.UpdateProcessedPayment(CurrentPaymentInfo, serviceType, response, CurrentPaymentInfo.AccountDetails);
+                await Navigator.NavigateTo(PageName.PaymentSuccessView, CurrentPaymentInfo, PaymentDate, CurrentPaymentInfo.PaymentType ?? string.Empty, PaymentAmount, isNewAutoPayment);
+            }
+            catch (Exception ex)
+            {
+                Logger.LogError(ex);
+            }
+            finally
+            {
+                Navigator.IsBusy = IsLoading = false;
+            }
+        }
+
+        /// <summary>
+        /// The bank master of the automatic payment: the policy's wallet (or a new one for the
+        /// account entered) with one payment of the amount, frequency and first draft chosen; an
+        /// existing automatic payment keeps its id.
+        /// </summary>
+        private BankMaster CreateAutoPaymentDetails()
+        {
+            var existingPayment = CurrentPaymentInfo.IsNewAutoPayment ? null
+                : CurrentPaymentInfo.BankMasterDetails?.Payors?.FirstOrDefault()?.Wallets?.FirstOrDefault()?.Policies?.FirstOrDefault()?.Payments?.FirstOrDefault();
+            var bankMaster = PaymentHandler.CreateBankMasterDetails(CurrentPaymentInfo.PolicyNumber, PaymentAmount, CurrentPaymentInfo.AccountDetails,
+                                                                    CurrentPaymentInfo.BankMasterDetails, CurrentPaymentInfo.DraftDate);
+            var payment = bankMaster.Payors[0].Wallets[0].Policies[0].Payments[0];
+            var draftDate = CurrentPaymentInfo.DraftDate.ToDate();
+            int.TryParse(Helpers.GetPaymentFrequencyValue(CurrentPaymentInfo.Frequency), out var paymentFrequency);
+            payment.MelleliaId = existingPayment?.MelleliaId ?? string.Empty;
+            payment.LoanCode = CurrentPaymentInfo.LoanCode ?? string.Empty;
+            payment.PaymentFreq = paymentFrequency;
+            payment.DraftDate = draftDate.ToDateString("yyyyMMdd");
+            payment.DraftDay = draftDate.Day.ToString();
+            payment.PaymentMonth = draftDate.Month;
+            payment.PaymentYear = int.Parse(draftDate.ToString("yy"));
+            return bankMaster;
         }
 
         private ICommand cancelCommand;
