@@ -1011,8 +1011,12 @@ public static class Program
 
     private static void MapPayments(RouteGroupBuilder api, Store store, Payments payments)
     {
+        // A block body: an expression-bodied async lambda of HttpContext binds as a RequestDelegate
+        // and its result is dropped (an empty answer).
         api.MapPost("/customers/{u}/policies/paymentsearch/v3", async (HttpContext context) =>
-            Json(payments.Search((string)Me(context)["Username"]!, await Body(context.Request))));
+        {
+            return Json(payments.Search((string)Me(context)["Username"]!, await Body(context.Request)));
+        });
 
         api.MapMethods("/customers/{u}/policies/payments/v1", ["POST", "PUT"], async (HttpContext context) =>
         {
