@@ -87,6 +87,9 @@ namespace PelveTra.ViewModels
                 FilterValue = string.Empty;
                 AccessibilityPaymentFilter = "Filter Collapsed";
 
+                // The cards are built again here, so the scheduled payments are those of this
+                // build alone.
+                BusinessFacade.Instance.PaymentInfoList = null;
                 await FillPaymentsTab();
                 await FillPaymentHistory(null);
             }

@@ -123,6 +123,9 @@ namespace PelveTra.ViewModels
                 paymentInfo.IsOtherAmount = paymentInfo.IsInterestAmount = false;
                 paymentInfo.IsDueAmount = true;
                 paymentInfo.AccountDetails ??= new BankAccountDetails();
+                // Set before the card is bound: the account type picker clears a choice that is
+                // not in its list.
+                AccountTypeList = new List<object> { "Checking", "Savings" };
                 originalAccountDetails = paymentInfo.AccountDetails;
                 CurrentPaymentInfo = paymentInfo;
 
@@ -148,7 +151,6 @@ namespace PelveTra.ViewModels
                 IsRecurringSetupAllowed = !paymentInfo.IsMakePayment || (paymentInfo.SetupAutoPaymentAllowed && !paymentInfo.IsAutoPayment);
                 IsOptedForRecurringPayment = !paymentInfo.IsMakePayment;
 
-                AccountTypeList = new List<object> { "Checking", "Savings" };
                 SetupBankDetails();
                 // A closed account on file is shown first, with the choice to edit it.
                 IsBankErrorPopupVisible = CanSkipBankUpdate = paymentInfo.BankMasterDetails?.Payors?.FirstOrDefault()?.Wallets?.FirstOrDefault()?.IsClosed == true;
