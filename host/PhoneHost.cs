@@ -195,7 +195,7 @@ public sealed class PhoneHost : IPlatformApplication
 
     /// <summary>
     /// Taps an alert's button, else the last item on the screen with that text (overlays come
-    /// last), else the last whose text holds it.
+    /// last; a touchable one first), else the last whose text holds it.
     /// </summary>
     private string Tap(string text)
     {
@@ -209,7 +209,9 @@ public sealed class PhoneHost : IPlatformApplication
             return null;
         }
         var items = Screen.Read(TopPage).Where(i => !string.IsNullOrEmpty(i.Text) && i.Element is not InputView).ToList();
-        var item = items.LastOrDefault(i => string.Equals(i.Text.Trim(), text, StringComparison.OrdinalIgnoreCase))
+        // Of the items with that text, one drawn as touchable (its line more than its text) wins.
+        var item = items.LastOrDefault(i => string.Equals(i.Text.Trim(), text, StringComparison.OrdinalIgnoreCase) && i.Line.Trim() != i.Text.Trim())
+            ?? items.LastOrDefault(i => string.Equals(i.Text.Trim(), text, StringComparison.OrdinalIgnoreCase))
             ?? items.LastOrDefault(i => i.Text.Contains(text, StringComparison.OrdinalIgnoreCase));
         return item == null ? "nothing to tap: " + text : Screen.Tap(item);
     }

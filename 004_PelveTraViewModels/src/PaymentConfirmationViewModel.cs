@@ -47,7 +47,7 @@ namespace PelveTra.ViewModels
             PaymentAmount = args.Length > 1 ? args[1]?.ToString() : string.Empty;
             PaymentDate = args.Length > 2 ? args[2]?.ToString() : string.Empty;
             PaymentFrequency = args.Length > 3 ? args[3]?.ToString() : string.Empty;
-            IsRecurringPayment = paymentInfo.IsRecurringPayment;
+            IsRecurringPayment = paymentInfo.IsRecurringPayment || !paymentInfo.IsMakePayment;
         }
 
         public override void OnAppearing()

@@ -355,6 +355,7 @@ namespace PelveTra.ViewModels
 
                     if (string.Equals(skipResponse.Result, "True", StringComparison.OrdinalIgnoreCase))
                     {
+                        IsScheduledPaymentInfoPopupVisible = false;
                         DisplayAlertPopup("warning_orange.png", "Skip Payment", "This auto-payment has already been skipped once. The next draft cannot be skipped as well.", false);
                         return;
                     }
