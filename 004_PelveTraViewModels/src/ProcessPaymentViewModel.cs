@@ -162,6 +162,18 @@ namespace PelveTra.ViewModels
             }
         }
 
+        /// <summary>
+        /// A bank account entered but not verified is dropped, so the card keeps the one on file.
+        /// </summary>
+        public override void OnDisappearing()
+        {
+            base.OnDisappearing();
+            if (CurrentPaymentInfo?.AccountDetails?.IsUpdated == false && originalAccountDetails != null)
+            {
+                CurrentPaymentInfo.AccountDetails = originalAccountDetails;
+            }
+        }
+
         public override void OnAppearing()
         {
             base.OnAppearing();
@@ -393,6 +405,11 @@ namespace PelveTra.ViewModels
                 return;
             }
 
+            if (CurrentPaymentInfo.AccountDetails.IsUpdated)
+            {
+                CurrentPaymentInfo.BankAccount = CurrentPaymentInfo.AccountDetails.EditBankName + " " + Helpers.MaskAccountNumber(CurrentPaymentInfo.AccountDetails.BankAccountNumber)
+                                                 + " " + PaymentHandler.GetBankAccountType(CurrentPaymentInfo.AccountDetails.AccountType);
+            }
             CurrentPaymentInfo.IsRecurringPayment = CurrentPaymentInfo.IsMakePayment && IsOptedForRecurringPayment;
             if (isRecurring)
             {
