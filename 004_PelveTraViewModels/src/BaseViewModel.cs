@@ -896,6 +896,7 @@ namespace PelveTra.ViewModels
                 }
 
                 paymentInfo.IsMakePayment = true;
+                paymentInfo.IsNewAutoPayment = false;
                 await Navigator.NavigateTo(PageName.ProcessPaymentView, paymentInfo, "make-payment");
             }
             catch (Exception ex)

@@ -111,6 +111,12 @@ namespace PelveTra.ViewModels
                     return;
                 }
 
+                // The home page's auto-payment card asks for a new automatic payment by
+                // IsNewAutoPayment alone.
+                if (paymentInfo.IsNewAutoPayment)
+                {
+                    paymentInfo.IsMakePayment = false;
+                }
                 if (!paymentInfo.IsMakePayment)
                 {
                     paymentInfo.IsNewAutoPayment = !paymentInfo.IsAutoPayment;

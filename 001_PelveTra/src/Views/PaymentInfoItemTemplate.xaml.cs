@@ -39,6 +39,7 @@ public partial class PaymentInfoItemTemplate : ContentView
 		if (ParentContext is BaseViewModel baseVM && BindingContext is PaymentInfo paymentInfo)
 		{
 			paymentInfo.IsMakePayment = true;
+			paymentInfo.IsNewAutoPayment = false;
 			await baseVM.Navigator.NavigateTo(PageName.ProcessPaymentView, paymentInfo, "make-payment");
 		}
 	}
