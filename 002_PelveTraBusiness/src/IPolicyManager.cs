@@ -48,6 +48,7 @@ public interface IPolicyManager : IBaseManager, IDisposable
     Task<decimal> GetTotalOnlineFundAmountInLastYear(string policyNumber);
     Task<bool> CheckChangeAddressRequests(string policyNumber);
     Task<bool> CheckChangeBeneficiaryRequests(string policyNumber);
+    Task<ServiceResponse<string>> SubmitChangeBeneficiaryRequest(ChangeBeneficiaryRequest changeBeneficiaryRequest);
     Task<List<string>> GetSTPAllowedSystemCodes();
     /// <summary>
     /// The isLoan flag chooses between the loan rule and the withdrawal rule for the given amount.

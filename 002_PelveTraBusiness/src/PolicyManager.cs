@@ -2384,6 +2384,28 @@ namespace PelveTra.Business
         }
 
         /// <summary>
+        /// Submits a beneficiary change request
+        /// </summary>
+        /// <param name="changeBeneficiaryRequest">the policy's new beneficiaries and the owner's signature</param>
+        /// <returns>response with the confirmation number</returns>
+        public async Task<ServiceResponse<string>> SubmitChangeBeneficiaryRequest(ChangeBeneficiaryRequest changeBeneficiaryRequest)
+        {
+            var serviceInfo = new ServiceUrlInfo
+            {
+                Operation = ServiceType.SUBMIT_CHANGE_BENEFICIARY_REQUEST,
+                RequestType = WebServiceRequestType.Post,
+            };
+            var response = await InvokeWebService<string>(serviceInfo, string.Format("customers/{0}/policies/changebeneficiaries/v1", BusinessFacade.Instance.UserName), changeBeneficiaryRequest);
+
+            // The request is now in the history, so the next check reads it again.
+            if (response.IsSuccess)
+            {
+                BusinessFacade.Instance.CustomerTransactionsHistory = null;
+            }
+            return response;
+        }
+
+        /// <summary>
         /// Gets systemcodes list which are eligible for STP
         /// </summary>
         /// <returns>List of system codes</returns>

@@ -955,6 +955,34 @@ public static class Program
             return Json(new { IsSuccess = true, IsProcessedUsingStp = isStp });
         });
 
+        api.MapPost("/customers/{u}/policies/changebeneficiaries/v1", async (HttpContext context) =>
+        {
+            var user = Me(context);
+            var body = (JObject)await Body(context.Request);
+            var record = store.UserPolicy(user, Str(body, "PolicyNumber"));
+            var beneficiaries = body["Beneficiaries"]?.Children<JObject>().ToList() ?? [];
+            if (record is null)
+            {
+                return Results.StatusCode(404);
+            }
+
+            // Each type named must total 100, and a change keeps at least one primary beneficiary.
+            var totals = beneficiaries.GroupBy(b => Str(b, "BeneficiaryType")?.Trim().ToUpperInvariant() ?? string.Empty)
+                .ToDictionary(g => g.Key, g => g.Sum(b => (decimal?)b["Percentage"] ?? 0m));
+            if (!totals.ContainsKey("PRIMARY") || totals.Values.Any(total => total != 100m))
+            {
+                return Results.Content(JsonConvert.SerializeObject(new { ErrorMessage = "The shares of each beneficiary type must total 100%." }), "application/json", statusCode: 400);
+            }
+
+            // The request waits for processing: the policy keeps its beneficiaries until then.
+            var confirmation = "CB" + DateTime.Now.ToString("yyMMddHHmmssfff", CultureInfo.InvariantCulture);
+            body["RequestDate"] = Now();
+            body["ConfirmationNumber"] = confirmation;
+            store.AddHistory((string)user["Username"]!, "ChangeBeneficiaryRequests", body);
+            Console.WriteLine($"[beneficiary change] {Str(body, "PolicyNumber")}: {beneficiaries.Count} beneficiaries, confirmation {confirmation}.");
+            return Text(confirmation);
+        });
+
         api.MapPost("/docs-api/customers/{u}/policies/correspondencedocs/v2", async (HttpContext context) =>
         {
             var numbers = (await Body(context.Request)).Children<JObject>().Select(p => (string?)p["PolicyNumber"]);
