@@ -332,19 +332,18 @@ namespace PelveTra.ViewModels
             }
 
             beneficiaries.Clear();
-            PrimaryBeneficiaryList.Clear();
-            ContingentBeneficiaryList.Clear();
+            var primaryList = new List<BeneficiaryAllocationItem>();
+            var contingentList = new List<BeneficiaryAllocationItem>();
             foreach (var beneficiary in policy.BeneficiaryDetails ?? new List<Beneficiary>())
             {
-                var isPrimary = beneficiary.BeneficiaryType?.Trim().ToUpper() == PRIMARY.ToUpper();
                 var share = (int)Math.Round(beneficiary.Percentage);
-                AddBeneficiaryItem(beneficiary, isPrimary, share, share);
+                var item = CreateBeneficiaryItem(beneficiary, share, share);
+                (beneficiary.BeneficiaryType?.Trim().ToUpper() == PRIMARY.ToUpper() ? primaryList : contingentList).Add(item);
             }
-            IsContingentBeneficiaryListVisible = ContingentBeneficiaryList.Count > 0;
-            SetTotalAllocation();
+            SetBeneficiaryLists(primaryList, contingentList);
         }
 
-        private BeneficiaryAllocationItem AddBeneficiaryItem(Beneficiary beneficiary, bool isPrimary, int currentValue, int allocationValue, int index = -1)
+        private BeneficiaryAllocationItem CreateBeneficiaryItem(Beneficiary beneficiary, int currentValue, int allocationValue)
         {
             var item = new BeneficiaryAllocationItem
             {
@@ -354,23 +353,33 @@ namespace PelveTra.ViewModels
                 SliderAllocationValue = allocationValue
             };
             beneficiaries[item] = beneficiary;
-            var list = isPrimary ? PrimaryBeneficiaryList : ContingentBeneficiaryList;
-            if (index >= 0 && index <= list.Count)
-            {
-                list.Insert(index, item);
-            }
-            else
-            {
-                list.Add(item);
-            }
             return item;
         }
 
-        private void RemoveBeneficiaryItem(BeneficiaryAllocationItem item)
+        /// <summary>
+        /// Shows new lists of fresh items. Each item template listens to its item and reaches the
+        /// page through its parent, so the templates of a rebuilt list must not keep listening:
+        /// the kept beneficiaries get new items, and the old ones are forgotten.
+        /// </summary>
+        private void SetBeneficiaryLists(IEnumerable<BeneficiaryAllocationItem> primaryItems, IEnumerable<BeneficiaryAllocationItem> contingentItems)
         {
-            beneficiaries.Remove(item);
-            PrimaryBeneficiaryList.Remove(item);
-            ContingentBeneficiaryList.Remove(item);
+            BeneficiaryAllocationItem Renew(BeneficiaryAllocationItem item)
+            {
+                var beneficiary = beneficiaries[item];
+                beneficiaries.Remove(item);
+                return CreateBeneficiaryItem(beneficiary, item.CurrentValue, item.AllocationValue);
+            }
+
+            var primaryList = primaryItems.ToList();
+            var contingentList = contingentItems.ToList();
+            foreach (var item in beneficiaries.Keys.Except(primaryList).Except(contingentList).ToList())
+            {
+                beneficiaries.Remove(item);
+            }
+            PrimaryBeneficiaryList = new ObservableCollection<BeneficiaryAllocationItem>(primaryList.Select(Renew));
+            ContingentBeneficiaryList = new ObservableCollection<BeneficiaryAllocationItem>(contingentList.Select(Renew));
+            IsContingentBeneficiaryListVisible = ContingentBeneficiaryList.Count > 0;
+            SetTotalAllocation();
         }
 
         private void ClearFieldErrors()
@@ -489,8 +498,9 @@ namespace PelveTra.ViewModels
                 return Task.CompletedTask;
             }
 
-            UpdatedPrimarySummaryList = PrimaryBeneficiaryList.ToList();
-            UpdatedContingentSummaryList = ContingentBeneficiaryList.ToList();
+            // Copies, so the summary's item templates listen to items of their own.
+            UpdatedPrimarySummaryList = PrimaryBeneficiaryList.Select(item => new BeneficiaryAllocationItem { BeneficiaryName = item.BeneficiaryName, CurrentValue = item.CurrentValue, AllocationValue = item.AllocationValue, SliderAllocationValue = item.AllocationValue }).ToList();
+            UpdatedContingentSummaryList = ContingentBeneficiaryList.Select(item => new BeneficiaryAllocationItem { BeneficiaryName = item.BeneficiaryName, CurrentValue = item.CurrentValue, AllocationValue = item.AllocationValue, SliderAllocationValue = item.AllocationValue }).ToList();
             IsChangeBeneficiariesStep2Visible = false;
             IsChangeBeneficiariesStep3Visible = true;
             return Task.CompletedTask;
@@ -517,13 +527,8 @@ namespace PelveTra.ViewModels
         /// </summary>
         private Task ExecuteDeleteBeneficiaryCommand(object parameter)
         {
-            if (editingItem != null)
-            {
-                RemoveBeneficiaryItem(editingItem);
-                editingItem = null;
-            }
-            IsContingentBeneficiaryListVisible = ContingentBeneficiaryList.Count > 0;
-            SetTotalAllocation();
+            SetBeneficiaryLists(PrimaryBeneficiaryList.Where(item => item != editingItem), ContingentBeneficiaryList.Where(item => item != editingItem));
+            editingItem = null;
             IsAddEditPageVisible = false;
             IsChangeBeneficiariesStep1Visible = true;
             return Task.CompletedTask;
@@ -540,12 +545,7 @@ namespace PelveTra.ViewModels
         /// </summary>
         private Task ExecuteRemoveContinueCommand(object parameter)
         {
-            foreach (var item in PrimaryBeneficiaryList.Concat(ContingentBeneficiaryList).Where(item => item.AllocationValue == 0).ToList())
-            {
-                RemoveBeneficiaryItem(item);
-            }
-            IsContingentBeneficiaryListVisible = ContingentBeneficiaryList.Count > 0;
-            SetTotalAllocation();
+            SetBeneficiaryLists(PrimaryBeneficiaryList.Where(item => item.AllocationValue > 0), ContingentBeneficiaryList.Where(item => item.AllocationValue > 0));
             IsRemoveBeneficiaryAlertVisible = false;
             ShowAuthorizingStep();
             return Task.CompletedTask;
@@ -581,19 +581,17 @@ namespace PelveTra.ViewModels
             };
 
             // An edited beneficiary keeps its place (and its current share) unless its type changed.
-            var currentValue = editingItem?.CurrentValue ?? 0;
-            var index = -1;
-            if (editingItem != null)
-            {
-                var oldList = PrimaryBeneficiaryList.Contains(editingItem) ? PrimaryBeneficiaryList : ContingentBeneficiaryList;
-                index = oldList == (isPrimary ? PrimaryBeneficiaryList : ContingentBeneficiaryList) ? oldList.IndexOf(editingItem) : -1;
-                RemoveBeneficiaryItem(editingItem);
-            }
-            AddBeneficiaryItem(beneficiary, isPrimary, currentValue, allocation, index);
+            var primaryList = PrimaryBeneficiaryList.ToList();
+            var contingentList = ContingentBeneficiaryList.ToList();
+            var list = isPrimary ? primaryList : contingentList;
+            var item = CreateBeneficiaryItem(beneficiary, editingItem?.CurrentValue ?? 0, allocation);
+            var index = editingItem != null ? list.IndexOf(editingItem) : -1;
+            primaryList.Remove(editingItem);
+            contingentList.Remove(editingItem);
+            list.Insert(index >= 0 ? index : list.Count, item);
             editingItem = null;
 
-            IsContingentBeneficiaryListVisible = ContingentBeneficiaryList.Count > 0;
-            SetTotalAllocation();
+            SetBeneficiaryLists(primaryList, contingentList);
             IsAddEditPageVisible = false;
             IsChangeBeneficiariesStep1Visible = true;
             return Task.CompletedTask;

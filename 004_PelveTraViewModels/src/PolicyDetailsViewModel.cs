@@ -311,12 +311,13 @@ namespace PelveTra.ViewModels
         /// </summary>
         public ICommand ViewDocumentCommand => viewDocumentCommand ??= new Command<object>(async (parameter) => await ExecuteViewDocumentCommand(parameter));
 
-        /// <summary>
-        /// Part of the screen's job (job 6 of PLAN.md), filled when that job is done.
-        /// </summary>
-        private Task ExecuteAddBeneficairyCommand(object parameter)
+        private async Task ExecuteAddBeneficairyCommand(object parameter)
         {
-            return Task.CompletedTask;
+            if (Navigator.IsBusy)
+            {
+                return;
+            }
+            await Navigator.NavigateTo(PageName.ChangeBeneficiariesView);
         }
 
         /// <summary>
