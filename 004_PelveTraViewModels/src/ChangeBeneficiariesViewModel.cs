@@ -160,6 +160,11 @@ namespace PelveTra.ViewModels
         /// The item the add / edit page changes; null while a beneficiary is added.
         /// </summary>
         private BeneficiaryAllocationItem editingItem;
+
+        /// <summary>
+        /// The step 1 item behind each item of the summary.
+        /// </summary>
+        private readonly Dictionary<BeneficiaryAllocationItem, BeneficiaryAllocationItem> summaryItems = new Dictionary<BeneficiaryAllocationItem, BeneficiaryAllocationItem>();
         #endregion Fields
 
         #region Overridable Methods
@@ -249,6 +254,11 @@ namespace PelveTra.ViewModels
         {
             var values = parameter as object[];
             editingItem = values?.Length > 1 && (values[0] as string) == "Edit" ? values[1] as BeneficiaryAllocationItem : null;
+            if (editingItem != null && summaryItems.TryGetValue(editingItem, out var stepItem))
+            {
+                // Edited from the summary: the change is checked again from step 1.
+                editingItem = stepItem;
+            }
             var beneficiary = editingItem != null && beneficiaries.TryGetValue(editingItem, out var existing) ? existing : new Beneficiary();
             var address = beneficiary.Addresses?.FirstOrDefault();
 
@@ -272,7 +282,7 @@ namespace PelveTra.ViewModels
             ZipCode = address?.ZipCode;
             ClearFieldErrors();
 
-            IsChangeBeneficiariesStep1Visible = false;
+            IsChangeBeneficiariesStep1Visible = IsChangeBeneficiariesStep3Visible = false;
             IsAddEditPageVisible = true;
             return Task.CompletedTask;
         }
@@ -288,7 +298,10 @@ namespace PelveTra.ViewModels
                 return;
             }
 
-            TotalAllocation = PrimaryBeneficiaryList.Sum(item => item.AllocationValue);
+            // The total of the type that is off, else of the primary beneficiaries.
+            var contingentTotal = ContingentBeneficiaryList.Sum(item => item.AllocationValue);
+            var primaryTotal = PrimaryBeneficiaryList.Sum(item => item.AllocationValue);
+            TotalAllocation = primaryTotal == 100 && contingentTotal != 0 ? contingentTotal : primaryTotal;
             IsTotalAllocationAlertVisible = GetAllocationError() != null;
             TotalAllocationColor = IsTotalAllocationAlertVisible ? TOTAL_ERROR_COLOR : TOTAL_COLOR;
             ErrorText = string.Empty;
@@ -499,8 +512,15 @@ namespace PelveTra.ViewModels
             }
 
             // Copies, so the summary's item templates listen to items of their own.
-            UpdatedPrimarySummaryList = PrimaryBeneficiaryList.Select(item => new BeneficiaryAllocationItem { BeneficiaryName = item.BeneficiaryName, CurrentValue = item.CurrentValue, AllocationValue = item.AllocationValue, SliderAllocationValue = item.AllocationValue }).ToList();
-            UpdatedContingentSummaryList = ContingentBeneficiaryList.Select(item => new BeneficiaryAllocationItem { BeneficiaryName = item.BeneficiaryName, CurrentValue = item.CurrentValue, AllocationValue = item.AllocationValue, SliderAllocationValue = item.AllocationValue }).ToList();
+            BeneficiaryAllocationItem SummaryItem(BeneficiaryAllocationItem item)
+            {
+                var copy = new BeneficiaryAllocationItem { BeneficiaryName = item.BeneficiaryName, CurrentValue = item.CurrentValue, AllocationValue = item.AllocationValue, SliderAllocationValue = item.AllocationValue };
+                summaryItems[copy] = item;
+                return copy;
+            }
+            summaryItems.Clear();
+            UpdatedPrimarySummaryList = PrimaryBeneficiaryList.Select(SummaryItem).ToList();
+            UpdatedContingentSummaryList = ContingentBeneficiaryList.Select(SummaryItem).ToList();
             IsChangeBeneficiariesStep2Visible = false;
             IsChangeBeneficiariesStep3Visible = true;
             return Task.CompletedTask;
