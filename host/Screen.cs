@@ -53,7 +53,7 @@ public static class Screen
             Entry or Editor or SearchBar => (FieldName(element), $"[{FieldName(element)}: {(element is Entry { IsPassword: true } entry ? new string('*', entry.Text?.Length ?? 0) : ((InputView)element).Text)}]"),
             Button button => (button.Text, $"( {button.Text} ){(button.IsEnabled ? "" : " (disabled)")}"),
             ImageButton button => (FileName(button.Source), $"( {FileName(button.Source)} )"),
-            Switch toggle => (FieldName(toggle), $"[{(toggle.IsToggled ? "on" : "off")}] {FieldName(toggle)}"),
+            Switch toggle => (SwitchName(toggle, items), $"[{(toggle.IsToggled ? "on" : "off")}] {SwitchName(toggle, items)}"),
             CheckBox check => (FieldName(check), $"[{(check.IsChecked ? "x" : " ")}] {FieldName(check)}"),
             RadioButton radio => (radio.Content?.ToString(), $"({(radio.IsChecked ? "o" : " ")}) {radio.Content}"),
             Picker picker => (FieldName(picker), $"{{{FieldName(picker)}: {(picker.SelectedIndex >= 0 ? picker.Items[picker.SelectedIndex] : "")}}} options: {string.Join(" | ", picker.Items)}"),
@@ -73,6 +73,10 @@ public static class Screen
                 return;
             case ItemsView list:
                 WalkItems(list, items, list is CarouselView carousel ? carousel.Position : -1);
+                return;
+            case SwipeView swipe:
+                // A swipe view at rest shows its content; its swipe items show only while swiped.
+                if (swipe.Content != null) Walk(swipe.Content, items);
                 return;
             case ListView list:
                 foreach (var cell in ((ITemplatedItemsView<Cell>)list).TemplatedItems)
@@ -155,8 +159,21 @@ public static class Screen
                 }
             }
         }
+        // A switch or check box with no name of its own is read by the label before it.
+        if (names.Count == 0 && element is Switch or CheckBox && element.Parent is Layout layout
+            && layout.Children.TakeWhile(child => child != element).OfType<Label>().LastOrDefault()?.Text is { Length: > 0 } label)
+        {
+            names.Add(label);
+        }
         return names;
     }
+
+    /// <summary>
+    /// A switch's name, else the text of the label just before it, as a person reads a row of a
+    /// caption and a switch.
+    /// </summary>
+    private static string SwitchName(Switch toggle, List<ScreenItem> items) =>
+        FieldName(toggle) is { Length: > 0 } name ? name : items.LastOrDefault(i => i.Element is Label)?.Text ?? "";
 
     private static string FileName(ImageSource source) => source is FileImageSource file ? Path.GetFileNameWithoutExtension(file.File) : "image";
 
@@ -229,13 +246,18 @@ public static class Screen
         return "nothing happens: it is not tappable";
     }
 
-    /// <summary>Types into a field: sets an entry's text, or picks a picker's option or a date.</summary>
+    /// <summary>
+    /// Types into a field: sets an entry's text (it gains the focus first and loses it after, as
+    /// when a person moves on to the next field), or picks a picker's option or a date.
+    /// </summary>
     public static string Type(ScreenItem item, string text)
     {
         switch (item.Element)
         {
             case InputView input:
+                ((IView)input).IsFocused = true;
                 input.Text = text;
+                ((IView)input).IsFocused = false;
                 return null;
             case Picker picker:
                 int index = picker.Items.ToList().FindIndex(o => string.Equals(o, text, StringComparison.OrdinalIgnoreCase));

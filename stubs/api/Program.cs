@@ -366,8 +366,8 @@ public static class Program
         app.MapGet("/blog/feed", () => Results.Text(Content.Feed(store["blog"]), "application/rss+xml"));
         app.MapPost("/customers/analytics/postanalytics", async (HttpRequest request) =>
         {
-            var events = (await Body(request))["gtmData"]?.Children().Count() ?? 0;
-            Console.WriteLine($"[analytics] {events} user activity record(s) received.");
+            var events = (await Body(request))["gtmData"]?.Children().ToList() ?? [];
+            Console.WriteLine($"[analytics] {events.Count} user activity record(s) received: {string.Join("; ", events.Select(e => $"{Str(e, "CreatedBy")}: {Str(e, "EventName")}"))}");
             return Text("true");
         });
     }
@@ -670,6 +670,7 @@ public static class Program
 
             ((JArray)Me(context)["Devices"]!).Add(new JObject { ["Platform"] = Str(body, "Platform"), ["Handle"] = handle, ["RegisteredDate"] = Now() });
             store.Save("users");
+            Console.WriteLine($"[push] device {handle} ({Str(body, "Platform")}) registered for {Me(context)["Username"]}.");
             return Text("Registered");
         });
     }
@@ -843,7 +844,12 @@ public static class Program
             }
 
             record["SARStatus"] = Str(body.SelectToken("SARChanges"), "SARStatusChange") ?? record["SARStatus"];
-            record["FaveElection"] = Str(body, "NewFaveElection") ?? record["FaveElection"];
+            // The FAVE rider's election is kept in its rider type ("FAVE Rider - Enhancer Plus"), where the app reads it.
+            if (Str(body, "NewFaveElection") is { Length: > 0 } fave
+                && details["RiderList"]?.Children<JObject>().FirstOrDefault(r => ((string?)r["RiderType"])?.StartsWith("FAVE", StringComparison.OrdinalIgnoreCase) == true) is JObject faveRider)
+            {
+                faveRider["RiderType"] = "FAVE Rider - " + fave;
+            }
             store.Save("policies");
             store.AddHistory((string)user["Username"]!, "ChangeAllocationRequests", new JObject { ["PolicyNumber"] = record["Policy"]!["PolicyNumber"], ["RequestDate"] = Now() });
             return Text("SUCCESS");
