@@ -155,7 +155,25 @@ public static class Screen
                 }
             }
         }
+        // A switch or check box with no name of its own is read by the label just before it.
+        if (names.Count == 0 && element is Switch or CheckBox && LabelBefore(element) is { Length: > 0 } label)
+        {
+            names.Add(label);
+        }
         return names;
+    }
+
+    /// <summary>The text of the nearest visible label before the element among its (or its holders') siblings.</summary>
+    private static string LabelBefore(Element element)
+    {
+        int depth = 0;
+        for (Element e = element; e?.Parent != null && e.Parent is not Page && depth < 3; e = e.Parent, depth++)
+        {
+            var siblings = ((IVisualTreeElement)e.Parent).GetVisualChildren().OfType<Element>().ToList();
+            var label = siblings.Take(siblings.IndexOf(e)).OfType<Label>().LastOrDefault(l => l.IsVisible && !string.IsNullOrWhiteSpace(l.Text));
+            if (label != null) return label.Text.Trim();
+        }
+        return null;
     }
 
     private static string FileName(ImageSource source) => source is FileImageSource file ? Path.GetFileNameWithoutExtension(file.File) : "image";
