@@ -182,6 +182,9 @@ public static class Screen
 
     #region TOUCHING
 
+    /// <summary>Whether an item is more than a plain label: a control, a span or a label with a tap gesture.</summary>
+    public static bool Touchable(ScreenItem item) => item.Element is not Label || Tappable(item.Element) != null;
+
     /// <summary>The nearest element, this one or one holding it, with a tap gesture.</summary>
     private static View Tappable(Element element)
     {

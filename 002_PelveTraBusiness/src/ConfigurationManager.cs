@@ -521,14 +521,14 @@ public class ConfigurationManager : BaseManager, IConfigurationManager
 
     private bool CompareAppVersions(string appStoreVersion, string currentVersion)
     {
-        // Both versions must be numeric once special characters are trimmed, or the comparison
-        // reports no update.
-        if (string.IsNullOrWhiteSpace(appStoreVersion) || !double.TryParse(appStoreVersion.TrimSpecialCharacters(), out _))
+        // Both versions must be numeric once special characters and the dots are trimmed, or the
+        // comparison reports no update.
+        if (string.IsNullOrWhiteSpace(appStoreVersion) || !double.TryParse(appStoreVersion.TrimSpecialCharacters().Replace(".", ""), out _))
         {
             return false;
         }
 
-        if (string.IsNullOrWhiteSpace(currentVersion) || !double.TryParse(currentVersion.TrimSpecialCharacters(), out _))
+        if (string.IsNullOrWhiteSpace(currentVersion) || !double.TryParse(currentVersion.TrimSpecialCharacters().Replace(".", ""), out _))
         {
             return false;
         }

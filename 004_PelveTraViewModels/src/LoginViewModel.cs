@@ -121,6 +121,9 @@ namespace PelveTra.ViewModels
             BusinessFacade.Instance.IsNavigationFromLogout = false;
             if (hasAppeared && !isFromLogout)
             {
+                // The page appears while the navigation back to it still runs (busy); the scan
+                // waits until that has finished.
+                await Task.Yield();
                 await CheckBiometricsAuthentication();
             }
             hasAppeared = true;
