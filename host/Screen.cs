@@ -74,6 +74,10 @@ public static class Screen
             case ItemsView list:
                 WalkItems(list, items, list is CarouselView carousel ? carousel.Position : -1);
                 return;
+            case SwipeView swipe:
+                // A swipe view at rest shows its content; its swipe items show only while swiped.
+                if (swipe.Content != null) Walk(swipe.Content, items);
+                return;
             case ListView list:
                 foreach (var cell in ((ITemplatedItemsView<Cell>)list).TemplatedItems)
                 {
@@ -155,25 +159,13 @@ public static class Screen
                 }
             }
         }
-        // A switch or check box with no name of its own is read by the label just before it.
-        if (names.Count == 0 && element is Switch or CheckBox && LabelBefore(element) is { Length: > 0 } label)
+        // A switch or check box with no name of its own is read by the label before it.
+        if (names.Count == 0 && element is Switch or CheckBox && element.Parent is Layout layout
+            && layout.Children.TakeWhile(child => child != element).OfType<Label>().LastOrDefault()?.Text is { Length: > 0 } label)
         {
             names.Add(label);
         }
         return names;
-    }
-
-    /// <summary>The text of the nearest visible label before the element among its (or its holders') siblings.</summary>
-    private static string LabelBefore(Element element)
-    {
-        int depth = 0;
-        for (Element e = element; e?.Parent != null && e.Parent is not Page && depth < 3; e = e.Parent, depth++)
-        {
-            var siblings = ((IVisualTreeElement)e.Parent).GetVisualChildren().OfType<Element>().ToList();
-            var label = siblings.Take(siblings.IndexOf(e)).OfType<Label>().LastOrDefault(l => l.IsVisible && !string.IsNullOrWhiteSpace(l.Text));
-            if (label != null) return label.Text.Trim();
-        }
-        return null;
     }
 
     private static string FileName(ImageSource source) => source is FileImageSource file ? Path.GetFileNameWithoutExtension(file.File) : "image";
@@ -250,13 +242,18 @@ public static class Screen
         return "nothing happens: it is not tappable";
     }
 
-    /// <summary>Types into a field: sets an entry's text, or picks a picker's option or a date.</summary>
+    /// <summary>
+    /// Types into a field: sets an entry's text (it gains the focus first and loses it after, as
+    /// when a person moves on to the next field), or picks a picker's option or a date.
+    /// </summary>
     public static string Type(ScreenItem item, string text)
     {
         switch (item.Element)
         {
             case InputView input:
+                ((IView)input).IsFocused = true;
                 input.Text = text;
+                ((IView)input).IsFocused = false;
                 return null;
             case Picker picker:
                 int index = picker.Items.ToList().FindIndex(o => string.Equals(o, text, StringComparison.OrdinalIgnoreCase));
