@@ -89,6 +89,11 @@ namespace PelveTra.Tests
             {
                 Do("tap Login");
             }
+            // A fingerprint login that the login page offers (fingerprint login turned on) is declined.
+            if (PhoneHost.Loop.Invoke(() => Plugin.Fingerprint.CrossFingerprint.PendingRequest != null))
+            {
+                Do("finger no");
+            }
             Do($"type Username {username}", $"type Password {password}", "tap Login");
             return Do($"type Enter Code {Passcode()}", "tap Confirm");
         }
