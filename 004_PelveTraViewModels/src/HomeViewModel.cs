@@ -363,9 +363,10 @@ namespace PelveTra.ViewModels
         {
             if (BusinessFacade.Instance.PolicyTasks != null)
             {
-                // This waits for every pending policy task, including the "ReturnedPayments" task
-                // when it is registered. It blocks the calling thread until they finish.
-                Task.WaitAll(BusinessFacade.Instance.PolicyTasks.Values.ToArray());
+                // This waits for every pending policy task but the "ReturnedPayments" task, which
+                // is the one running this method: waiting on it too would never end when the
+                // calls before this point complete at once. It blocks the calling thread.
+                Task.WaitAll(BusinessFacade.Instance.PolicyTasks.Where(item => item.Key != "ReturnedPayments").Select(item => item.Value).ToArray());
             }
 
             var response = await PaymentHandler.GetPaymentInfoList();
