@@ -885,10 +885,12 @@ namespace PelveTra.ViewModels
                     return;
                 }
 
+                // Matched by the generic type ("Premium" or "Loan"), as a premium due may also be
+                // sent as "NET DUE".
                 var isLoan = returnedPayment.PaymentTypeLegend?.ToUpper() == "LOAN";
                 var paymentInfo = response.Result.FirstOrDefault(p => p.PolicyNumber == returnedPayment.PolicyNumber
-                                        && (isLoan ? p.PaymentType == "LOAN DUE" && (string.IsNullOrWhiteSpace(returnedPayment.LoanCode) || p.LoanCode == returnedPayment.LoanCode)
-                                                   : p.PaymentType == "PREMIUM DUE"));
+                                        && p.PaymentTypeGeneric == (isLoan ? "Loan" : "Premium")
+                                        && (!isLoan || string.IsNullOrWhiteSpace(returnedPayment.LoanCode) || p.LoanCode == returnedPayment.LoanCode));
                 if (paymentInfo == null)
                 {
                     DisplayError = true;
