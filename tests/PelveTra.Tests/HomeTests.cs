@@ -5,7 +5,7 @@ namespace PelveTra.Tests
 {
     /// <summary>
     /// The home page after a sign-in: the policy cards, a card opening its policy, and a returned
-    /// payment's card once dismissed.
+    /// payment's card once dismissed; the pending applications and one application's status.
     /// </summary>
     [Collection(nameof(AppCollection))]
     public class HomeTests(AppFixture app)
@@ -53,14 +53,35 @@ namespace PelveTra.Tests
             }
         }
 
+        [Fact]
+        public void AnAccountWithOnlyApplicationsListsThemAndOpensTheirStatus()
+        {
+            try
+            {
+                string screen = ReachLanding("kchen", null, "NewBusinessPolicyListView");
+                Assert.Contains("Policy# NB2000009", screen);
+
+                screen = app.Do("tap Term Life");
+
+                Assert.Equal("NewBusinessPolicyStatusView", app.Page);
+                Assert.Contains("In review (In Progress)", screen);
+            }
+            finally
+            {
+                Logout();
+            }
+        }
+
+        private string ReachHome(string user, string account) => ReachLanding(user, account, "HomeView");
+
         /// <summary>
-        /// Signs in and goes on to the home page: the welcome setup of a first sign-in on this
+        /// Signs in and goes on to the account's first page: the welcome setup of a first sign-in on this
         /// phone, the contact check and the account choice.
         /// </summary>
-        private string ReachHome(string user, string account)
+        private string ReachLanding(string user, string account, string landing)
         {
             string screen = app.SignIn(user, "Welcome1!");
-            for (int step = 0; step < 15 && app.Page != "HomeView"; step++)
+            for (int step = 0; step < 15 && app.Page != landing; step++)
             {
                 string command = app.Page switch
                 {
@@ -73,7 +94,7 @@ namespace PelveTra.Tests
                 };
                 screen = app.Do(command);
             }
-            Assert.Equal("HomeView", app.Page);
+            Assert.Equal(landing, app.Page);
             return screen;
         }
 
@@ -96,7 +117,7 @@ namespace PelveTra.Tests
             {
                 return;
             }
-            if (app.Page != "HomeView")
+            if (app.Page != "HomeView" && app.Do("").Contains("<Home>"))
             {
                 app.Do("tap Home");
             }
