@@ -35,14 +35,14 @@ namespace PelveTra.Tests
         {
             try
             {
-                ReachHome("jdoe", "John A Doe");
+                ReachHome("jdoe", "Doe Family Trust");
                 // The returned payments load in the background, after the policy cards.
                 Assert.NotEmpty(WaitFor(() => app.ViewModel<HomeViewModel>().ReturnedPaymentInfoList));
                 Assert.Contains("Premium Payment Returned", app.Do(""));
 
                 app.Do("tap Dismiss");
                 Logout();
-                ReachHome("jdoe", "John A Doe");
+                ReachHome("jdoe", "Doe Family Trust");
 
                 Assert.Empty(WaitFor(() => app.ViewModel<HomeViewModel>().ReturnedPaymentInfoList));
                 Assert.DoesNotContain("<Dismiss>", app.Do(""));
