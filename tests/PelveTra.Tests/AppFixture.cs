@@ -44,6 +44,7 @@ namespace PelveTra.Tests
             await server.StartAsync();
             Environment.SetEnvironmentVariable("PELVETRA_API_URL", url);
             DependencyProvider.Instance.ServiceProvider = null;
+            LocalDatabase.DatabasePath = null;
             Host = new PhoneHost { Home = Path.Combine(folder, "phone") }.Start();
             Host.WaitForPage(TimeSpan.FromSeconds(60), "FirstTimeLandingView", "LoginView");
         }
