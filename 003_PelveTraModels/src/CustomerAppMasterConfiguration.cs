@@ -379,6 +379,11 @@ public class LoanType
     /// Gets or sets the loan type code.
     /// </summary>
     public int LoanTypeCode { get; set; }
+
+    /// <summary>
+    /// Gets or sets the interest rate (percent) of a loan of this type.
+    /// </summary>
+    public decimal InterestRate { get; set; }
 }
 
 /// <summary>
