@@ -256,6 +256,17 @@ namespace PelveTra.ViewModels
         public async Task PopulatePolicyTabData(string tabTitle)
         {
             var policy = BusinessFacade.Instance.CurrentCustomer?.PolicyList?.FirstOrDefault(item => item.IsCurrentPolicy);
+            // The loans tab's Request Funds button (job 10).
+            if (tabTitle == "LOAN" && policy != null)
+            {
+                if (BusinessFacade.Instance.PolicyTasks != null && BusinessFacade.Instance.PolicyTasks.TryGetValue(policy.PolicyNumber, out var loanPolicyTask) && loanPolicyTask != null)
+                {
+                    await loanPolicyTask;
+                }
+                IsEligibleForFunds = policy.PolicyDetails != null && await PolicyManagerHandler.IsEligibleForFundRequestBasedOnPolicyDetails(policy);
+                IsCashAvailableForFundRequest = policy.PolicyDetails?.ValueAvailableForCashLoan > 0;
+            }
+
             if (tabTitle != "ALLOCATIONS" || policy == null)
             {
                 return;
@@ -375,11 +386,12 @@ namespace PelveTra.ViewModels
         }
 
         /// <summary>
-        /// Part of the screen's job (job 6 of PLAN.md), filled when that job is done.
+        /// Opens request funds for the current policy.
         /// </summary>
-        private Task ExecuteRequestFundsCommand(object parameter)
+        private async Task ExecuteRequestFundsCommand(object parameter)
         {
-            return Task.CompletedTask;
+            if (Navigator.IsBusy) return;
+            await Navigator.NavigateTo(PageName.RequestFundsView);
         }
 
         /// <summary>
