@@ -3,6 +3,7 @@ using System.Net.Sockets;
 using System.Text;
 using System.Text.RegularExpressions;
 using Microsoft.AspNetCore.Builder;
+using PelveTra.DataAccess;
 using PelveTra.Host;
 using PelveTra.Utilities;
 using Xunit;
@@ -27,6 +28,7 @@ namespace PelveTra.Tests
         private readonly StringBuilder console = new();
         private string folder;
         private WebApplication server;
+        private string url;
 
         public PhoneHost Host { get; private set; }
 
@@ -34,7 +36,7 @@ namespace PelveTra.Tests
         {
             var listener = new TcpListener(IPAddress.Loopback, 0);
             listener.Start();
-            string url = $"http://127.0.0.1:{((IPEndPoint)listener.LocalEndpoint).Port}";
+            url = $"http://127.0.0.1:{((IPEndPoint)listener.LocalEndpoint).Port}";
             listener.Stop();
             folder = Path.Combine(Path.GetTempPath(), "pelvetra-app-" + Guid.NewGuid().ToString("N"));
             Console.SetOut(TextWriter.Synchronized(new StringWriter(console)));
@@ -59,8 +61,10 @@ namespace PelveTra.Tests
         /// <summary>Carries out the commands in turn and returns the screen after the last.</summary>
         public string Do(params string[] commands)
         {
-            // Unit tests may have pointed the services at a container of their own.
+            // Unit tests may have pointed the services at a container, a server and a database of their own.
             DependencyProvider.Instance.ServiceProvider = null;
+            Environment.SetEnvironmentVariable("PELVETRA_API_URL", url);
+            LocalDatabase.DatabasePath = null;
             string screen = null;
             foreach (string command in commands)
             {
@@ -88,6 +92,11 @@ namespace PelveTra.Tests
             if (Page == "FirstTimeLandingView")
             {
                 Do("tap Login");
+            }
+            // A fingerprint login that the login page offers (fingerprint login turned on) is declined.
+            if (PhoneHost.Loop.Invoke(() => Plugin.Fingerprint.CrossFingerprint.PendingRequest != null))
+            {
+                Do("finger no");
             }
             Do($"type Username {username}", $"type Password {password}", "tap Login");
             return Do($"type Enter Code {Passcode()}", "tap Confirm");
