@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
+using System.Globalization;
 using System.Linq;
 using System.Threading.Tasks;
 using System.Windows.Input;
@@ -230,47 +231,529 @@ namespace PelveTra.ViewModels
         #endregion Properties
 
         #region Overridable Methods
+        /// <summary>
+        /// Loads the policy flagged IsCurrentPolicy and fills the summary; the other tabs are
+        /// filled when they are first shown (PopulatePolicyTabData).
+        /// </summary>
+        public override async void Init(params object[] args)
+        {
+            try
+            {
+                base.Init(args);
+                PageHeaderLeftButton = "navigate_back_icon.png";
+                await EnsurePolicyLoaded();
+            }
+            catch (Exception ex)
+            {
+                Logger.LogError(ex);
+            }
+        }
+
         public override void OnAppearing()
         {
             base.OnAppearing();
             Navigator.CurrentPage = PageName.PolicyDetailsView;
+            AnalyticsService.LogScreenToGoogleAnalytics("Policy Details");
         }
         #endregion Overridable Methods
 
         #region Policy Details Methods
+        private const int RETIREMENT_AGE = 65;
+        private static readonly string[] loanTransactionTypes = { "Loan", "Loan Repayment" };
+        private Policy currentPolicy;
+        private Task policyLoadTask;
+        private readonly HashSet<string> loadedTabs = new HashSet<string>();
+        private List<Document> allPolicyDocuments;
+        private bool isFetchingTransactions;
+        private bool hasMoreTransactions = true;
+
         private ICommand interestCreditedCommand;
         public ICommand InterestCreditedCommand => interestCreditedCommand ??= new Command<object>(async (parameter) => await ExecuteInterestCreditedCommand(parameter));
 
         /// <summary>
-        /// Part of the screen's job (job 6 of PLAN.md), filled when that job is done.
+        /// The view opens the tabs while Init is still running, so both start the load through this.
         /// </summary>
-        private Task ExecuteInterestCreditedCommand(object parameter)
+        private Task EnsurePolicyLoaded() => policyLoadTask ??= LoadPolicy();
+
+        private async Task LoadPolicy()
         {
-            return Task.CompletedTask;
+            currentPolicy = BusinessFacade.Instance.CurrentCustomer?.PolicyList?.FirstOrDefault(item => item.IsCurrentPolicy);
+            if (currentPolicy == null)
+            {
+                return;
+            }
+
+            MelleliaGifLoading = true;
+            try
+            {
+                // The details and roles are fetched by the tasks started at sign-in.
+                var policyTasks = BusinessFacade.Instance.PolicyTasks;
+                var pending = new[] { currentPolicy.PolicyNumber, "PolicyRole" }
+                    .Select(key => policyTasks?.GetValueOrDefault(key)).Where(task => task != null && !task.IsCompleted).ToArray();
+                if (pending.Length > 0)
+                {
+                    await Task.Run(() => Task.WaitAll(pending));
+                }
+
+                PageHeader = "Policy Details";
+                PolicyNumber = currentPolicy.PolicyNumber;
+                ProductType = currentPolicy.ProductClass;
+                IsAnnuity = currentPolicy.IsAnnuity;
+                IsVariableAnnuity = currentPolicy.IsVariableAnnuity;
+                IsVariableUniversalLife = currentPolicy.IsVariableUniversalLife;
+                IsWholeLife = currentPolicy.IsWholeLife;
+                IsSPDAnnuity = currentPolicy.IsSPDAnnuity;
+
+                SetSummaryInfo();
+                SetAgentCardVisibility(PageName.PolicyDetailsView);
+                SetTPAAgentCardVisibility(PageName.PolicyDetailsView);
+                IsProductInfoVisible = !string.IsNullOrWhiteSpace(await ConfigurationHandler.GetProductContent(currentPolicy.ProductClass));
+                await SetLatestBillStatementLink();
+                await SetSummaryContextMenu();
+                await FetchProjections();
+            }
+            finally
+            {
+                MelleliaGifLoading = false;
+            }
         }
 
         /// <summary>
-        /// Part of the screen's job (job 6 of PLAN.md), filled when that job is done.
+        /// The summary card: the payment due (or contributions for an annuity), the returned
+        /// payment banner, termination and the value accordions.
         /// </summary>
-        public Task PopulatePolicyTabData(string tabTitle)
+        private void SetSummaryInfo()
         {
-            return Task.CompletedTask;
+            var details = currentPolicy.PolicyDetails;
+            IsPolicyInfoVisibile = true;
+
+            var dueDate = GetPaymentDueDate(currentPolicy);
+            var isPaidUp = !string.IsNullOrWhiteSpace(dueDate) && (dueDate.Trim().ToUpper() == "PAID UP" || dueDate == "99999999");
+            var netDue = PolicyManagerHandler.GetNetDue(currentPolicy);
+            var dueDays = PolicyManagerHandler.GetPaymentDueDays(dueDate);
+
+            IsTerminatedLayoutVisible = currentPolicy.IsInactive;
+            TerminatedDate = currentPolicy.LastPremiumDate.ToDateFormat();
+            IsPolicyFullyPaid = isPaidUp && !currentPolicy.IsInactive;
+
+            IsPaymentDueLayoutVisible = !IsAnnuity && !isPaidUp && !currentPolicy.IsInactive && netDue > 0 && !string.IsNullOrWhiteSpace(dueDate);
+            NextPaymentDueByText = IsPaymentDueLayoutVisible ? $"Payment due by {dueDate.ToDateFormat()}" : string.Empty;
+            NextPaymentDueAmount = netDue.ToAmountFormat();
+            IsOverDueLabelVisible = IsPaymentDueLayoutVisible && dueDays > 0;
+            OverDue = IsOverDueLabelVisible ? $"Your payment is {dueDays} day{(dueDays == 1 ? "" : "s")} overdue" : string.Empty;
+            AccessibilityNextPayment = $"{NextPaymentDueByText} {NextPaymentDueAmount}";
+            IsPaymentAllowed = !currentPolicy.IsInactive && !IsSPDAnnuity && !isPaidUp;
+            IsNotBilledMessageVisible = !IsAnnuity && !isPaidUp && !IsPaymentDueLayoutVisible && !currentPolicy.IsInactive;
+            NotBilledMessage = IsNotBilledMessageVisible ? "There is no payment due on this policy at this time." : string.Empty;
+
+            IsAnnuityContributionStackVisible = IsContributionSeparatorVisible = IsAnnuity;
+            ContributionFrequency = details?.ContributionFrequency;
+            IsContributionFrequencyVisible = IsAnnuity && !IsSPDAnnuity && !string.IsNullOrWhiteSpace(ContributionFrequency);
+            TotalContributionMade = (details?.ContributionAmount ?? currentPolicy.ContributionAmount).ToAmountFormat();
+
+            var returnedPayment = BusinessFacade.Instance.ReturnedPaymentInfoList?.FirstOrDefault(item => item.PolicyNumber == currentPolicy.PolicyNumber);
+            HasReturnedPayment = returnedPayment != null;
+            ReturnedPaymentType = returnedPayment?.PaymentTypeLegend?.ToUpper() == "LOAN" ? "Loan" : "Premium";
+
+            var summaryList = new List<object>();
+            void AddAccordian(string title, decimal value)
+            {
+                var description = GetSummaryDescription(title.ToLower());
+                summaryList.Add(new SummaryAccordian
+                {
+                    Title = title,
+                    Value = value.ToAmountFormat(),
+                    Description = new FormattedString { Spans = { GetRegularTextSpan(description, "#616365", 14) } },
+                    IsVisible = true,
+                    AccessibilityExpandCollapse = $"{title} {value.ToAmountFormat()}"
+                });
+            }
+            if (IsAnnuity)
+            {
+                AddAccordian("Accumulated Value", details?.AccumulatedValue ?? currentPolicy.AccumulatedCashValue);
+                AddAccordian("Surrender Value", currentPolicy.CashValue);
+            }
+            else
+            {
+                AddAccordian("Death Benefit", details?.NetDeathBenefit ?? currentPolicy.NetDeathBenefit);
+                if (!currentPolicy.IsTermLife)
+                {
+                    AddAccordian("Cash Value", currentPolicy.CashValue);
+                }
+            }
+            SummaryAccordianList = summaryList;
+            IsAccordianListVisible = summaryList.Count > 0 && !currentPolicy.IsInactive;
+
+            TotalOutstandingLoan = (details?.TotalLoanPayoff ?? 0).ToAmountFormat();
+            IsTotalLoanBalanceCardVisible = details?.TotalLoanPayoff > 0;
+        }
+
+        private string GetSummaryDescription(string key)
+        {
+            var tooltips = IsAnnuity ? Constants.UI.ANNUITIES_TOOLTIPS_INFO : Constants.UI.TERM_TOOLTIPS_INFO;
+            return tooltips.TryGetValue(key, out string description) ? description.Replace("See disclosure", "") : string.Empty;
         }
 
         /// <summary>
-        /// Part of the screen's job (job 6 of PLAN.md), filled when that job is done.
+        /// The link to the newest bill (life) or statement (annuity) of the policy's documents.
         /// </summary>
-        public Task OnContextMenuItemSelected(string menuItem)
+        private async Task SetLatestBillStatementLink()
         {
-            return Task.CompletedTask;
+            await FetchPolicyDocuments();
+            var documentType = IsAnnuity ? "Annual Statement" : "Bill";
+            IsViewLatestBillStatementLinkVisible = GetLatestDocument(documentType) != null;
+            ViewLatestBillStatementLinkText = IsAnnuity ? "View Latest Statement" : "View Latest Bill";
+        }
+
+        private Document GetLatestDocument(string documentType)
+        {
+            return allPolicyDocuments?.Where(doc => doc.DocumentType == documentType).OrderByDescending(doc => doc.DocumentDate.ToDate()).FirstOrDefault();
+        }
+
+        private async Task FetchPolicyDocuments()
+        {
+            if (allPolicyDocuments != null)
+            {
+                return;
+            }
+
+            var response = await PolicyManagerHandler.GetCorrespondenceDocs(currentPolicy);
+            if (response == null || !response.IsSuccess)
+            {
+                if (response?.ErrorMessage == SESSION_TIMEOUT)
+                {
+                    DisplayAuthenticationError = true;
+                }
+                return;
+            }
+
+            allPolicyDocuments = response.Result.Documents?.Where(item => item.PolicyNumber == currentPolicy.PolicyNumber)
+                .SelectMany(item => item.Docs ?? new List<Document>()).OrderByDescending(doc => doc.DocumentDate.ToDate()).ToList() ?? new List<Document>();
+            // A document stays new until it has been opened on this device.
+            allPolicyDocuments.ForEach(doc => doc.IsNewDocument = doc.IsNewDocument && doc.DocumentType != "EFT Letters" && !ConfigurationHandler.HasPolicyDocumentViewed(doc.DocumentID));
         }
 
         /// <summary>
-        /// Part of the screen's job (job 6 of PLAN.md), filled when that job is done.
+        /// The actions of the summary's context menu; each opens another job's page.
         /// </summary>
-        public Task FetchNextTransactionsHistoryRecordSet()
+        private async Task SetSummaryContextMenu()
         {
-            return Task.CompletedTask;
+            var menuItems = new List<string>();
+            if (currentPolicy.IsInactive || currentPolicy.IsNoInfo || currentPolicy.IsRestricted)
+            {
+                SummaryContextMenuItemList = menuItems;
+                HasSummaryContextMenu = false;
+                return;
+            }
+
+            if (IsPaymentAllowed)
+            {
+                menuItems.Add("Make a Payment");
+            }
+            if (FundAllocationsHandler.HasAllocations(currentPolicy) && await FundAllocationsHandler.IsEligibleForAllocationChange(currentPolicy))
+            {
+                menuItems.Add("Change Allocations");
+            }
+            if (currentPolicy.BusinessValidationFlag?.Trim().ToUpper() == "Y")
+            {
+                menuItems.Add("Change Beneficiaries");
+            }
+            if (await PolicyManagerHandler.IsEligibleForFundRequestBasedOnPolicyDetails(currentPolicy)
+                && (PolicyManagerHandler.IsEligibleForLoanBasedOnPolicyDetails(currentPolicy) || PolicyManagerHandler.IsEligibleForWithDrawalBasedOnPolicyDetails(currentPolicy)))
+            {
+                menuItems.Add("Request Funds");
+            }
+
+            SummaryContextMenuItemList = menuItems;
+            HasSummaryContextMenu = menuItems.Count > 0;
+        }
+
+        /// <summary>
+        /// The guaranteed lifetime income projections, for a policy with that rider.
+        /// </summary>
+        private async Task FetchProjections()
+        {
+            var riderDetail = PolicyManagerHandler.GetRiderDetailInfo(currentPolicy.PolicyDetails);
+            IsGLIRProjectionsVisible = riderDetail.IsGLIR && riderDetail.IsActive;
+            if (!IsGLIRProjectionsVisible)
+            {
+                return;
+            }
+
+            IsProjectionsLoading = true;
+            try
+            {
+                var response = await PolicyManagerHandler.GetProjectionsData(new ProjectionsRequest
+                {
+                    PolicyNumber = currentPolicy.PolicyNumber,
+                    CompanyCode = currentPolicy.CompanyCode,
+                    MonthlyIncome = currentPolicy.PolicyDetails.ContributionAmount,
+                    RetirementAge = RETIREMENT_AGE,
+                    PolicyIssueDate = currentPolicy.PolicyDetails.PolicyIssueDate,
+                    RBPlanCode = currentPolicy.PlanCode,
+                    PolicyIssueState = currentPolicy.PolicyIssueState
+                });
+                Projections = response?.IsSuccess == true ? response.Result : null;
+                IsGLIRProjectionsVisible = Projections != null;
+            }
+            finally
+            {
+                IsProjectionsLoading = false;
+            }
+        }
+
+        private async Task ExecuteInterestCreditedCommand(object parameter)
+        {
+            try
+            {
+                var startDate = DateTime.ParseExact(InterestCreditedStartDate, "dd MMM, yyyy", CultureInfo.InvariantCulture);
+                var endDate = DateTime.ParseExact(InterestCreditedEndDate, "dd MMM, yyyy", CultureInfo.InvariantCulture);
+                if (startDate > endDate)
+                {
+                    IsInterestCreditedAvailable = false;
+                    return;
+                }
+
+                var response = await FundAllocationsHandler.FetchInterestCreditedInformation(new InterestCreditedRequest
+                {
+                    PolicyNumber = currentPolicy.PolicyNumber,
+                    SystemCode = currentPolicy.SystemCode,
+                    StartDate = startDate.ToString("yyyyMMdd"),
+                    EndDate = endDate.ToString("yyyyMMdd")
+                });
+                IsInterestCreditedAvailable = response?.IsSuccess == true && response.Result != null;
+                if (!IsInterestCreditedAvailable)
+                {
+                    return;
+                }
+
+                InterestEarned = response.Result.TotalInterestEarnedPolicylevel.ToAmountFormat();
+                WeightedAverageCredit = $"{response.Result.CreditInterestpercentagePolicylevel:0.00}%";
+                IsWeightedAverageCreditVisible = !IsAnnuity;
+                InterestEarnedColumn = 0;
+                WeightedAverageCreditColumn = 1;
+                NextInterestCreditedDate = response.Result.NextInterestCreditedDate.ToDateFormat();
+                IsNextInterestCreditedDateVisible = !string.IsNullOrWhiteSpace(NextInterestCreditedDate);
+            }
+            catch (Exception ex)
+            {
+                IsInterestCreditedAvailable = false;
+                Logger.LogError(ex);
+            }
+        }
+
+        /// <summary>
+        /// Fills a tab the first time the carousel shows it.
+        /// </summary>
+        public async Task PopulatePolicyTabData(string tabTitle)
+        {
+            try
+            {
+                await EnsurePolicyLoaded();
+                if (currentPolicy == null || string.IsNullOrWhiteSpace(tabTitle) || !loadedTabs.Add(tabTitle))
+                {
+                    return;
+                }
+
+                switch (tabTitle)
+                {
+                    case "DETAILS":
+                        LoadDetailsTab();
+                        break;
+                    case "TRANSACTIONS":
+                        await LoadTransactionsTab();
+                        break;
+                    case "LOAN":
+                        await LoadLoansTab();
+                        break;
+                    case "ALLOCATIONS":
+                        await LoadAllocationsTab();
+                        break;
+                    case "BENEFICIARIES":
+                        LoadBeneficiariesTab();
+                        break;
+                    case "DOCUMENTS":
+                        await LoadDocumentsTab();
+                        break;
+                }
+            }
+            catch (Exception ex)
+            {
+                Logger.LogError(ex);
+            }
+        }
+
+        private void LoadDetailsTab()
+        {
+            DetailInfo = PolicyManagerHandler.GetCoverageDetails(currentPolicy);
+            AdditionalBenefitsCardImage = "expand_icon.png";
+            VariableProductCardImage = "expand_icon.png";
+            IsVariableProductFeaturesVisible = IsVariableAnnuity || IsVariableUniversalLife;
+        }
+
+        private async Task LoadTransactionsTab()
+        {
+            IsTransactionsLoading = true;
+            try
+            {
+                var bankMaster = await PaymentHandler.FetchBankMasterDetails();
+                CurrentTransactionsList = bankMaster?.IsSuccess == true
+                    ? PaymentHandler.GetPaymentsUnderProcessing(currentPolicy, bankMaster.Result)?.Cast<object>().ToList() ?? new List<object>()
+                    : new List<object>();
+                TransactionsList = new List<object>();
+                hasMoreTransactions = true;
+                await FetchNextTransactionsHistoryRecordSet();
+            }
+            finally
+            {
+                IsTransactionsLoading = false;
+                IsTransactionsAvailable = CurrentTransactionsList.HasValidItem() || TransactionsList.HasValidItem();
+            }
+        }
+
+        /// <summary>
+        /// The next page of the policy's transaction history, when the tab is scrolled to its end.
+        /// </summary>
+        public async Task FetchNextTransactionsHistoryRecordSet()
+        {
+            if (isFetchingTransactions || !hasMoreTransactions || currentPolicy == null || TransactionsList == null)
+            {
+                return;
+            }
+
+            isFetchingTransactions = true;
+            try
+            {
+                var response = await PaymentHandler.GetTransactionHistory(new TransactionFilter { PolicyNumber = currentPolicy.PolicyNumber }, TransactionsList.Count);
+                if (response == null || !response.IsSuccess || !response.Result.HasValidItem())
+                {
+                    hasMoreTransactions = false;
+                    if (response?.ErrorMessage == SESSION_TIMEOUT)
+                    {
+                        DisplayAuthenticationError = true;
+                    }
+                    return;
+                }
+
+                TransactionsList = TransactionsList.Concat(response.Result).ToList();
+                IsTransactionsAvailable = true;
+            }
+            catch (Exception ex)
+            {
+                Logger.LogError(ex);
+            }
+            finally
+            {
+                isFetchingTransactions = false;
+            }
+        }
+
+        private async Task LoadLoansTab()
+        {
+            var details = currentPolicy.PolicyDetails;
+            var loans = details?.LoansList ?? new List<Loan>();
+            IsInMECStatus = details?.MECAdditionalTaxFreePremiumLimit < 0;
+
+            // An annuity lists its loans; a life policy shows one loan balance.
+            LoansList = loans.Cast<object>().ToList();
+            IsLoansRepeaterViewVisible = IsAnnuity && loans.Count > 0;
+            IsLoanActive = !IsAnnuity && details?.LoanPayoff > 0;
+            LoanBalanceAmount = (details?.LoanPayoff ?? 0).ToAmountFormat();
+            LoanPayoff = (details?.TotalLoanPayoff ?? 0).ToAmountFormat();
+            LoanAccruedInterest = (details?.LoanAccruedInterest ?? 0).ToAmountFormat();
+            IsLoanAccruedInterestVisible = details?.LoanAccruedInterest > 0;
+            LoanInterestRate = loans.FirstOrDefault(loan => loan.IsActive)?.LoanIntrestRate.ToString();
+            IsLoanInterestRateVisible = !string.IsNullOrWhiteSpace(LoanInterestRate);
+            LoanInterestStatus = details?.LastLoanInterestStatus;
+            NextLoanInterestDueDate = details?.NextPaymentDate.ToDateFormat();
+            NextLoanInterestDueAmount = (details?.NextLoanInterestDueAmount ?? 0).ToAmountFormat();
+            IsTotalOutstandingLoanVisible = details?.TotalLoanPayoff > 0;
+
+            var loanTransactions = await PaymentHandler.GetLoanTransactionsList(currentPolicy.PolicyNumber, loanTransactionTypes);
+            LoanTransactionsList = loanTransactions?.Cast<object>().ToList() ?? new List<object>();
+            IsLoanTransactionsHistoryVisible = LoanTransactionsList.Count > 0;
+
+            IsEligibleForFunds = await PolicyManagerHandler.IsEligibleForFundRequestBasedOnPolicyDetails(currentPolicy);
+            IsEligibleForLoan = IsEligibleForFunds && PolicyManagerHandler.IsEligibleForLoanBasedOnPolicyDetails(currentPolicy);
+            IsEligibleForWithdrawal = IsEligibleForFunds && PolicyManagerHandler.IsEligibleForWithDrawalBasedOnPolicyDetails(currentPolicy);
+            IsIneligibleForLoanOrWithdrawal = IsEligibleForFunds && !IsEligibleForLoan && !IsEligibleForWithdrawal;
+            LoanOrWithdrawalIneligibleError = "This policy is not eligible for a loan or withdrawal online.";
+
+            var cashAvailable = details?.ValueAvailableForCashLoan ?? 0;
+            IsCashAvailableForFundRequest = cashAvailable > 0;
+            CashAvailableForLoan = cashAvailable.ToAmountFormat();
+            LoanAmountEligibility = (details?.MaxLoanableAmount ?? 0).ToAmountFormat();
+            WithdrawalAmountEligibility = cashAvailable.ToAmountFormat();
+            CashUnavaialbleError = new FormattedString
+            {
+                Spans =
+                {
+                    GetRegularTextSpan("There is no cash available for a loan or withdrawal on this policy. For questions, please call us at ", "#616365", 14),
+                    GetServicePhoneSpan(SERVICE_PHONE_NUMBER),
+                    GetRegularTextSpan(".", "#616365", 14)
+                }
+            };
+        }
+
+        private async Task LoadAllocationsTab()
+        {
+            IsAllocationsLoading = true;
+            try
+            {
+                var funds = FundAllocationsHandler.GetFundAllocationsList(currentPolicy) ?? new List<FundAllocationInfo>();
+                FundInfoList = funds.Cast<object>().ToList();
+                AllocationsChartData = FundAllocationsHandler.GetAllocationsChartData(new ObservableCollection<FundAllocationInfo>(funds));
+                TotalCash = (currentPolicy.PolicyDetails?.AccumulatedValue ?? currentPolicy.AccumulatedCashValue).ToAmountFormat();
+                ShowIndexStrategyDisclosure = currentPolicy.IsIndexUniversalLife;
+                CanChangeAllocations = await FundAllocationsHandler.IsEligibleForAllocationChange(currentPolicy);
+
+                // Interest credited over the last year until the dates are changed on the calendar.
+                InterestCreditedEndDate = DateTime.Today.ToDateString("dd MMM, yyyy");
+                InterestCreditedStartDate = DateTime.Today.AddYears(-1).ToDateString("dd MMM, yyyy");
+                await ExecuteInterestCreditedCommand(null);
+            }
+            finally
+            {
+                IsAllocationsLoading = false;
+            }
+        }
+
+        private void LoadBeneficiariesTab()
+        {
+            var beneficiaries = currentPolicy.BeneficiaryDetails ?? new List<Beneficiary>();
+            PrimaryBeneficiaryList = beneficiaries.Where(item => item.BeneficiaryType?.Trim().ToUpper() == "PRIMARY").Cast<object>().ToList();
+            ContingentBeneficiaryList = beneficiaries.Where(item => item.BeneficiaryType?.Trim().ToUpper() != "PRIMARY").Cast<object>().ToList();
+            IsContingentBeneficiaryListVisible = ContingentBeneficiaryList.Count > 0;
+        }
+
+        private async Task LoadDocumentsTab()
+        {
+            await FetchPolicyDocuments();
+            PolicyDocumentList = allPolicyDocuments?.ToList() ?? new List<Document>();
+            HasPolicyDocuments = PolicyDocumentList.Count > 0;
+            EmptyDataText = "No documents available";
+        }
+
+        /// <summary>
+        /// The summary's context menu: each action opens its page.
+        /// </summary>
+        public async Task OnContextMenuItemSelected(string menuItem)
+        {
+            switch (menuItem)
+            {
+                case "Make a Payment":
+                    await ExecuteMakePaymentCommand(null);
+                    break;
+                case "Change Allocations":
+                    await ExecuteChangeAllocationsCommand(null);
+                    break;
+                case "Change Beneficiaries":
+                    await ExecuteAddBeneficairyCommand(null);
+                    break;
+                case "Request Funds":
+                    await ExecuteRequestFundsCommand(null);
+                    break;
+            }
         }
         #endregion Policy Details Methods
 
@@ -311,92 +794,122 @@ namespace PelveTra.ViewModels
         /// </summary>
         public ICommand ViewDocumentCommand => viewDocumentCommand ??= new Command<object>(async (parameter) => await ExecuteViewDocumentCommand(parameter));
 
-        /// <summary>
-        /// Part of the screen's job (job 6 of PLAN.md), filled when that job is done.
-        /// </summary>
-        private Task ExecuteAddBeneficairyCommand(object parameter)
+        private async Task ExecuteAddBeneficairyCommand(object parameter)
         {
-            return Task.CompletedTask;
+            if (Navigator.IsBusy)
+            {
+                return;
+            }
+            await Navigator.NavigateTo(PageName.ChangeBeneficiariesView);
         }
 
-        /// <summary>
-        /// Part of the screen's job (job 6 of PLAN.md), filled when that job is done.
-        /// </summary>
         private Task ExecuteAdditionalBenefitsDetailsCommand(object parameter)
         {
+            IsAdditionalBenefitsDetailVisible = !IsAdditionalBenefitsDetailVisible;
+            AdditionalBenefitsCardImage = IsAdditionalBenefitsDetailVisible ? "collapse_icon.png" : "expand_icon.png";
             return Task.CompletedTask;
         }
 
-        /// <summary>
-        /// Part of the screen's job (job 6 of PLAN.md), filled when that job is done.
-        /// </summary>
-        private Task ExecuteChangeAllocationsCommand(object parameter)
+        private async Task ExecuteChangeAllocationsCommand(object parameter)
         {
-            return Task.CompletedTask;
+            if (Navigator.IsBusy)
+            {
+                return;
+            }
+            await Navigator.NavigateTo(PageName.ChangeAllocationsView);
         }
 
-        /// <summary>
-        /// Part of the screen's job (job 6 of PLAN.md), filled when that job is done.
-        /// </summary>
-        private Task ExecuteLoadFormsCommand(object parameter)
+        private async Task ExecuteLoadFormsCommand(object parameter)
         {
-            return Task.CompletedTask;
+            if (Navigator.IsBusy)
+            {
+                return;
+            }
+            await Navigator.NavigateTo(PageName.WebFormsView, "Forms");
         }
 
-        /// <summary>
-        /// Part of the screen's job (job 6 of PLAN.md), filled when that job is done.
-        /// </summary>
-        private Task ExecuteMakePaymentCommand(object parameter)
+        private async Task ExecuteMakePaymentCommand(object parameter)
         {
-            return Task.CompletedTask;
+            if (currentPolicy == null || Navigator.IsBusy)
+            {
+                return;
+            }
+
+            IsLoading = true;
+            try
+            {
+                var response = await PaymentHandler.GetPaymentInfoList();
+                var paymentInfo = response?.IsSuccess == true
+                    ? response.Result?.Where(p => p.PolicyNumber == currentPolicy.PolicyNumber).OrderBy(p => p.PaymentType == "PREMIUM DUE" ? 0 : 1).FirstOrDefault()
+                    : null;
+                if (paymentInfo == null)
+                {
+                    ErrorMessage = response?.ErrorMessage;
+                    DisplayError = true;
+                    return;
+                }
+
+                await Navigator.NavigateTo(PageName.ProcessPaymentView, paymentInfo, "make-payment");
+            }
+            catch (Exception ex)
+            {
+                Logger.LogError(ex);
+            }
+            finally
+            {
+                IsLoading = false;
+            }
         }
 
-        /// <summary>
-        /// Part of the screen's job (job 6 of PLAN.md), filled when that job is done.
-        /// </summary>
-        private Task ExecuteProductContentCommand(object parameter)
+        private async Task ExecuteProductContentCommand(object parameter)
         {
-            return Task.CompletedTask;
+            if (currentPolicy == null || Navigator.IsBusy)
+            {
+                return;
+            }
+            await Navigator.NavigateTo(PageName.ProductContentView, currentPolicy.ProductClass);
         }
 
-        /// <summary>
-        /// Part of the screen's job (job 6 of PLAN.md), filled when that job is done.
-        /// </summary>
-        private Task ExecuteRequestFundsCommand(object parameter)
+        private async Task ExecuteRequestFundsCommand(object parameter)
         {
-            return Task.CompletedTask;
+            if (Navigator.IsBusy)
+            {
+                return;
+            }
+            await Navigator.NavigateTo(PageName.RequestFundsView);
         }
 
-        /// <summary>
-        /// Part of the screen's job (job 6 of PLAN.md), filled when that job is done.
-        /// </summary>
-        private Task ExecuteSeeAllTransactionsCommand(object parameter)
+        private async Task ExecuteSeeAllTransactionsCommand(object parameter)
         {
-            return Task.CompletedTask;
+            if (Navigator.IsBusy)
+            {
+                return;
+            }
+            await Navigator.NavigateTo(PageName.PaymentsView);
         }
 
-        /// <summary>
-        /// Part of the screen's job (job 6 of PLAN.md), filled when that job is done.
-        /// </summary>
         private Task ExecuteVariableProductFeaturesCommand(object parameter)
         {
+            IsVariableProductDetailsVisible = !IsVariableProductDetailsVisible;
+            VariableProductCardImage = IsVariableProductDetailsVisible ? "collapse_icon.png" : "expand_icon.png";
             return Task.CompletedTask;
         }
 
-        /// <summary>
-        /// Part of the screen's job (job 6 of PLAN.md), filled when that job is done.
-        /// </summary>
-        private Task ExecuteViewLatestBillStatementCommand(object parameter)
+        private async Task ExecuteViewLatestBillStatementCommand(object parameter)
         {
-            return Task.CompletedTask;
+            await ExecuteViewDocumentCommand(GetLatestDocument(IsAnnuity ? "Annual Statement" : "Bill"));
         }
 
-        /// <summary>
-        /// Part of the screen's job (job 6 of PLAN.md), filled when that job is done.
-        /// </summary>
-        private Task ExecuteViewDocumentCommand(object parameter)
+        private async Task ExecuteViewDocumentCommand(object parameter)
         {
-            return Task.CompletedTask;
+            if (parameter is not Document document || Navigator.IsBusy)
+            {
+                return;
+            }
+
+            document.IsNewDocument = false;
+            PolicyDocumentList = PolicyDocumentList?.ToList();
+            await Navigator.NavigateTo(PageName.ShowPdfView, document.DocumentID, document.DocumentName);
         }
 
         #endregion Commands

@@ -841,7 +841,7 @@ public static class Program
             var body = await Body(context.Request);
             var record = store.UserPolicy(Me(context), Str(body, "PolicyNumber"));
             var birth = ParseDate((string?)record?["Insured"]?.FirstOrDefault()?["DateOfBirth"]);
-            var retirementAge = (int?)body["Retirementage"] ?? 0;
+            var retirementAge = (int?)((JObject)body).GetValue("RetirementAge", StringComparison.OrdinalIgnoreCase) ?? 0;
             if (record?["Details"] is not JObject details || birth is null)
             {
                 return Results.StatusCode(404);
