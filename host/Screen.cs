@@ -58,6 +58,7 @@ public static class Screen
             RadioButton radio => (radio.Content?.ToString(), $"({(radio.IsChecked ? "o" : " ")}) {radio.Content}"),
             Picker picker => (FieldName(picker), $"{{{FieldName(picker)}: {(picker.SelectedIndex >= 0 ? picker.Items[picker.SelectedIndex] : "")}}} options: {string.Join(" | ", picker.Items)}"),
             DatePicker date => (FieldName(date), $"{{{FieldName(date)}: {date.Date:yyyy-MM-dd}}}"),
+            WebView web when web.Source is UrlWebViewSource source => (source.Url, $"[web: {source.Url}]"),
             Image image when Tappable(image) != null => (FileName(image.Source), $"<{FileName(image.Source)}>"),
             _ => null,
         };
