@@ -51,6 +51,8 @@ public static class Screen
         (string Text, string Line)? shown = element switch
         {
             Entry or Editor or SearchBar => (FieldName(element), $"[{FieldName(element)}: {(element is Entry { IsPassword: true } entry ? new string('*', entry.Text?.Length ?? 0) : ((InputView)element).Text)}]"),
+            // A button without text (one laid over a custom field) goes by the field's name.
+            Button { Text: null or "" } button => (FieldName(button), $"( {FieldName(button)} ){(button.IsEnabled ? "" : " (disabled)")}"),
             Button button => (button.Text, $"( {button.Text} ){(button.IsEnabled ? "" : " (disabled)")}"),
             ImageButton button => (FileName(button.Source), $"( {FileName(button.Source)} )"),
             Switch toggle => (FieldName(toggle), $"[{(toggle.IsToggled ? "on" : "off")}] {FieldName(toggle)}"),

@@ -707,6 +707,11 @@ namespace PelveTra.ViewModels
                 ShowIndexStrategyDisclosure = currentPolicy.IsIndexUniversalLife;
                 CanChangeAllocations = await FundAllocationsHandler.IsEligibleForAllocationChange(currentPolicy);
 
+                // The calendar offers the days from the policy's issue to today.
+                var issueDate = currentPolicy.PolicyDetails?.PolicyIssueDate;
+                CalendarMinimumDate = string.IsNullOrWhiteSpace(issueDate) ? DateTime.Today.AddYears(-1) : issueDate.ToDate();
+                CalendarMaximumDate = DateTime.Today;
+
                 // Interest credited over the last year until the dates are changed on the calendar.
                 InterestCreditedEndDate = DateTime.Today.ToDateString("dd MMM, yyyy");
                 InterestCreditedStartDate = DateTime.Today.AddYears(-1).ToDateString("dd MMM, yyyy");
