@@ -5,6 +5,7 @@ using System.Globalization;
 using System.Linq;
 using System.Threading.Tasks;
 using System.Windows.Input;
+using CommunityToolkit.Mvvm.Messaging;
 using Microsoft.Maui.Controls;
 using Microsoft.Maui.Graphics;
 using PelveTra.Business;
@@ -242,6 +243,29 @@ namespace PelveTra.ViewModels
                 base.Init(args);
                 PageHeaderLeftButton = "navigate_back_icon.png";
                 await EnsurePolicyLoaded();
+
+                // A deep link to the policy's statements or bills opens the latest one.
+                await OpenDeepLinkDocument(args.HasValidItem(true) ? args[0] as string : null);
+                WeakReferenceMessenger.Default.Unregister<StringValueChangedMessage>(this);
+                WeakReferenceMessenger.Default.Register<StringValueChangedMessage>(this, async (r, m) =>
+                {
+                    if (m.Identifier != "statementsreload" && m.Identifier != "billsreload")
+                    {
+                        return;
+                    }
+
+                    var deepLink = m.Identifier.Replace("reload", "");
+                    if (m.Value == currentPolicy?.PolicyNumber)
+                    {
+                        await OpenDeepLinkDocument(deepLink);
+                    }
+                    else
+                    {
+                        // Another policy's page is opened from home, as its card would.
+                        await Navigator.NavigateBackToRootView();
+                        await ExecutePolicyCardCommand(m.Value, deepLink);
+                    }
+                });
             }
             catch (Exception ex)
             {
@@ -403,6 +427,14 @@ namespace PelveTra.ViewModels
             var documentType = IsAnnuity ? "Annual Statement" : "Bill";
             IsViewLatestBillStatementLinkVisible = GetLatestDocument(documentType) != null;
             ViewLatestBillStatementLinkText = IsAnnuity ? "View Latest Statement" : "View Latest Bill";
+        }
+
+        private async Task OpenDeepLinkDocument(string deepLink)
+        {
+            if (deepLink == "statements" || deepLink == "bills")
+            {
+                await ExecuteViewDocumentCommand(GetLatestDocument(deepLink == "bills" ? "Bill" : "Annual Statement"));
+            }
         }
 
         private Document GetLatestDocument(string documentType)
