@@ -5,7 +5,6 @@ using System.Globalization;
 using System.Linq;
 using System.Threading.Tasks;
 using System.Windows.Input;
-using CommunityToolkit.Mvvm.Messaging;
 using Microsoft.Maui.Controls;
 using Microsoft.Maui.Graphics;
 using PelveTra.Business;
@@ -243,29 +242,6 @@ namespace PelveTra.ViewModels
                 base.Init(args);
                 PageHeaderLeftButton = "navigate_back_icon.png";
                 await EnsurePolicyLoaded();
-
-                // A deep link to the policy's statements or bills opens the latest one.
-                await OpenDeepLinkDocument(args.HasValidItem(true) ? args[0] as string : null);
-                WeakReferenceMessenger.Default.Unregister<StringValueChangedMessage>(this);
-                WeakReferenceMessenger.Default.Register<StringValueChangedMessage>(this, async (r, m) =>
-                {
-                    if (m.Identifier != "statementsreload" && m.Identifier != "billsreload")
-                    {
-                        return;
-                    }
-
-                    var deepLink = m.Identifier.Replace("reload", "");
-                    if (m.Value == currentPolicy?.PolicyNumber)
-                    {
-                        await OpenDeepLinkDocument(deepLink);
-                    }
-                    else
-                    {
-                        // Another policy's page is opened from home, as its card would.
-                        await Navigator.NavigateBackToRootView();
-                        await ExecutePolicyCardCommand(m.Value, deepLink);
-                    }
-                });
             }
             catch (Exception ex)
             {
@@ -429,14 +405,6 @@ namespace PelveTra.ViewModels
             ViewLatestBillStatementLinkText = IsAnnuity ? "View Latest Statement" : "View Latest Bill";
         }
 
-        private async Task OpenDeepLinkDocument(string deepLink)
-        {
-            if (deepLink == "statements" || deepLink == "bills")
-            {
-                await ExecuteViewDocumentCommand(GetLatestDocument(deepLink == "bills" ? "Bill" : "Annual Statement"));
-            }
-        }
-
         private Document GetLatestDocument(string documentType)
         {
             return allPolicyDocuments?.Where(doc => doc.DocumentType == documentType).OrderByDescending(doc => doc.DocumentDate.ToDate()).FirstOrDefault();
@@ -482,7 +450,7 @@ namespace PelveTra.ViewModels
             {
                 menuItems.Add("Make a Payment");
             }
-            if (FundAllocationsHandler.HasAllocations(currentPolicy) && await FundAllocationsHandler.IsEligibleForAllocationChange(currentPolicy))
+            if (FundAllocationsHandler.HasAllocations(currentPolicy) && await IsAllocationChangeAllowed())
             {
                 menuItems.Add("Change Allocations");
             }
@@ -498,6 +466,17 @@ namespace PelveTra.ViewModels
 
             SummaryContextMenuItemList = menuItems;
             HasSummaryContextMenu = menuItems.Count > 0;
+        }
+
+        /// <summary>
+        /// An allocation change is offered when the policy is eligible; for an annuity on LSWVTG only
+        /// while the configuration enables annuity changes.
+        /// </summary>
+        private async Task<bool> IsAllocationChangeAllowed()
+        {
+            var configuration = await ConfigurationHandler.GetCustomerAppMasterConfiguration(false);
+            return currentPolicy.PolicyDetails != null && await FundAllocationsHandler.IsEligibleForAllocationChange(currentPolicy)
+                   && (currentPolicy.SystemCode?.Trim().ToUpper() != "LSWVTG" || configuration?.ChangeAllocationConfiguration?.IsAnnuityChangeAllocationsEnabled == true);
         }
 
         /// <summary>
@@ -737,7 +716,7 @@ namespace PelveTra.ViewModels
                 AllocationsChartData = FundAllocationsHandler.GetAllocationsChartData(new ObservableCollection<FundAllocationInfo>(funds));
                 TotalCash = (currentPolicy.PolicyDetails?.AccumulatedValue ?? currentPolicy.AccumulatedCashValue).ToAmountFormat();
                 ShowIndexStrategyDisclosure = currentPolicy.IsIndexUniversalLife;
-                CanChangeAllocations = await FundAllocationsHandler.IsEligibleForAllocationChange(currentPolicy);
+                CanChangeAllocations = await IsAllocationChangeAllowed();
 
                 // The calendar offers the days from the policy's issue to today.
                 var issueDate = currentPolicy.PolicyDetails?.PolicyIssueDate;

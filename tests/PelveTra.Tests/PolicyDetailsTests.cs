@@ -13,10 +13,9 @@ namespace PelveTra.Tests
         [Fact]
         public void ALifePolicyShowsItsTabsAndSummaryAndADocumentOpensAsAPdf()
         {
-            app.SignIn("jdoe", "Welcome1!");
             try
             {
-                ToHome("John A Doe");
+                SignInToHome("jdoe", "John A Doe");
                 string screen = app.Do("tap Policy #L1000001");
 
                 Assert.Equal("PolicyDetailsView", app.Page);
@@ -44,17 +43,16 @@ namespace PelveTra.Tests
             }
             finally
             {
-                app.Do("tap image", "tap Logout");
+                InboxTests.LogOut(app);
             }
         }
 
         [Fact]
         public void AnAnnuityWithAnIncomeRiderShowsItsProjections()
         {
-            app.SignIn("msmith", "Welcome1!");
             try
             {
-                ToHome("Mary K Smith");
+                SignInToHome("msmith", "Mary K Smith");
                 string screen = app.Do("tap Policy #A1000003");
 
                 var policyDetails = app.ViewModel<PolicyDetailsViewModel>();
@@ -66,39 +64,19 @@ namespace PelveTra.Tests
             }
             finally
             {
-                app.Do("tap image", "tap Logout");
+                InboxTests.LogOut(app);
             }
         }
 
         /// <summary>
-        /// From after the passcode to the home page: the contact check, the welcome setup of a first
-        /// sign-in on this phone, the account choice.
+        /// Signs in (past the welcome setup) to the home page of the account.
         /// </summary>
-        private void ToHome(string account)
+        private void SignInToHome(string username, string account)
         {
-            for (int i = 0; i < 15 && app.Page != "HomeView"; i++)
+            InboxTests.SignInPastWelcome(app, username);
+            if (app.Page == "ChooseAccountView")
             {
-                string screen = app.Do("");
-                if (screen.Contains("--- ContactVerificationPopup ---"))
-                {
-                    app.Do("tap Confirm");
-                }
-                else if (screen.Contains("--- MFAPopup ---"))
-                {
-                    app.Do($"type Enter Code {app.Passcode()}", "tap Confirm");
-                }
-                else if (app.Page == "ChooseAccountView")
-                {
-                    app.Do($"tap {account}");
-                }
-                else if (app.Page == "WelcomeSetupView")
-                {
-                    app.Do(screen.Contains("<Get Started>") ? "tap Get Started"
-                        : screen.Contains("<checkbox_unchecked>") ? "tap checkbox_unchecked"
-                        : screen.Contains("( Agree )") ? "tap Agree"
-                        : screen.Contains("( Continue )") ? "tap Continue"
-                        : "tap Finish");
-                }
+                app.Do($"tap {account}");
             }
             Assert.Equal("HomeView", app.Page);
         }
