@@ -122,6 +122,14 @@ namespace PelveTra.ViewModels
         private string weightedAverageCredit;
         private int weightedAverageCreditColumn;
         private string withdrawalAmountEligibility;
+        private const int RETIREMENT_AGE = 65;
+        private static readonly string[] loanTransactionTypes = { "Loan", "Loan Repayment" };
+        private Policy currentPolicy;
+        private Task policyLoadTask;
+        private readonly HashSet<string> loadedTabs = new HashSet<string>();
+        private List<Document> allPolicyDocuments;
+        private bool isFetchingTransactions;
+        private bool hasMoreTransactions = true;
         #endregion Private Members
 
         #region Properties
@@ -258,15 +266,6 @@ namespace PelveTra.ViewModels
         #endregion Overridable Methods
 
         #region Policy Details Methods
-        private const int RETIREMENT_AGE = 65;
-        private static readonly string[] loanTransactionTypes = { "Loan", "Loan Repayment" };
-        private Policy currentPolicy;
-        private Task policyLoadTask;
-        private readonly HashSet<string> loadedTabs = new HashSet<string>();
-        private List<Document> allPolicyDocuments;
-        private bool isFetchingTransactions;
-        private bool hasMoreTransactions = true;
-
         private ICommand interestCreditedCommand;
         public ICommand InterestCreditedCommand => interestCreditedCommand ??= new Command<object>(async (parameter) => await ExecuteInterestCreditedCommand(parameter));
 
@@ -663,7 +662,6 @@ namespace PelveTra.ViewModels
         {
             var details = currentPolicy.PolicyDetails;
             var loans = details?.LoansList ?? new List<Loan>();
-            IsInMECStatus = details?.MECAdditionalTaxFreePremiumLimit < 0;
 
             // An annuity lists its loans; a life policy shows one loan balance.
             LoansList = loans.Cast<object>().ToList();
