@@ -51,6 +51,8 @@ public static class Screen
         (string Text, string Line)? shown = element switch
         {
             Entry or Editor or SearchBar => (FieldName(element), $"[{FieldName(element)}: {(element is Entry { IsPassword: true } entry ? new string('*', entry.Text?.Length ?? 0) : ((InputView)element).Text)}]"),
+            // A button without text (one laid over a custom field) goes by the field's name.
+            Button { Text: null or "" } button => (FieldName(button), $"( {FieldName(button)} ){(button.IsEnabled ? "" : " (disabled)")}"),
             Button button => (button.Text, $"( {button.Text} ){(button.IsEnabled ? "" : " (disabled)")}"),
             ImageButton button => (FileName(button.Source), $"( {FileName(button.Source)} )"),
             Switch toggle => (SwitchName(toggle, items), $"[{(toggle.IsToggled ? "on" : "off")}] {SwitchName(toggle, items)}"),
@@ -58,6 +60,7 @@ public static class Screen
             RadioButton radio => (radio.Content?.ToString(), $"({(radio.IsChecked ? "o" : " ")}) {radio.Content}"),
             Picker picker => (FieldName(picker), $"{{{FieldName(picker)}: {(picker.SelectedIndex >= 0 ? picker.Items[picker.SelectedIndex] : "")}}} options: {string.Join(" | ", picker.Items)}"),
             DatePicker date => (FieldName(date), $"{{{FieldName(date)}: {date.Date:yyyy-MM-dd}}}"),
+            WebView web when web.Source is UrlWebViewSource source => (source.Url, $"[web: {source.Url}]"),
             Image image when Tappable(image) != null => (FileName(image.Source), $"<{FileName(image.Source)}>"),
             _ => null,
         };
