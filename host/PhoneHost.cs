@@ -1,6 +1,7 @@
 // The phone's stand-in: starts the app as MAUI's platform does (the built app, its application
 // and window, their handlers and lifecycle), holds the dialogs that DisplayAlert hands to the
 // platform, and carries out a person's commands: tap, type, back, sleep, link, finger.
+using System.Diagnostics;
 using System.Globalization;
 using System.Text;
 using Microsoft.Extensions.DependencyInjection;
@@ -59,6 +60,7 @@ public sealed class PhoneHost : IPlatformApplication
     /// </summary>
     public PhoneHost Start()
     {
+        DiagnosticListener.AllListeners.Subscribe(new NetworkActivity());
         Loop.Crashed = e => Report("crash: " + e);
         Loop.Settled = OnSettled;
         Loop.Start();
@@ -126,10 +128,10 @@ public sealed class PhoneHost : IPlatformApplication
                 });
                 if (answer == "quit") return answer;
                 if (answer != null) Report(answer);
-                // Settled, and no loading indicator left on the screen (or 20 s passed).
+                // Settled, no request on the network and no loading indicator left on the screen (or 20 s passed).
                 var end = DateTime.UtcNow.AddSeconds(20);
                 Loop.WaitIdle(end - DateTime.UtcNow);
-                while (DateTime.UtcNow < end && Loop.Invoke(() => TopPage != null && Screen.Read(TopPage).Any(i => i.Line == Screen.LOADING)))
+                while (DateTime.UtcNow < end && (NetworkActivity.InFlight > 0 || Loop.Invoke(() => TopPage != null && Screen.Read(TopPage).Any(i => i.Line == Screen.LOADING))))
                 {
                     Thread.Sleep(50);
                     Loop.WaitIdle(end - DateTime.UtcNow);
@@ -298,4 +300,29 @@ public sealed class PhoneHost : IPlatformApplication
     }
 
     #endregion
+}
+
+/// <summary>
+/// The phone's network activity: the app's HTTP requests in flight, from HttpClient's diagnostic events.
+/// </summary>
+internal sealed class NetworkActivity : IObserver<DiagnosticListener>, IObserver<KeyValuePair<string, object>>
+{
+    private static int inFlight;
+
+    public static int InFlight => Volatile.Read(ref inFlight);
+
+    public void OnNext(DiagnosticListener listener)
+    {
+        if (listener.Name == "HttpHandlerDiagnosticListener") listener.Subscribe(this);
+    }
+
+    public void OnNext(KeyValuePair<string, object> value)
+    {
+        if (value.Key == "System.Net.Http.HttpRequestOut.Start") Interlocked.Increment(ref inFlight);
+        else if (value.Key == "System.Net.Http.HttpRequestOut.Stop") Interlocked.Decrement(ref inFlight);
+    }
+
+    public void OnCompleted() { }
+
+    public void OnError(Exception error) { }
 }
