@@ -159,9 +159,11 @@ public static class Screen
                 }
             }
         }
-        // A switch or check box with no name of its own is read by the label before it.
+        // A switch or check box with no name of its own is read by the label before it, else by
+        // the label after it.
         if (names.Count == 0 && element is Switch or CheckBox && element.Parent is Layout layout
-            && layout.Children.TakeWhile(child => child != element).OfType<Label>().LastOrDefault()?.Text is { Length: > 0 } label)
+            && (layout.Children.TakeWhile(child => child != element).OfType<Label>().LastOrDefault()
+                ?? layout.Children.SkipWhile(child => child != element).OfType<Label>().FirstOrDefault())?.Text is { Length: > 0 } label)
         {
             names.Add(label);
         }
@@ -187,6 +189,10 @@ public static class Screen
         }
         return null;
     }
+
+    /// <summary>Whether touching an item does something: a control, a span or a view with a tap gesture.</summary>
+    public static bool CanTap(ScreenItem item) =>
+        item.Element is Button or ImageButton or Switch or CheckBox or RadioButton or Span || Tappable(item.Element) != null;
 
     /// <summary>
     /// Touches an item: clicks a button, toggles a switch, or sends the tap of the nearest tap

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 using System.Windows.Input;
 using Microsoft.Maui.Controls;
@@ -16,6 +17,12 @@ namespace PelveTra.ViewModels
     /// </summary>
     public class SendEmailViewModel : BaseViewModel
     {
+        #region Constants
+        // The kinds of message the e-mail service takes (SendEmailRequest.Type).
+        private const int MESSAGE_EMAIL_TYPE = 1;
+        private const int FEEDBACK_EMAIL_TYPE = 2;
+        #endregion Constants
+
         #region Private Members
         private string fromEmail;
         private string fromEmailError;
@@ -59,11 +66,74 @@ namespace PelveTra.ViewModels
         public ICommand SendCommand => sendCommand ??= new Command<object>(async (parameter) => await ExecuteSendCommand(parameter));
 
         /// <summary>
-        /// Part of the screen's job (job 12 of PLAN.md), filled when that job is done.
+        /// Checks the reply address and the message, then sends them to customer service (a
+        /// feedback when the page was opened as "Share Feedback"); the sent alert goes back when
+        /// closed.
         /// </summary>
-        private Task ExecuteSendCommand(object parameter)
+        private async Task ExecuteSendCommand(object parameter)
         {
-            return Task.CompletedTask;
+            if (Navigator.IsBusy)
+            {
+                return;
+            }
+
+            FromEmailError = !string.IsNullOrWhiteSpace(FromEmail) && Regex.IsMatch(FromEmail.Trim(), @"^([\w\.\-]+)@([\w\-]+)((\.(\w){2,3})+)$")
+                ? string.Empty : "Please enter a valid Email ID";
+            MessageError = string.IsNullOrWhiteSpace(Message) ? "Please enter your message" : string.Empty;
+            if (!string.IsNullOrEmpty(FromEmailError) || !string.IsNullOrEmpty(MessageError) || !IsNetworkAvailable(true))
+            {
+                return;
+            }
+
+            AnalyticsService.LogEventsToGoogleAnalytics("Send", PageHeader, PageHeader + " - Send");
+            Navigator.IsBusy = IsLoading = true;
+            try
+            {
+                var request = new SendEmailRequest
+                {
+                    CustomerId = BusinessFacade.Instance.CurrentCustomer?.PartyId,
+                    PolicyNumber = SelectedPolicyNumber ?? string.Empty,
+                    Type = PageHeader == "Share Feedback" ? FEEDBACK_EMAIL_TYPE : MESSAGE_EMAIL_TYPE,
+                    FromMailAddress = FromEmail.Trim(),
+                    MailMessage = Message.Trim()
+                };
+                var response = await CustomerManagerHandler.SendEmail(request);
+                if (response == null || !response.IsSuccess)
+                {
+                    if (response?.ErrorMessage == SESSION_TIMEOUT)
+                    {
+                        DisplayAuthenticationError = true;
+                    }
+                    else
+                    {
+                        ErrorMessage = response?.ErrorMessage;
+                        DisplayError = true;
+                    }
+                    return;
+                }
+
+                Message = string.Empty;
+                DisplayAlertPopup("tick_large.png", "Message Sent", "Thank you. Our customer service will reply to your e-mail address.", true);
+            }
+            catch (Exception ex)
+            {
+                Logger.LogError(ex);
+            }
+            finally
+            {
+                Navigator.IsBusy = IsLoading = false;
+            }
+        }
+
+        /// <summary>
+        /// The only alert here says the message was sent: closing it goes back.
+        /// </summary>
+        protected override async void ExecuteCloseAlertPopupCommand()
+        {
+            base.ExecuteCloseAlertPopupCommand();
+            if (Navigator.IsBusy) return;
+            var task = Navigator.NavigateBack();
+            if (task != null) await task;
         }
 
         private ICommand cancelCommand;

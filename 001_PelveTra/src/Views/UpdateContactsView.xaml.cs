@@ -49,7 +49,8 @@ public partial class UpdateContactsView : LoggedInBaseView
 
   private void OnPhoneEntryTextChanged(object sender, TextChangedEventArgs e)
   {
-    if (sender is not Controls.CustomEntry entry)
+    // A null value (the bound contact is missing) has nothing to format.
+    if (sender is not Controls.CustomEntry { EntryText: not null } entry)
       return;
 
     // Setting EntryText raises this handler again. It settles because the formatting gives the
@@ -87,7 +88,7 @@ public partial class UpdateContactsView : LoggedInBaseView
 
     // Any edit clears the zip error until the view model sets a new one.
     entry.ErrorText = string.Empty;
-    string value = e.NewTextValue;
+    string value = e.NewTextValue ?? string.Empty;
 
     // Input longer than five characters is cut to its first five.
     if (value.Length > 5)
