@@ -286,7 +286,7 @@ public class PreferencesViewModel : BaseViewModel
         }
 
         // The backing field is set directly, without raising a change, and records the loaded
-        // value. OnDisappearing compares it with IsGoGreen to detect a user change.
+        // value (later the saved one). OnDisappearing compares it with IsGoGreen to detect a user change.
         this.currentPaperlessPref  = IsGoGreen = paperlessPreference.Result.PaperLess;
         this.SwitchThumbColor = Color.FromArgb(IsGoGreen ? "#3D9B35" : "#F1F1F1");
 
@@ -363,6 +363,8 @@ public class PreferencesViewModel : BaseViewModel
         {
             // Not awaited, so the page closes without waiting for the update to finish.
             CustomerManagerHandler.UpdatePaperlessPreference(IsGoGreen);
+            // The saved value is now the one to compare with, so a later change back is saved too.
+            this.currentPaperlessPref = IsGoGreen;
             if (IsGoGreen)
             {
                 //user has selected the Paperless pref
