@@ -256,10 +256,8 @@ namespace PelveTra.ViewModels
                     {
                         customer.Contacts.RemoveAll(c => c.ContactType != null && c.ContactType.ToUpper().Contains(change.ContactType));
                         customer.Contacts.Add(change);
+                        savedContacts[Array.IndexOf(contactTypes, change.ContactType)] = change.ContactInfo;
                     }
-                    savedContacts[1] = contacts[1];
-                    savedContacts[2] = contacts[2];
-                    savedContacts[3] = contacts[3];
                 }
 
                 if (isAddressModified)
