@@ -3,6 +3,7 @@ using System.Net.Sockets;
 using System.Text;
 using System.Text.RegularExpressions;
 using Microsoft.AspNetCore.Builder;
+using PelveTra.DataAccess;
 using PelveTra.Host;
 using PelveTra.Utilities;
 using Xunit;
@@ -43,6 +44,7 @@ namespace PelveTra.Tests
             await server.StartAsync();
             Environment.SetEnvironmentVariable("PELVETRA_API_URL", url);
             DependencyProvider.Instance.ServiceProvider = null;
+            LocalDatabase.DatabasePath = null;
             Host = new PhoneHost { Home = Path.Combine(folder, "phone") }.Start();
             Host.WaitForPage(TimeSpan.FromSeconds(60), "FirstTimeLandingView", "LoginView");
         }
@@ -60,9 +62,10 @@ namespace PelveTra.Tests
         /// <summary>Carries out the commands in turn and returns the screen after the last.</summary>
         public string Do(params string[] commands)
         {
-            // Unit tests may have pointed the services at a container and a server of their own.
+            // Unit tests may have pointed the services at a container, a server and a database of their own.
             DependencyProvider.Instance.ServiceProvider = null;
             Environment.SetEnvironmentVariable("PELVETRA_API_URL", url);
+            LocalDatabase.DatabasePath = null;
             string screen = null;
             foreach (string command in commands)
             {
@@ -90,6 +93,11 @@ namespace PelveTra.Tests
             if (Page == "FirstTimeLandingView")
             {
                 Do("tap Login");
+            }
+            // A fingerprint login that the login page offers (fingerprint login turned on) is declined.
+            if (PhoneHost.Loop.Invoke(() => Plugin.Fingerprint.CrossFingerprint.PendingRequest != null))
+            {
+                Do("finger no");
             }
             Do($"type Username {username}", $"type Password {password}", "tap Login");
             return Do($"type Enter Code {Passcode()}", "tap Confirm");
