@@ -197,11 +197,7 @@ public sealed class PhoneHost : IPlatformApplication
 
     /// <summary>
     /// Taps an alert's button, else the last item on the screen with that text (overlays come
-<<<<<<< HEAD
-    /// last; one that can be touched before one that can't), else the last whose text holds it.
-=======
     /// last; one that can be touched before a plain label), else the last whose text holds it.
->>>>>>> main
     /// </summary>
     private string Tap(string text)
     {
@@ -215,13 +211,8 @@ public sealed class PhoneHost : IPlatformApplication
             return null;
         }
         var items = Screen.Read(TopPage).Where(i => !string.IsNullOrEmpty(i.Text) && i.Element is not InputView).ToList();
-<<<<<<< HEAD
-        var item = items.LastOrDefault(i => string.Equals(i.Text.Trim(), text, StringComparison.OrdinalIgnoreCase) && Screen.CanTap(i))
-            ?? items.LastOrDefault(i => string.Equals(i.Text.Trim(), text, StringComparison.OrdinalIgnoreCase))
-=======
         var exact = items.Where(i => string.Equals(i.Text.Trim(), text, StringComparison.OrdinalIgnoreCase)).ToList();
         var item = exact.LastOrDefault(Screen.Touchable) ?? exact.LastOrDefault()
->>>>>>> main
             ?? items.LastOrDefault(i => i.Text.Contains(text, StringComparison.OrdinalIgnoreCase));
         return item == null ? "nothing to tap: " + text : Screen.Tap(item);
     }

@@ -203,10 +203,6 @@ public static class Screen
         return null;
     }
 
-    /// <summary>Whether touching an item does something: a control, a span or a view with a tap gesture.</summary>
-    public static bool CanTap(ScreenItem item) =>
-        item.Element is Button or ImageButton or Switch or CheckBox or RadioButton or Span || Tappable(item.Element) != null;
-
     /// <summary>
     /// Touches an item: clicks a button, toggles a switch, or sends the tap of the nearest tap
     /// gesture (a span's own first), or selects a list item.
