@@ -162,9 +162,11 @@ public static class Screen
                 }
             }
         }
-        // A switch or check box with no name of its own is read by the label before it.
+        // A switch or check box with no name of its own is read by the label before it, else by
+        // the label after it.
         if (names.Count == 0 && element is Switch or CheckBox && element.Parent is Layout layout
-            && layout.Children.TakeWhile(child => child != element).OfType<Label>().LastOrDefault()?.Text is { Length: > 0 } label)
+            && (layout.Children.TakeWhile(child => child != element).OfType<Label>().LastOrDefault()
+                ?? layout.Children.SkipWhile(child => child != element).OfType<Label>().FirstOrDefault())?.Text is { Length: > 0 } label)
         {
             names.Add(label);
         }
