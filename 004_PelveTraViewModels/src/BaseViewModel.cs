@@ -1213,7 +1213,13 @@ namespace PelveTra.ViewModels
         /// The header's left button goes back one page; multi-step pages override it to go back
         /// one step.
         /// </summary>
-        protected virtual async Task ExecuteLeftNavigationCommand()
+        protected virtual Task ExecuteLeftNavigationCommand() => NavigateBackWhenIdle();
+
+        /// <summary>
+        /// Goes back one page unless a navigation or request is under way; the back and cancel
+        /// buttons of the pages share it.
+        /// </summary>
+        protected async Task NavigateBackWhenIdle()
         {
             if (Navigator.IsBusy)
             {

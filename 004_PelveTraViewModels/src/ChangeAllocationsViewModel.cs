@@ -382,12 +382,7 @@ namespace PelveTra.ViewModels
         public ICommand FaveRiderSelectCommand => faveRiderSelectCommand ??= new Command<object>(async (parameter) => await ExecuteFaveRiderSelectCommand(parameter));
 
         private ICommand selfServiceCancelCommand;
-        public ICommand SelfServiceCancelCommand => selfServiceCancelCommand ??= new Command(async () =>
-        {
-            if (Navigator.IsBusy) return;
-            var task = Navigator.NavigateBack();
-            if (task != null) await task;
-        });
+        public ICommand SelfServiceCancelCommand => selfServiceCancelCommand ??= new Command(async () => await NavigateBackWhenIdle());
 
         private ICommand step1ContinueCommand;
         public ICommand Step1ContinueCommand => step1ContinueCommand ??= new Command<object>(async (parameter) => await ExecuteStep1ContinueCommand(parameter));

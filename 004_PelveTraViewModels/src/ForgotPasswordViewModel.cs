@@ -93,12 +93,7 @@ namespace PelveTra.ViewModels
         }
 
         private ICommand cancelCommand;
-        public ICommand CancelCommand => cancelCommand ??= new Command(async () =>
-        {
-            if (Navigator.IsBusy) return;
-            var task = Navigator.NavigateBack();
-            if (task != null) await task;
-        });
+        public ICommand CancelCommand => cancelCommand ??= new Command(async () => await NavigateBackWhenIdle());
         #endregion Commands
     }
 }

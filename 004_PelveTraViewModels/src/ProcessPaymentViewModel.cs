@@ -454,12 +454,7 @@ namespace PelveTra.ViewModels
         public ICommand BankErrorContinueCommand => bankErrorContinueCommand ??= new Command<object>(async (parameter) => await ExecuteBankErrorContinueCommand(parameter));
 
         private ICommand cancelCommand;
-        public ICommand CancelCommand => cancelCommand ??= new Command(async () =>
-        {
-            if (Navigator.IsBusy) return;
-            var task = Navigator.NavigateBack();
-            if (task != null) await task;
-        });
+        public ICommand CancelCommand => cancelCommand ??= new Command(async () => await NavigateBackWhenIdle());
 
         private ICommand closeBankErrorPopupCommand;
         public ICommand CloseBankErrorPopupCommand => closeBankErrorPopupCommand ??= new Command<object>(async (parameter) => await ExecuteCloseBankErrorPopupCommand(parameter));

@@ -64,12 +64,7 @@ namespace PelveTra.ViewModels
 
         #region Commands
         private ICommand cancelCommand;
-        public ICommand CancelCommand => cancelCommand ??= new Command(async () =>
-        {
-            if (Navigator.IsBusy) return;
-            var task = Navigator.NavigateBack();
-            if (task != null) await task;
-        });
+        public ICommand CancelCommand => cancelCommand ??= new Command(async () => await NavigateBackWhenIdle());
 
         private ICommand nextCommand;
         public ICommand NextCommand => nextCommand ??= new Command<object>(async (parameter) => await ExecuteNextCommand(parameter));

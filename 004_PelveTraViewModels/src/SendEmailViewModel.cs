@@ -131,18 +131,11 @@ namespace PelveTra.ViewModels
         protected override async void ExecuteCloseAlertPopupCommand()
         {
             base.ExecuteCloseAlertPopupCommand();
-            if (Navigator.IsBusy) return;
-            var task = Navigator.NavigateBack();
-            if (task != null) await task;
+            await NavigateBackWhenIdle();
         }
 
         private ICommand cancelCommand;
-        public ICommand CancelCommand => cancelCommand ??= new Command(async () =>
-        {
-            if (Navigator.IsBusy) return;
-            var task = Navigator.NavigateBack();
-            if (task != null) await task;
-        });
+        public ICommand CancelCommand => cancelCommand ??= new Command(async () => await NavigateBackWhenIdle());
         #endregion Commands
     }
 }

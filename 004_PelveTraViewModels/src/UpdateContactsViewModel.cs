@@ -191,12 +191,7 @@ namespace PelveTra.ViewModels
 
         #region Commands
         private ICommand cancelCommand;
-        public ICommand CancelCommand => cancelCommand ??= new Command(async () =>
-        {
-            if (Navigator.IsBusy) return;
-            var task = Navigator.NavigateBack();
-            if (task != null) await task;
-        });
+        public ICommand CancelCommand => cancelCommand ??= new Command(async () => await NavigateBackWhenIdle());
 
         private ICommand updateCommand;
         public ICommand UpdateCommand => updateCommand ??= new Command<object>(async (parameter) => await ExecuteUpdateCommand(parameter));
