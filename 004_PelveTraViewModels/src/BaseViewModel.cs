@@ -1132,7 +1132,7 @@ namespace PelveTra.ViewModels
         {
             try
             {
-                IsValidEmail = !string.IsNullOrWhiteSpace(email) && System.Text.RegularExpressions.Regex.IsMatch(email.Trim(), @"^([\w\.\-]+)@([\w\-]+)((\.(\w){2,3})+)$");
+                IsValidEmail = IsEmailAddress(email);
                 IsEmailAvailableForRegistration = false;
                 if (!IsValidEmail)
                 {
@@ -1149,6 +1149,14 @@ namespace PelveTra.ViewModels
         }
 
         /// <summary>
+        /// An address of the form the app takes (name@domain.tld); blank is not one.
+        /// </summary>
+        protected static bool IsEmailAddress(string email)
+        {
+            return !string.IsNullOrWhiteSpace(email) && System.Text.RegularExpressions.Regex.IsMatch(email.Trim(), @"^([\w\.\-]+)@([\w\-]+)((\.(\w){2,3})+)$");
+        }
+
+        /// <summary>
         /// The error of an e-mail address to register with, blank when it is valid and free; the
         /// registration service is asked again when the field's own check has not passed.
         /// </summary>
@@ -1159,7 +1167,7 @@ namespace PelveTra.ViewModels
                 return "Please enter your Email Address";
             }
 
-            IsValidEmail = System.Text.RegularExpressions.Regex.IsMatch(email.Trim(), @"^([\w\.\-]+)@([\w\-]+)((\.(\w){2,3})+)$");
+            IsValidEmail = IsEmailAddress(email);
             if (!IsValidEmail)
             {
                 return "Please enter a valid Email Address";

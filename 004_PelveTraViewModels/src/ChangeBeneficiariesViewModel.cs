@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
-using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 using System.Windows.Input;
 using Microsoft.Maui.Controls;
@@ -498,7 +497,7 @@ namespace PelveTra.ViewModels
         /// </summary>
         private Task ExecuteAuthorizingStepContinueCommand(object parameter)
         {
-            EmailError = string.IsNullOrWhiteSpace(Email) || !Regex.IsMatch(Email.Trim(), @"^([\w\.\-]+)@([\w\-]+)((\.(\w){2,3})+)$") ? "Please enter a valid Email ID" : string.Empty;
+            EmailError = !IsEmailAddress(Email) ? "Please enter a valid Email ID" : string.Empty;
             HomePhoneError = IsValidPhone(HomePhone, false) ? string.Empty : "Please enter a valid Phone Number";
             MobilePhoneError = IsValidPhone(MobilePhone, true) ? string.Empty : "Please enter a valid Phone Number";
             if (!string.IsNullOrEmpty(EmailError) || !string.IsNullOrEmpty(HomePhoneError) || !string.IsNullOrEmpty(MobilePhoneError))

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 using System.Windows.Input;
 using Microsoft.Maui.Controls;
@@ -42,7 +41,7 @@ namespace PelveTra.ViewModels
             {
                 email = value;
                 OnPropertyChanged(nameof(Email));
-                IsEmailAvailableForRegistration = IsValidEmail = !string.IsNullOrWhiteSpace(value) && Regex.IsMatch(value.Trim(), @"^([\w\.\-]+)@([\w\-]+)((\.(\w){2,3})+)$");
+                IsEmailAvailableForRegistration = IsValidEmail = IsEmailAddress(value);
             }
         }
         public string EmailError { get => emailError; set { emailError = value; OnPropertyChanged(nameof(EmailError)); } }

@@ -1,5 +1,4 @@
 using System;
-using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 using System.Windows.Input;
 using Microsoft.Maui.Controls;
@@ -62,7 +61,7 @@ namespace PelveTra.ViewModels
 
             UserNameError = string.IsNullOrWhiteSpace(Username) ? "Please enter your username" : string.Empty;
             EmailError = string.IsNullOrWhiteSpace(Email) ? "Please enter your Email ID"
-                         : Regex.IsMatch(Email.Trim(), @"^([\w\.\-]+)@([\w\-]+)((\.(\w){2,3})+)$") ? string.Empty : "Please enter a valid Email ID";
+                         : IsEmailAddress(Email) ? string.Empty : "Please enter a valid Email ID";
             if (!string.IsNullOrWhiteSpace(UserNameError) || !string.IsNullOrWhiteSpace(EmailError))
             {
                 AccessibilityValidateCode = string.IsNullOrWhiteSpace(UserNameError) ? EmailError : UserNameError;

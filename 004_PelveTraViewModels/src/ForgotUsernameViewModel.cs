@@ -1,5 +1,4 @@
 using System;
-using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 using System.Windows.Input;
 using Microsoft.Maui.Controls;
@@ -35,7 +34,7 @@ namespace PelveTra.ViewModels
             {
                 email = value;
                 OnPropertyChanged(nameof(Email));
-                IsEmailAvailableForRegistration = IsValidEmail = !string.IsNullOrWhiteSpace(value) && Regex.IsMatch(value.Trim(), @"^([\w\.\-]+)@([\w\-]+)((\.(\w){2,3})+)$");
+                IsEmailAvailableForRegistration = IsValidEmail = IsEmailAddress(value);
             }
         }
         public string EmailError { get => emailError; set { emailError = value; OnPropertyChanged(nameof(EmailError)); } }

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 using System.Windows.Input;
 using Microsoft.Maui.Controls;
@@ -398,7 +397,7 @@ namespace PelveTra.ViewModels
         {
             if (Navigator.IsBusy) return;
 
-            EmailError = string.IsNullOrWhiteSpace(EmailId) || !Regex.IsMatch(EmailId.Trim(), @"^([\w\.\-]+)@([\w\-]+)((\.(\w){2,3})+)$") ? INVALID_EMAIL : string.Empty;
+            EmailError = !IsEmailAddress(EmailId) ? INVALID_EMAIL : string.Empty;
             MobileError = string.IsNullOrWhiteSpace(MobileNumber) || MobileNumber.Trim().Length != 12 ? INVALID_MOBILE : string.Empty;
             if (!string.IsNullOrWhiteSpace(EmailError) || !string.IsNullOrWhiteSpace(MobileError))
             {

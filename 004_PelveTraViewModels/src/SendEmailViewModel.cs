@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 using System.Windows.Input;
 using Microsoft.Maui.Controls;
@@ -77,7 +76,7 @@ namespace PelveTra.ViewModels
                 return;
             }
 
-            FromEmailError = !string.IsNullOrWhiteSpace(FromEmail) && Regex.IsMatch(FromEmail.Trim(), @"^([\w\.\-]+)@([\w\-]+)((\.(\w){2,3})+)$")
+            FromEmailError = IsEmailAddress(FromEmail)
                 ? string.Empty : "Please enter a valid Email ID";
             MessageError = string.IsNullOrWhiteSpace(Message) ? "Please enter your message" : string.Empty;
             if (!string.IsNullOrEmpty(FromEmailError) || !string.IsNullOrEmpty(MessageError) || !IsNetworkAvailable(true))

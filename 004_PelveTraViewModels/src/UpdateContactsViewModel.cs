@@ -170,7 +170,7 @@ namespace PelveTra.ViewModels
         private bool ValidateFields(bool isAddressModified)
         {
             var contacts = CurrentContacts();
-            EmailError = Regex.IsMatch(contacts[1], @"^([\w\.\-]+)@([\w\-]+)((\.(\w){2,3})+)$") ? string.Empty : INVALID_EMAIL;
+            EmailError = IsEmailAddress(contacts[1]) ? string.Empty : INVALID_EMAIL;
             PhoneError = contacts[2].Length == 10 && contacts[2].All(char.IsDigit) ? string.Empty : INVALID_MOBILE;
             HomePhoneError = contacts[3].Length == 0 || (contacts[3].Length == 10 && contacts[3].All(char.IsDigit)) ? string.Empty : INVALID_HOME_PHONE;
             ZipcodeError = !isAddressModified || Regex.IsMatch(CurrentAddress()[3], @"^\d{5}$") ? string.Empty : INVALID_ZIPCODE;
