@@ -145,8 +145,7 @@ public class CustomEntry : ContentView
     public event EventHandler KeypadReturnKeyTapped;
     #endregion
 
-    private readonly BoxView underline;
-    private readonly Label errorLabel;
+    private readonly TitledFieldFrame frame;
 
     /// <summary>
     /// The inner entry, e.g. to give it the focus.
@@ -155,10 +154,6 @@ public class CustomEntry : ContentView
 
     public CustomEntry()
     {
-        var titleLabel = new Label();
-        titleLabel.SetDynamicResource(StyleProperty, "LabelSubTextRegularStyle");
-        titleLabel.SetBinding(Label.TextProperty, new Binding(nameof(Title), source: this));
-
         TextEntry = new BorderlessEntry();
         TextEntry.SetBinding(Entry.TextProperty, new Binding(nameof(EntryText), BindingMode.TwoWay, source: this));
         TextEntry.SetBinding(Entry.PlaceholderProperty, new Binding(nameof(Placeholder), source: this));
@@ -195,25 +190,11 @@ public class CustomEntry : ContentView
         entryRow.Add(acceptedImage, 2);
         entryRow.Add(infoImage, 3);
 
-        underline = new BoxView { HeightRequest = 1 };
-        underline.SetDynamicResource(BoxView.ColorProperty, "SILVER");
-
-        errorLabel = new Label { IsVisible = false };
-        errorLabel.SetDynamicResource(StyleProperty, "LabelSubTextRegularRedStyle");
-        errorLabel.SetBinding(Label.TextProperty, new Binding(nameof(ErrorText), source: this));
-
-        Content = new VerticalStackLayout
-        {
-            Spacing = 2,
-            Children = { titleLabel, entryRow, underline, errorLabel }
-        };
+        frame = new TitledFieldFrame(this, entryRow);
     }
 
     private static void OnErrorTextChanged(BindableObject bindable, object oldValue, object newValue)
     {
-        var entry = (CustomEntry)bindable;
-        bool hasError = !string.IsNullOrEmpty(newValue as string);
-        entry.errorLabel.IsVisible = hasError;
-        entry.underline.SetDynamicResource(BoxView.ColorProperty, hasError ? "INVALID_RED" : "SILVER");
+        ((CustomEntry)bindable).frame.ShowError(newValue as string);
     }
 }

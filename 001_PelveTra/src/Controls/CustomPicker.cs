@@ -54,15 +54,10 @@ public class CustomPicker : ContentView
     /// </summary>
     public event EventHandler ItemSelected;
 
-    private readonly BoxView underline;
-    private readonly Label errorLabel;
+    private readonly TitledFieldFrame frame;
 
     public CustomPicker()
     {
-        var titleLabel = new Label();
-        titleLabel.SetDynamicResource(StyleProperty, "LabelSubTextRegularStyle");
-        titleLabel.SetBinding(Label.TextProperty, new Binding(nameof(Title), source: this));
-
         var picker = new Picker();
         picker.SetBinding(Picker.TitleProperty, new Binding(nameof(Title), source: this));
         picker.SetBinding(Picker.ItemsSourceProperty, new Binding(nameof(ItemSource), source: this));
@@ -74,25 +69,11 @@ public class CustomPicker : ContentView
         pickerRow.Add(picker, 0);
         pickerRow.Add(arrow, 1);
 
-        underline = new BoxView { HeightRequest = 1 };
-        underline.SetDynamicResource(BoxView.ColorProperty, "SILVER");
-
-        errorLabel = new Label { IsVisible = false };
-        errorLabel.SetDynamicResource(StyleProperty, "LabelSubTextRegularRedStyle");
-        errorLabel.SetBinding(Label.TextProperty, new Binding(nameof(ErrorText), source: this));
-
-        Content = new VerticalStackLayout
-        {
-            Spacing = 2,
-            Children = { titleLabel, pickerRow, underline, errorLabel }
-        };
+        frame = new TitledFieldFrame(this, pickerRow);
     }
 
     private static void OnErrorTextChanged(BindableObject bindable, object oldValue, object newValue)
     {
-        var picker = (CustomPicker)bindable;
-        bool hasError = !string.IsNullOrEmpty(newValue as string);
-        picker.errorLabel.IsVisible = hasError;
-        picker.underline.SetDynamicResource(BoxView.ColorProperty, hasError ? "INVALID_RED" : "SILVER");
+        ((CustomPicker)bindable).frame.ShowError(newValue as string);
     }
 }
