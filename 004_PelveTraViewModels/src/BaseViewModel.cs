@@ -1182,6 +1182,15 @@ namespace PelveTra.ViewModels
         }
 
         /// <summary>
+        /// The error of a mobile number to register with, blank when it is valid; the field's own
+        /// ten-digit check (IsValidMobile, set by the field) decides validity.
+        /// </summary>
+        protected string GetRegistrationMobileError(string mobile)
+        {
+            return string.IsNullOrWhiteSpace(mobile) ? "Please enter your Mobile Number" : IsValidMobile ? string.Empty : "Please enter a valid Mobile Number";
+        }
+
+        /// <summary>
         /// The message for a failed registration check: the markers the registration service
         /// answers with ("bop", "already registered", "no active policies found"), else its error.
         /// </summary>

@@ -81,7 +81,7 @@ namespace PelveTra.ViewModels
             try
             {
                 EmailError = await GetRegistrationEmailError(EmailId);
-                MobileError = string.IsNullOrWhiteSpace(MobileNumber) ? "Please enter your Mobile Number" : IsValidMobile ? string.Empty : "Please enter a valid Mobile Number";
+                MobileError = GetRegistrationMobileError(MobileNumber);
                 IsValidMobileNumber = string.IsNullOrWhiteSpace(MobileError);
                 AccessibilityNext = !string.IsNullOrWhiteSpace(EmailError) ? EmailError : !IsValidMobileNumber ? MobileError : "Next";
                 if (!string.IsNullOrWhiteSpace(EmailError) || !IsValidMobileNumber)

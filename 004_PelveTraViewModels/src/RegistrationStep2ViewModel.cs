@@ -87,7 +87,7 @@ namespace PelveTra.ViewModels
                 if (IsTrustRegistration)
                 {
                     EmailError = await GetRegistrationEmailError(TrustEmail);
-                    TrustMobileError = string.IsNullOrWhiteSpace(TrustMobile) ? "Please enter your Mobile Number" : IsValidMobile ? string.Empty : "Please enter a valid Mobile Number";
+                    TrustMobileError = GetRegistrationMobileError(TrustMobile);
                     IsValidTrustMobile = string.IsNullOrWhiteSpace(TrustMobileError);
                     AccessibilityNext = !string.IsNullOrWhiteSpace(EmailError) ? EmailError : !IsValidTrustMobile ? TrustMobileError : "Next";
                     if (!string.IsNullOrWhiteSpace(EmailError) || !IsValidTrustMobile)

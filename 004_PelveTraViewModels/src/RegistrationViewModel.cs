@@ -127,7 +127,7 @@ namespace PelveTra.ViewModels
             SSNError = string.IsNullOrWhiteSpace(SSN) ? "Please enter your SSN" : IsValidSSN ? string.Empty : "Please enter a valid SSN";
             BirthYearError = string.IsNullOrWhiteSpace(BirthYear) ? "Please enter your Birth Year" : IsValidBirthYear ? string.Empty : "Please enter a valid Birth Year";
             EmailError = await GetRegistrationEmailError(Email);
-            MobileError = string.IsNullOrWhiteSpace(Mobile) ? "Please enter your Mobile Number" : IsValidMobile ? string.Empty : "Please enter a valid Mobile Number";
+            MobileError = GetRegistrationMobileError(Mobile);
 
             var firstError = new[] { SSNError, BirthYearError, EmailError, MobileError }.FirstOrDefault(error => !string.IsNullOrWhiteSpace(error));
             AccessibilityNext = firstError ?? "Next";
