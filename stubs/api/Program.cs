@@ -721,8 +721,26 @@ public static class Program
     {
         api.MapGet("/customers/{u}/policies/v1", (HttpContext context, string? policynumber) =>
         {
-            var details = store.UserPolicy(Me(context), policynumber)?["Details"] as JObject;
-            return details is null ? Results.StatusCode(404) : Json(new { PolicyDetailsList = new[] { details } });
+            var record = store.UserPolicy(Me(context), policynumber);
+            var details = record?["Details"] as JObject;
+            if (details is null)
+            {
+                return Results.StatusCode(404);
+            }
+
+            // The data keeps whole percentages; the policy service sends them as fractions but for
+            // LSWVTG and FAST, as FundAllocationsManager reads them.
+            var systemCode = ((string?)record!["Policy"]?["SystemCode"])?.Trim().ToUpperInvariant();
+            if (systemCode is not ("LSWVTG" or "FAST") && details["FundInfoList"] is JArray)
+            {
+                details = (JObject)details.DeepClone();
+                foreach (var fund in details["FundInfoList"]!.Children<JObject>())
+                {
+                    fund["FundAllocation"] = (decimal)fund["FundAllocation"]! / 100;
+                }
+            }
+
+            return Json(new { PolicyDetailsList = new[] { details } });
         });
 
         api.MapPost("/customers/policies/newbusinesspolicystatus", async (HttpContext context) =>
