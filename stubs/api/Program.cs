@@ -1195,6 +1195,13 @@ public static class Program
             .Where(t => typeList is not { Length: > 0 } || typeList.Contains((string?)t["TransactionType"], StringComparer.OrdinalIgnoreCase))
             .Where(t => ParseDate((string?)t["TransactionDate"]) is { } date && (start is null || date >= start) && (end is null || date <= end))
             .OrderByDescending(t => (string?)t["TransactionDate"])
+            .Select(t =>
+            {
+                // The ledger sends its dates as the screens show them.
+                var transaction = (JObject)t.DeepClone();
+                transaction["TransactionDate"] = ParseDate((string?)t["TransactionDate"])!.Value.ToString("MM/dd/yyyy", CultureInfo.InvariantCulture);
+                return transaction;
+            })
             .ToList();
     }
 
