@@ -1059,8 +1059,21 @@ public static class Program
     private static object Documents(Store store, JObject user, IEnumerable<string?> policyNumbers) => new
     {
         Documents = policyNumbers.Select(n => store.UserPolicy(user, n)).OfType<JObject>()
-            .Select(p => new { PolicyNumber = p["Policy"]!["PolicyNumber"], Docs = p["Documents"] })
+            .Select(p => new { PolicyNumber = p["Policy"]!["PolicyNumber"], Docs = (p["Documents"] as JArray)?.Children<JObject>().Select(DisplayDocument) })
     };
+
+    /// <summary>
+    /// A document as the document service sends it: its date as the screens show it.
+    /// </summary>
+    private static JObject DisplayDocument(JObject document)
+    {
+        var copy = (JObject)document.DeepClone();
+        if (ParseDate((string?)document["DocumentDate"]) is { } date)
+        {
+            copy["DocumentDate"] = date.ToString("MM/dd/yyyy", CultureInfo.InvariantCulture);
+        }
+        return copy;
+    }
 
     /// <summary>
     /// Fund number to percent of a FundInfo list, or null when the list is absent.
