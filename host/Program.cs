@@ -15,7 +15,14 @@ AppDomain.CurrentDomain.ProcessExit += (_, _) =>
     if (!quitting) Console.WriteLine("(the app has closed)");
 };
 host.Start();
+// A person waits until the launch screen has gone and the app has settled before the first command.
+for (var end = DateTime.UtcNow.AddSeconds(60); DateTime.UtcNow < end && PhoneHost.Loop.Invoke(() => host.TopPage is null or PelveTra.Views.LaunchScreenView);)
+{
+    Thread.Sleep(50);
+}
+string first = host.Execute("");
 Console.WriteLine("commands: tap TEXT | type FIELD TEXT | back | sleep MINUTES | link URL | finger yes|no | quit");
+lock (output) Console.Write(first);
 string line;
 while ((line = Console.ReadLine()) != null)
 {
