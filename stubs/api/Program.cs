@@ -1059,18 +1059,19 @@ public static class Program
     private static object Documents(Store store, JObject user, IEnumerable<string?> policyNumbers) => new
     {
         Documents = policyNumbers.Select(n => store.UserPolicy(user, n)).OfType<JObject>()
-            .Select(p => new { PolicyNumber = p["Policy"]!["PolicyNumber"], Docs = (p["Documents"] as JArray)?.Children<JObject>().Select(DisplayDocument) })
+            .Select(p => new { PolicyNumber = p["Policy"]!["PolicyNumber"], Docs = (p["Documents"] as JArray)?.Children<JObject>().Select(d => WithDisplayDate(d, "DocumentDate")) })
     };
 
     /// <summary>
-    /// A document as the document service sends it: its date as the screens show it.
+    /// A copy of a stored record as the service sends it: the date field as the screens show it
+    /// (MM/dd/yyyy); the data keeps yyyyMMdd.
     /// </summary>
-    private static JObject DisplayDocument(JObject document)
+    private static JObject WithDisplayDate(JObject record, string field)
     {
-        var copy = (JObject)document.DeepClone();
-        if (ParseDate((string?)document["DocumentDate"]) is { } date)
+        var copy = (JObject)record.DeepClone();
+        if (ParseDate((string?)record[field]) is { } date)
         {
-            copy["DocumentDate"] = date.ToString("MM/dd/yyyy", CultureInfo.InvariantCulture);
+            copy[field] = date.ToString("MM/dd/yyyy", CultureInfo.InvariantCulture);
         }
         return copy;
     }
@@ -1208,13 +1209,7 @@ public static class Program
             .Where(t => typeList is not { Length: > 0 } || typeList.Contains((string?)t["TransactionType"], StringComparer.OrdinalIgnoreCase))
             .Where(t => ParseDate((string?)t["TransactionDate"]) is { } date && (start is null || date >= start) && (end is null || date <= end))
             .OrderByDescending(t => (string?)t["TransactionDate"])
-            .Select(t =>
-            {
-                // The ledger sends its dates as the screens show them.
-                var transaction = (JObject)t.DeepClone();
-                transaction["TransactionDate"] = ParseDate((string?)t["TransactionDate"])!.Value.ToString("MM/dd/yyyy", CultureInfo.InvariantCulture);
-                return transaction;
-            })
+            .Select(t => WithDisplayDate(t, "TransactionDate"))
             .ToList();
     }
 
