@@ -59,6 +59,26 @@ namespace PelveTra.Tests
             }
         }
 
+        [Fact]
+        public void AnEmailErrorClearedByTypingShowsAgainOnTheNextContinue()
+        {
+            OpenChangeBeneficiaries("U1000002");
+            try
+            {
+                app.Do("tap Continue", "type Email Address abc", "tap Continue");
+                string screen = app.Do("type Email Address abcd");
+                Assert.DoesNotContain("Please enter a valid Email ID", screen);
+
+                screen = app.Do("tap Continue");
+                Assert.Contains("Please enter a valid Email ID", screen);
+                app.Do("tap Cancel");
+            }
+            finally
+            {
+                app.Do("tap image", "tap Logout");
+            }
+        }
+
         /// <summary>
         /// Signs jdoe in to his own account and opens the change page from the policy's
         /// beneficiaries tab.

@@ -22,10 +22,11 @@ public class CustomEntry : ContentView
         nameof(EntryText), typeof(string), typeof(CustomEntry), string.Empty, BindingMode.TwoWay);
 
     /// <summary>
-    /// Shown in red below the underline, which turns red too, while it is not empty.
+    /// Shown in red below the underline, which turns red too, while it is not empty. Binds two-way
+    /// by default, so that a view clearing it as the user types keeps the view model's next error.
     /// </summary>
     public static readonly BindableProperty ErrorTextProperty = BindableProperty.Create(
-        nameof(ErrorText), typeof(string), typeof(CustomEntry), string.Empty, propertyChanged: OnErrorTextChanged);
+        nameof(ErrorText), typeof(string), typeof(CustomEntry), string.Empty, BindingMode.TwoWay, propertyChanged: OnErrorTextChanged);
 
     public static readonly BindableProperty IsEntryAcceptedProperty = BindableProperty.Create(
         nameof(IsEntryAccepted), typeof(bool), typeof(CustomEntry), false);
