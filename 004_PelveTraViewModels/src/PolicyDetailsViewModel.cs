@@ -863,6 +863,8 @@ namespace PelveTra.ViewModels
                     return;
                 }
 
+                paymentInfo.IsMakePayment = true;
+                paymentInfo.IsNewAutoPayment = false;
                 await Navigator.NavigateTo(PageName.ProcessPaymentView, paymentInfo, "make-payment");
             }
             catch (Exception ex)

@@ -197,6 +197,30 @@ public sealed class Payments(Store store)
             .FirstOrDefault(p => Type(p) == type && (loanCode is null || (string?)p["LoanCode"] == loanCode));
 
     /// <summary>
+    /// The automatic payment (RGP or RGLN) of the policy with the given frequency (a name such as
+    /// "Quarterly", or the number of drafts a year), of the given type when one is given.
+    /// </summary>
+    public JObject? AutoPayment(string username, string? policyNumber, string? frequency, string? type) =>
+        Locate(username, policyNumber)?.Policy["Payments"]!.Children<JObject>()
+            .FirstOrDefault(p => Type(p) is "RGP" or "RGLN" && (type is null || Type(p) == type.Trim().ToUpperInvariant())
+                                 && (int?)p["PaymentFreq"] == DraftsPerYear(frequency));
+
+    /// <summary>
+    /// The number of drafts a year of a frequency name or number; null for an unknown one.
+    /// </summary>
+    private static int? DraftsPerYear(string? frequency) =>
+        int.TryParse(frequency, out var count) ? count : new string((frequency ?? "").Where(char.IsLetter).ToArray()).ToUpperInvariant() switch
+        {
+            "MONTHLY" => 12,
+            "QUARTERLY" => 4,
+            "SEMIANNUAL" or "SEMIANNUALY" or "SEMIANNUALLY" => 2,
+            "ANNUAL" or "ANNUALLY" => 1,
+            "SEMIMONTHLY" => 24,
+            "SEMIWEEKLY" => 26,
+            _ => null
+        };
+
+    /// <summary>
     /// The draft after the given one (yyyyMMdd) for the number of drafts a year.
     /// </summary>
     public static string NextDraft(string? draftDate, int paymentsPerYear)

@@ -1128,9 +1128,11 @@ public static class Program
             var body = await Body(context.Request);
             foreach (var item in body["SkipDateResponse"]?.Children<JObject>() ?? [])
             {
-                var recurring = payments.Recurring(username, (string?)item["PolicyNum"]);
                 foreach (var skip in item["SkipPayments"]?.Children<JObject>() ?? [])
                 {
+                    // The auto payment asked about: the policy's one of the frequency sent, of the type where one is sent.
+                    var recurring = payments.AutoPayment(username, (string?)item["PolicyNum"], (string?)skip["InputFrequency"],
+                                                         (string?)skip["PaymentType"] ?? (string?)item["PaymentType"]);
                     skip["DraftDate"] = recurring?["DraftDate"];
                     skip["Frequency"] = recurring?["PaymentFreq"] ?? 0;
                     skip["IsSkipped"] = recurring?["IsSkipped"] ?? "False";
