@@ -151,6 +151,7 @@ namespace PelveTra.ViewModels
             {
                 base.Init(args);
                 PageHeader = "Request Funds";
+                PageHeaderLeftButton = "navigate_back_icon.png";
                 IsLoading = true;
                 currentPolicy = BusinessFacade.Instance.CurrentCustomer?.PolicyList?.FirstOrDefault(item => item.IsCurrentPolicy);
                 if (currentPolicy == null)
@@ -378,7 +379,9 @@ namespace PelveTra.ViewModels
         {
             MinFundAmount = IsLoan ? minLoanAmount : minWithdrawalAmount;
             MaxFundAmount = IsLoan ? maxLoanRequestAmount : eligibleAmountForWithdrawal;
-            SliderStepAmount = 1;
+            // A cent, as the amount field keeps two decimals: the slider's whole-number step is then
+            // none, so it does not round the amount sent (FundAmount = FinalAmount) shown after this step.
+            SliderStepAmount = 0.01;
 
             // Amounts above the straight-through limit are reviewed before they are paid.
             var stpConfiguration = fundConfiguration?.StpConfiguration;

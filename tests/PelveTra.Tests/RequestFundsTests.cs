@@ -4,7 +4,7 @@ using Xunit;
 namespace PelveTra.Tests
 {
     /// <summary>
-    /// Request funds, from a policy's loans tab: a loan is sent and recorded; an amount below the
+    /// Request funds, from a policy's loans tab: a loan is reviewed and recorded as sent; an amount below the
     /// minimum is not taken. rlee's policies are used by no other test.
     /// </summary>
     [Collection(nameof(AppCollection))]
@@ -19,11 +19,13 @@ namespace PelveTra.Tests
                 app.Do("tap Continue");
                 Assert.Equal("Loan", app.ViewModel<RequestFundsViewModel>().FundMode);
 
-                app.Do("tap Continue", "type Enter Amount 1500", "tap Next", "tap Participating Loan", "tap Continue", "tap Continue");
-                string screen = app.Do("tap checkbox_unchecked", "tap Submit");
+                // An amount with cents is reviewed as it is sent, not as the slider's whole-dollar step.
+                string screen = app.Do("tap Continue", "type Enter Amount 3456.78", "tap Next", "tap Participating Loan", "tap Continue", "tap Continue");
+                Assert.Contains("Loan Amount\n$3,456.78\nReview and Submit", screen);
+                screen = app.Do("tap checkbox_unchecked", "tap Submit");
 
                 Assert.Contains("--- RequestFundsSuccessPopup ---", screen);
-                Assert.Contains("L1000008: loan of 1500.00 by Check", app.ServerLog);
+                Assert.Contains("L1000008: loan of 3456.78 by Check", app.ServerLog);
                 Assert.Equal(5m, app.ViewModel<RequestFundsViewModel>().InterestRate);
             }
             finally
