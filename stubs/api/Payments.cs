@@ -197,8 +197,8 @@ public sealed class Payments(Store store)
             .FirstOrDefault(p => Type(p) == type && (loanCode is null || (string?)p["LoanCode"] == loanCode));
 
     /// <summary>
-    /// The automatic payment (RGP or RGLN) of the policy with the given frequency (a name such as
-    /// "Quarterly", or the number of drafts a year), of the given type when one is given.
+    /// The automatic payment (RGP or RGLN) of the policy with the given frequency (the name that
+    /// the app shows, such as "Quarterly"), of the given type when one is given.
     /// </summary>
     public JObject? AutoPayment(string username, string? policyNumber, string? frequency, string? type) =>
         Locate(username, policyNumber)?.Policy["Payments"]!.Children<JObject>()
@@ -206,19 +206,18 @@ public sealed class Payments(Store store)
                                  && (int?)p["PaymentFreq"] == DraftsPerYear(frequency));
 
     /// <summary>
-    /// The number of drafts a year of a frequency name or number; null for an unknown one.
+    /// The number of drafts a year of a frequency name that the app shows; null for another one.
     /// </summary>
-    private static int? DraftsPerYear(string? frequency) =>
-        int.TryParse(frequency, out var count) ? count : new string((frequency ?? "").Where(char.IsLetter).ToArray()).ToUpperInvariant() switch
-        {
-            "MONTHLY" => 12,
-            "QUARTERLY" => 4,
-            "SEMIANNUAL" or "SEMIANNUALY" or "SEMIANNUALLY" => 2,
-            "ANNUAL" or "ANNUALLY" => 1,
-            "SEMIMONTHLY" => 24,
-            "SEMIWEEKLY" => 26,
-            _ => null
-        };
+    private static int? DraftsPerYear(string? frequency) => frequency switch
+    {
+        "Monthly" => 12,
+        "Quarterly" => 4,
+        "Semi-Annualy" => 2,
+        "Annual" => 1,
+        "Semi-Monthly" => 24,
+        "Semi-Weekly" => 26,
+        _ => null
+    };
 
     /// <summary>
     /// The draft after the given one (yyyyMMdd) for the number of drafts a year.

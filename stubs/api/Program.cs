@@ -1131,8 +1131,7 @@ public static class Program
                 foreach (var skip in item["SkipPayments"]?.Children<JObject>() ?? [])
                 {
                     // The auto payment asked about: the policy's one of the frequency sent, of the type where one is sent.
-                    var recurring = payments.AutoPayment(username, (string?)item["PolicyNum"], (string?)skip["InputFrequency"],
-                                                         (string?)skip["PaymentType"] ?? (string?)item["PaymentType"]);
+                    var recurring = payments.AutoPayment(username, (string?)item["PolicyNum"], (string?)skip["InputFrequency"], (string?)item["PaymentType"]);
                     skip["DraftDate"] = recurring?["DraftDate"];
                     skip["Frequency"] = recurring?["PaymentFreq"] ?? 0;
                     skip["IsSkipped"] = recurring?["IsSkipped"] ?? "False";
