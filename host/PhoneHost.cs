@@ -4,6 +4,7 @@
 using System.Diagnostics;
 using System.Globalization;
 using System.Text;
+using System.Text.RegularExpressions;
 using Microsoft.Extensions.DependencyInjection;
 using PelveTra.Business;
 using Plugin.Fingerprint;
@@ -193,13 +194,14 @@ public sealed class PhoneHost : IPlatformApplication
             case "quit":
                 return "quit";
             default:
-                return "commands: tap TEXT | type FIELD TEXT | back | sleep MINUTES | link URL | finger yes|no | quit";
+                return "commands: tap TEXT [N] | type FIELD TEXT | back | sleep MINUTES | link URL | finger yes|no | quit";
         }
     }
 
     /// <summary>
     /// Taps an alert's button, else the last item on the screen with that text (overlays come
-    /// last; one that can be touched before a plain label), else the last whose text holds it.
+    /// last; one that can be touched before a plain label), or the Nth of them for "TEXT N",
+    /// else the last whose text holds it.
     /// </summary>
     private string Tap(string text)
     {
@@ -213,7 +215,16 @@ public sealed class PhoneHost : IPlatformApplication
             return null;
         }
         var items = Screen.Read(TopPage).Where(i => !string.IsNullOrEmpty(i.Text) && i.Element is not InputView).ToList();
-        var exact = items.Where(i => string.Equals(i.Text.Trim(), text, StringComparison.OrdinalIgnoreCase)).ToList();
+        List<ScreenItem> Exact(string name) => items.Where(i => string.Equals(i.Text.Trim(), name, StringComparison.OrdinalIgnoreCase)).ToList();
+        var exact = Exact(text);
+        // "TEXT N": the Nth of the items with that text, top down, when no item is named "TEXT N".
+        var numbered = Regex.Match(text, @"^(.+) (\d+)$");
+        if (exact.Count == 0 && numbered.Success && Exact(numbered.Groups[1].Value) is { Count: > 0 } same)
+        {
+            var touchable = same.Where(Screen.Touchable).ToList();
+            var nth = (touchable.Count > 0 ? touchable : same).ElementAtOrDefault(int.Parse(numbered.Groups[2].Value) - 1);
+            return nth == null ? "nothing to tap: " + text : Screen.Tap(nth);
+        }
         var item = exact.LastOrDefault(Screen.Touchable) ?? exact.LastOrDefault()
             ?? items.LastOrDefault(i => i.Text.Contains(text, StringComparison.OrdinalIgnoreCase));
         return item == null ? "nothing to tap: " + text : Screen.Tap(item);

@@ -21,7 +21,7 @@ for (var end = DateTime.UtcNow.AddSeconds(60); DateTime.UtcNow < end && PhoneHos
     Thread.Sleep(50);
 }
 string first = host.Execute("");
-Console.WriteLine("commands: tap TEXT | type FIELD TEXT | back | sleep MINUTES | link URL | finger yes|no | quit");
+Console.WriteLine("commands: tap TEXT [N] | type FIELD TEXT | back | sleep MINUTES | link URL | finger yes|no | quit");
 lock (output) Console.Write(first);
 string line;
 while ((line = Console.ReadLine()) != null)

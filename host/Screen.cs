@@ -1,8 +1,10 @@
 // Reads the top page as a person would see it and finds what a person would touch: walks the
 // visual tree of visible elements (labels, entries, buttons, switches, pickers, item lists and
 // popups) and writes one line for each.
+using System.Net;
 using System.Reflection;
 using System.Runtime.CompilerServices;
+using System.Text.RegularExpressions;
 
 namespace PelveTra.Host;
 
@@ -61,6 +63,7 @@ public static class Screen
             Picker picker => (FieldName(picker), $"{{{FieldName(picker)}: {(picker.SelectedIndex >= 0 ? picker.Items[picker.SelectedIndex] : "")}}} options: {string.Join(" | ", picker.Items)}"),
             DatePicker date => (FieldName(date), $"{{{FieldName(date)}: {date.Date:yyyy-MM-dd}}}"),
             WebView web when web.Source is UrlWebViewSource source => (source.Url, $"[web: {source.Url}]"),
+            WebView web when web.Source is HtmlWebViewSource source => (HtmlText(source.Html), HtmlText(source.Html)),
             Image image when Tappable(image) != null => (FileName(image.Source), $"<{FileName(image.Source)}>"),
             _ => null,
         };
@@ -179,6 +182,10 @@ public static class Screen
     /// </summary>
     private static string SwitchName(Switch toggle, List<ScreenItem> items) =>
         FieldName(toggle) is { Length: > 0 } name ? name : items.LastOrDefault(i => i.Element is Label)?.Text ?? "";
+
+    /// <summary>An HTML page's text as it shows: tags left out, a line per block, entities decoded.</summary>
+    private static string HtmlText(string html) => string.Join("\n", WebUtility.HtmlDecode(Regex.Replace(Regex.Replace(html ?? "", @"<(br|/p|/div|/li|/h\d)\b[^>]*>", "\n", RegexOptions.IgnoreCase), "<[^>]*>", ""))
+        .Split('\n').Select(line => line.Trim()).Where(line => line.Length > 0));
 
     private static string FileName(ImageSource source) => source is FileImageSource file ? Path.GetFileNameWithoutExtension(file.File) : "image";
 
