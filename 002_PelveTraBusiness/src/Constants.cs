@@ -219,6 +219,11 @@ namespace PelveTra.Utilities
                 { "current value", "The value of your policy today, before any surrender charges or outstanding loans." },
                 { "current value vul", "The value of your policy today, made up of the values of the funds it is allocated to." },
                 { "cash surrender value", "The amount you would receive if you surrendered the policy today." },
+                { "cash value", "The value your policy has built up, before any surrender charges or outstanding loans." },
+                { "loan balance", "The amount you have borrowed against your policy that is still to be repaid." },
+                { "loan interest", "The interest charged on your loan balance." },
+                { "loan pay-off total", "The amount needed today to repay your loan in full, interest included." },
+                { "accrued interest", "The interest that has built up on your loan since it was last charged." },
                 { "death benefit", "The amount paid to your beneficiaries." },
                 { "payment mode", "How often your premium is due." },
                 // The "Accumulated Value" info of the allocations tab (life policies only).
@@ -236,6 +241,7 @@ namespace PelveTra.Utilities
                 { "current value", "The value of your annuity today, before any surrender charges." },
                 { "current value va", "The value of your annuity today, made up of the values of the funds it is allocated to." },
                 { "surrender value", "The amount you would receive if you surrendered the annuity today." },
+                { "accumulated value", "The value your annuity has built up from its contributions and earnings." },
                 { "payment mode", "How often your contribution is due." }
             };
 
@@ -302,7 +308,7 @@ namespace PelveTra.Utilities
             /// <summary>
             /// Formats a picked date may be shown in.
             /// </summary>
-            public static readonly string[] DATE_FORMATS = ["MM/dd/yyyy", "M/d/yyyy", "MM/dd/yy", "yyyyMMdd", "yyyy-MM-dd", "dd-MMM-yyyy", "MMM dd, yyyy"];
+            public static readonly string[] DATE_FORMATS = ["MM/dd/yyyy", "M/d/yyyy", "MM/dd/yy", "yyyyMMdd", "yyyy-MM-dd", "dd-MMM-yyyy", "MMM dd, yyyy", "dd MMM, yyyy"];
         }
 
         #endregion

@@ -520,7 +520,7 @@ namespace PelveTra.ViewModels
                 var endDate = DateTime.ParseExact(InterestCreditedEndDate, "dd MMM, yyyy", CultureInfo.InvariantCulture);
                 if (startDate > endDate)
                 {
-                    IsInterestCreditedAvailable = false;
+                    InterestEarned = WeightedAverageCredit = string.Empty;
                     return;
                 }
 
@@ -560,6 +560,7 @@ namespace PelveTra.ViewModels
             try
             {
                 await EnsurePolicyLoaded();
+                EmptyDataText = tabTitle == "DOCUMENTS" ? "No documents available" : "No transactions available";
                 if (currentPolicy == null || string.IsNullOrWhiteSpace(tabTitle) || !loadedTabs.Add(tabTitle))
                 {
                     return;
@@ -745,7 +746,6 @@ namespace PelveTra.ViewModels
             await FetchPolicyDocuments();
             PolicyDocumentList = allPolicyDocuments?.ToList() ?? new List<Document>();
             HasPolicyDocuments = PolicyDocumentList.Count > 0;
-            EmptyDataText = "No documents available";
         }
 
         /// <summary>

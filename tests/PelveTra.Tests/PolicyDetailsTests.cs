@@ -1,3 +1,4 @@
+using System.Globalization;
 using PelveTra.ViewModels;
 using Xunit;
 
@@ -5,7 +6,8 @@ namespace PelveTra.Tests
 {
     /// <summary>
     /// Policy details (job 6): a policy card opens the policy's tabs and summary; a document opens
-    /// as a PDF.
+    /// as a PDF; the interest-credited calendar opens on its picker's date, and a reversed range
+    /// leaves both pickers to correct it.
     /// </summary>
     [Collection(nameof(AppCollection))]
     public class PolicyDetailsTests(AppFixture app)
@@ -61,6 +63,36 @@ namespace PelveTra.Tests
                 Assert.Contains("Guaranteed Lifetime Income Projections", screen);
                 // A flexible premium annuity has no loan tab.
                 Assert.DoesNotContain("<LOAN>", screen);
+            }
+            finally
+            {
+                InboxTests.LogOut(app);
+            }
+        }
+
+        [Fact]
+        public void TheInterestCalendarOpensOnThePickersDateAndAReversedRangeKeepsThePickers()
+        {
+            try
+            {
+                SignInToHome("jdoe", "John A Doe");
+                app.Do("tap Policy #U1000002");
+                WaitFor("tap ALLOCATIONS", "( Start Date )");
+                var policyDetails = app.ViewModel<PolicyDetailsViewModel>();
+                var start = DateTime.ParseExact(policyDetails.InterestCreditedStartDate, "dd MMM, yyyy", CultureInfo.InvariantCulture);
+                Assert.Contains($"<{start.ToString("MMMM yyyy", CultureInfo.InvariantCulture)}>", app.Do("tap Start Date"));
+                app.Do("tap Cancel");
+
+                // The end date opens on today, a year after the start: back 13 months, the 15th comes before the start.
+                app.Do("tap End Date");
+                for (int i = 0; i < 13; i++)
+                {
+                    app.Do("tap navigate_icon_green 1");
+                }
+                string screen = app.Do("tap 15", "tap Done");
+                Assert.Equal(start.AddMonths(-1).ToString("15 MMM, yyyy", CultureInfo.InvariantCulture), policyDetails.InterestCreditedEndDate);
+                Assert.Contains("( Start Date )", screen);
+                Assert.Contains("( End Date )", screen);
             }
             finally
             {
