@@ -160,7 +160,8 @@ namespace PelveTra.ViewModels
 
                 IsInactivePolicyCardsLoading = IsPolicyCardsLoading = false;
 
-                // A deep link to a policy's statements or bills opens that policy's details.
+                // A deep link to a policy's statements or bills opens that policy's details; one to
+                // a policy the user does not own shows an error.
                 WeakReferenceMessenger.Default.Unregister<StringValueChangedMessage>(this);
                 WeakReferenceMessenger.Default.Register<StringValueChangedMessage>(this, async (r, m) =>
                 {
@@ -174,6 +175,11 @@ namespace PelveTra.ViewModels
                         {
                             Logger.LogError(ex);
                         }
+                    }
+                    else if (m.Identifier == "deeplinkerror")
+                    {
+                        ErrorMessage = "The linked policy is not on your account.";
+                        DisplayError = true;
                     }
                 });
 

@@ -5,6 +5,7 @@ using System.Globalization;
 using System.Linq;
 using System.Threading.Tasks;
 using System.Windows.Input;
+using CommunityToolkit.Mvvm.Messaging;
 using Microsoft.Maui.Controls;
 using Microsoft.Maui.Graphics;
 using PelveTra.Business;
@@ -250,6 +251,9 @@ namespace PelveTra.ViewModels
                 base.Init(args);
                 PageHeaderLeftButton = "navigate_back_icon.png";
                 await EnsurePolicyLoaded();
+
+                // A deep link to the policy's statements or bills opens the latest one.
+                await OpenDeepLinkDocument(args.HasValidItem(true) ? args[0] as string : null);
             }
             catch (Exception ex)
             {
@@ -262,6 +266,34 @@ namespace PelveTra.ViewModels
             base.OnAppearing();
             Navigator.CurrentPage = PageName.PolicyDetailsView;
             AnalyticsService.LogScreenToGoogleAnalytics("Policy Details");
+
+            // Only the page on screen answers a deep link's reload, with its own or another policy's document.
+            WeakReferenceMessenger.Default.Unregister<StringValueChangedMessage>(this);
+            WeakReferenceMessenger.Default.Register<StringValueChangedMessage>(this, async (r, m) =>
+            {
+                if (m.Identifier != "statementsreload" && m.Identifier != "billsreload")
+                {
+                    return;
+                }
+
+                var deepLink = m.Identifier.Replace("reload", "");
+                if (m.Value == currentPolicy?.PolicyNumber)
+                {
+                    await OpenDeepLinkDocument(deepLink);
+                }
+                else
+                {
+                    // Another policy's page is opened from the page before, as its card would.
+                    await Navigator.NavigateBack();
+                    await ExecutePolicyCardCommand(m.Value, deepLink);
+                }
+            });
+        }
+
+        public override void OnDisappearing()
+        {
+            base.OnDisappearing();
+            WeakReferenceMessenger.Default.Unregister<StringValueChangedMessage>(this);
         }
         #endregion Overridable Methods
 
@@ -402,6 +434,14 @@ namespace PelveTra.ViewModels
             var documentType = IsAnnuity ? "Annual Statement" : "Bill";
             IsViewLatestBillStatementLinkVisible = GetLatestDocument(documentType) != null;
             ViewLatestBillStatementLinkText = IsAnnuity ? "View Latest Statement" : "View Latest Bill";
+        }
+
+        private async Task OpenDeepLinkDocument(string deepLink)
+        {
+            if (deepLink == "statements" || deepLink == "bills")
+            {
+                await ExecuteViewDocumentCommand(GetLatestDocument(deepLink == "bills" ? "Bill" : "Annual Statement"));
+            }
         }
 
         private Document GetLatestDocument(string documentType)

@@ -7,8 +7,8 @@ using Xunit;
 namespace PelveTra.Tests
 {
     /// <summary>
-    /// What runs without a screen of its own: deep links before and after sign-in, push
-    /// registration and the user-activity log.
+    /// What runs without a screen of its own: deep links before and after sign-in (a statement's
+    /// opens it, one to another's policy shows an error), push registration and the user-activity log.
     /// </summary>
     [Collection(nameof(AppCollection))]
     public class DeepLinkTests(AppFixture app)
@@ -29,10 +29,17 @@ namespace PelveTra.Tests
                 InboxTests.SignInPastWelcome(app, "msmith");
                 Assert.Equal("InboxView", app.Page);
 
-                app.Do("tap Home", "link https://links.example/app?SectionName=statements&PolicyNumber=A1000003");
-                Assert.Equal("PolicyDetailsView", app.Page);
+                // A statements link opens the policy's latest statement; one to another's policy shows an error.
+                string screen = app.Do("tap Home", "link https://links.example/app?SectionName=statements&PolicyNumber=A1000003");
+                Assert.Equal("ShowPdfView", app.Page);
+                Assert.Contains("D-A1000003-01.pdf]", screen);
+                // On the policy's page the same link reloads it to the statement.
+                app.Do("tap navigate_back_icon", "link ?SectionName=statements&PolicyNumber=A1000003");
+                Assert.Equal("ShowPdfView", app.Page);
                 app.Do("link inbox");
                 Assert.Equal("InboxView", app.Page);
+                Assert.Contains("| The linked policy is not on your account.", app.Do("link ?SectionName=statements&PolicyNumber=L1000001"));
+                app.Do("tap Ok");
             }
             finally
             {
