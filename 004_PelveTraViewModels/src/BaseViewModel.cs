@@ -1040,7 +1040,13 @@ namespace PelveTra.ViewModels
                 await Navigator.NavigateTo(PageName.HomeView);
             }
 
+            // ResetRootView keeps the login page and what lies above it (the welcome setup, the
+            // account choice, the contact collection): those go too.
             Navigator.ResetRootView();
+            for (var i = Navigator.Navigation.NavigationStack.Count - 2; i > 0; i--)
+            {
+                Navigator.Navigation.RemovePage(Navigator.Navigation.NavigationStack[i]);
+            }
         }
 
         /// <summary>

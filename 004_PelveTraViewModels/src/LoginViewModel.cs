@@ -267,11 +267,9 @@ namespace PelveTra.ViewModels
                 UAEventsLogHandler.SendLoginAndDeviceInfo();
                 _ = ConfigurationHandler.RegisterDeviceForPushNotification();
 
-                if (!BusinessFacade.Instance.UserAccountList.HasValidItem())
-                {
-                    var userInfo = await AuthenticationHandler.GetUserInfo();
-                    BusinessFacade.Instance.UserAccountList = userInfo?.Result?.UserAccounts;
-                }
+                // Read for each sign-in: the login page may have been reached by back, with the last user's accounts kept.
+                var userInfo = await AuthenticationHandler.GetUserInfo();
+                BusinessFacade.Instance.UserAccountList = userInfo?.Result?.UserAccounts;
 
                 if (await ShowContactVerificationPopup())
                 {

@@ -5,7 +5,8 @@ namespace PelveTra.Tests
 {
     /// <summary>
     /// The home page after a sign-in: the policy cards, a card opening its policy, and a returned
-    /// payment's card once dismissed; the pending applications and one application's status.
+    /// payment's card once dismissed; the pending applications and one application's status, with
+    /// the login page, not the welcome setup, behind them.
     /// </summary>
     [Collection(nameof(AppCollection))]
     public class HomeTests(AppFixture app)
@@ -65,6 +66,10 @@ namespace PelveTra.Tests
 
                 Assert.Equal("NewBusinessPolicyStatusView", app.Page);
                 Assert.Contains("In review (In Progress)", screen);
+
+                // Back to the list, then back from it: the welcome setup of the first sign-in is not behind it.
+                app.Do("tap navigate_back_icon", "tap navigate_back_icon");
+                Assert.Equal("LoginView", app.Page);
             }
             finally
             {
