@@ -267,7 +267,8 @@ namespace PelveTra.ViewModels
                 UAEventsLogHandler.SendLoginAndDeviceInfo();
                 _ = ConfigurationHandler.RegisterDeviceForPushNotification();
 
-                // Read for each sign-in: the login page may have been reached by back, with the last user's accounts kept.
+                // Read for each sign-in: the login page may have been reached by back, with the last
+                // user's accounts kept.
                 var userInfo = await AuthenticationHandler.GetUserInfo();
                 BusinessFacade.Instance.UserAccountList = userInfo?.Result?.UserAccounts;
 
