@@ -104,9 +104,10 @@ public partial class CustomCalendar
     public void LoadCalendar()
     {
         // The browsing position (currentDate) and the pending pick (currentSelectedDate) both
-        // start from SelectedDate. SelectedDate itself changes only on Done, so Cancel leaves the
-        // bound value as it was.
-        currentDate = currentSelectedDate = SelectedDate;
+        // start from SelectedDate, except that browsing starts at today when no date is set.
+        // SelectedDate itself changes only on Done, so Cancel leaves the bound value as it was.
+        currentSelectedDate = SelectedDate;
+        currentDate = SelectedDate == DateTime.MinValue ? DateTime.Today : SelectedDate;
         weeksHeader.IsVisible =
             daySelection.IsVisible = true;
         yearMonthSelection.IsVisible = false;
