@@ -6,6 +6,7 @@ namespace PelveTra.Controls;
 
 public partial class Tooltip : ContentView
 {
+    private TapGestureRecognizer? commandTapGesture;
     public Tooltip()
     {
         InitializeComponent();
@@ -45,6 +46,12 @@ public partial class Tooltip : ContentView
 
             tooltipLabel.FormattedText = duplicateLabel.FormattedText = formattedText;
 
+            if (commandTapGesture is not null)
+            {
+                tooltipLabel.GestureRecognizers.Remove(commandTapGesture);
+                commandTapGesture = null;
+            }
+
             if (!string.IsNullOrWhiteSpace(command))
             {
                 var tapGesture = new TapGestureRecognizer
@@ -54,6 +61,7 @@ public partial class Tooltip : ContentView
                 // command is a binding path, so it resolves against this control's BindingContext.
                 tapGesture.SetBinding(TapGestureRecognizer.CommandProperty, command);
                 tooltipLabel.GestureRecognizers.Add(tapGesture);
+                commandTapGesture = tapGesture;
             }
 
             AnimateTooltip(scrollView, tooltipIcon, containerType);
