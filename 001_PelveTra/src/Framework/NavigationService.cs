@@ -71,14 +71,17 @@ namespace PelveTra.Framework
                         // A fresh page is pushed first, and the older copy and everything above it
                         // are removed. With stack [Root, A, B, C] and A wanted: push gives [Root,
                         // A, B, C, A'], then indices 3, 2 and 1 are removed, leaving [Root, A'].
-                        await NavigateToPage(page, args);
-                        // The loop counts downward and stops before Count - 1, so the newly pushed
-                        // top page is never removed and the lower indices stay valid while
-                        // removing.
-                        for (var i = Navigation.NavigationStack.Count - 2; i >= existingPageIndex; i--)
+                        await Microsoft.Maui.ApplicationModel.MainThread.InvokeOnMainThreadAsync(async () =>
                         {
-                            Navigation.RemovePage(Navigation.NavigationStack[i]);
-                        }
+                            await NavigateToPage(page, args);
+                            // The loop counts downward and stops before Count - 1, so the newly pushed
+                            // top page is never removed and the lower indices stay valid while
+                            // removing.
+                            for (var i = Navigation.NavigationStack.Count - 2; i >= existingPageIndex; i--)
+                            {
+                                Navigation.RemovePage(Navigation.NavigationStack[i]);
+                            }
+                        });
                     }
                 }
             }
@@ -465,8 +468,8 @@ namespace PelveTra.Framework
                 else
                 {
                     // Off the main thread the push is only queued. The completed task returned
-                    // below does not wait for the push, so stack checks that run right after it in
-                    // NavigateTo may not see the new page.
+                    // below does not wait for the push, so stack checks that run right after it may
+                    // not see the new page.
                     Microsoft.Maui.ApplicationModel.MainThread.BeginInvokeOnMainThread(
                         () => Navigation.PushAsync(page, false));
                 }
