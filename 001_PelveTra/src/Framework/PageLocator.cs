@@ -25,7 +25,8 @@ namespace PelveTra.Framework
         public Page ResolvePage(IViewModel viewModel, params object[] args)
         {
             var viewModelType = viewModel.GetType();
-            return ResolvePage(viewModelType, args);
+            var viewType = FindPageForViewModel(viewModelType);
+            return InitializePage(viewType, viewModelType, args, viewModel);
         }
 
         public Page ResolvePage(Type viewModelType, params object[] args)
@@ -45,12 +46,12 @@ namespace PelveTra.Framework
             return Type.GetType(viewAssemblyName) ?? throw new ArgumentException(viewAssemblyName + TYPE_NOT_EXIST, string.Empty);
         }
 
-        private BaseView InitializePage(Type viewType, Type viewModelType, params object[] args)
+        private BaseView InitializePage(Type viewType, Type viewModelType, object[] args, IViewModel viewModel = null)
         {
             try
             {
                 var view = CreateView(viewType);
-                var viewModel = CreateViewModel(viewModelType);
+                viewModel ??= CreateViewModel(viewModelType);
 
                 // The binding context is set before InitializeControls, and Init runs last, so the
                 // controls are bound before the view model loads its arguments.
