@@ -1159,7 +1159,7 @@ namespace PelveTra.ViewModels
         /// </summary>
         protected static bool IsEmailAddress(string email)
         {
-            return !string.IsNullOrWhiteSpace(email) && System.Text.RegularExpressions.Regex.IsMatch(email.Trim(), @"^([\w\.\-]+)@([\w\-]+)((\.(\w){2,3})+)$");
+            return !string.IsNullOrWhiteSpace(email) && System.Text.RegularExpressions.Regex.IsMatch(email.Trim(), @"^([\w\.\-]+)@([\w\-]+)((\.(\w){2,})+)$");
         }
 
         /// <summary>

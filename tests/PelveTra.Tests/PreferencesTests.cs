@@ -21,6 +21,8 @@ namespace PelveTra.Tests
                 app.Do("tap image", "tap My Account", "tap Preferences");
                 Assert.Equal("PreferencesView", app.Page);
 
+                app.Do("tap Edit", "type Email ana.garcia@example.info", "tap Save");
+                Assert.Equal("ana.garcia@example.info", app.ViewModel<PreferencesViewModel>().ContactDictionary["Email"]);
                 app.Do("tap Edit", "type Email ana.m.garcia@example.com", "tap Save");
                 Assert.Equal("PreferencesView", app.Page);
                 Assert.Equal("ana.m.garcia@example.com", app.ViewModel<PreferencesViewModel>().ContactDictionary["Email"]);

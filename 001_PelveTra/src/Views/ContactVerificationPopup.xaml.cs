@@ -31,8 +31,8 @@ public partial class ContactVerificationPopup : ContentView
     void OnEmailEntryUnfocused(object sender, FocusEventArgs e)
     {
         if (string.IsNullOrWhiteSpace(LoginVM.EmailId)) return;
-        // Top-level domain parts must be 2 or 3 word characters each.
-        string pattern = @"^([\w\.\-]+)@([\w\-]+)((\.(\w){2,3})+)$";
+        // Top-level domain parts must be 2 or more word characters each.
+        string pattern = @"^([\w\.\-]+)@([\w\-]+)((\.(\w){2,})+)$";
         LoginVM.EmailError = Regex.IsMatch(LoginVM.EmailId, pattern) ? string.Empty : "Please enter a valid Email ID";
     }
 
