@@ -15,6 +15,7 @@ public partial class EditAllocationItemTemplate : ContentView
 		set => SetValue(InitializeProperty, value);
 	}
 	private FundAllocationItem FundAllocation => BindingContext as FundAllocationItem ?? new FundAllocationItem();
+	private FundAllocationItem _subscribedAllocation;
 
 	public static readonly BindableProperty InitializeProperty = BindableProperty.Create("Initialize", typeof(bool), typeof(EditAllocationItemTemplate), null, BindingMode.OneWay);
 
@@ -27,9 +28,14 @@ public partial class EditAllocationItemTemplate : ContentView
 	protected override void OnBindingContextChanged()
 	{
 		base.OnBindingContextChanged();
+		if (_subscribedAllocation != null)
+		{
+			_subscribedAllocation.PropertyChanged -= OnPropertyChanged;
+		}
+		_subscribedAllocation = FundAllocation;
 		// Removing before adding keeps a repeated context from subscribing the handler twice.
-		FundAllocation.PropertyChanged -= OnPropertyChanged;
-		FundAllocation.PropertyChanged += OnPropertyChanged;
+		_subscribedAllocation.PropertyChanged -= OnPropertyChanged;
+		_subscribedAllocation.PropertyChanged += OnPropertyChanged;
 	}
 
 	private void OnPropertyChanged(object sender, PropertyChangedEventArgs e)
