@@ -26,6 +26,8 @@ namespace PelveTra.Views
 		BeneficiaryAllocationItem? BeneficiaryAllocation
 			=> BindingContext as BeneficiaryAllocationItem ?? new BeneficiaryAllocationItem();
 
+		BeneficiaryAllocationItem? subscribedAllocation;
+
 		public EditBeneficiaryItemTemplate()
 		{
 			InitializeComponent();
@@ -39,8 +41,13 @@ namespace PelveTra.Views
 
 			// Removing first keeps the handler from being attached twice when the same item is
 			// bound again.
-			BeneficiaryAllocation!.PropertyChanged -= OnPropertyChanged;
-			BeneficiaryAllocation.PropertyChanged += OnPropertyChanged;
+			if (subscribedAllocation != null)
+			{
+				subscribedAllocation.PropertyChanged -= OnPropertyChanged;
+			}
+			subscribedAllocation = BeneficiaryAllocation;
+			subscribedAllocation!.PropertyChanged -= OnPropertyChanged;
+			subscribedAllocation.PropertyChanged += OnPropertyChanged;
 		}
 
 		void OnPropertyChanged(object? sender, PropertyChangedEventArgs e)
