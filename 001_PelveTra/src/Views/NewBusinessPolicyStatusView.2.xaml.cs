@@ -19,7 +19,7 @@ public partial class NewBusinessPolicyStatusView : BaseView
             ColumnDefinitions =
             {
                 new ColumnDefinition(GridLength.Auto),
-                new ColumnDefinition(GridLength.Auto)
+                new ColumnDefinition(GridLength.Star)
             },
             ColumnSpacing = 10
         };
