@@ -85,7 +85,7 @@ public partial class PolicyAllocationsTab : ContentView
     /// <summary>
     /// Called when the tab is initialized.
     /// </summary>
-    private void InitializeView()
+    private async void InitializeView()
     {
         try
         {
@@ -96,7 +96,7 @@ public partial class PolicyAllocationsTab : ContentView
             // never loaded and both cards keep their XAML defaults.
             PolicyType = (PolicyType)Enum.Parse(typeof(PolicyType), PolicyData.planPricingOption);
 
-            LoadDynamicFundList();
+            await LoadDynamicFundList();
 
             if (PolicyType == PolicyType.Variable)
             {
@@ -295,8 +295,8 @@ public partial class PolicyAllocationsTab : ContentView
             if (isInReadOnlyMode == true || isInUpdateMode == true
                 || isInRecalculateMode == true)
             {
-                // Recalculate mode reads allocationModifiedFundList from the local summary
-                // instance built above, not from the named page view.
+                // Recalculate mode reads allocationModifiedFundList from the named page view,
+                // not from the local summary instance built above.
                 if (isInRecalculateMode == true)
                 {
                     // Backend's allocatedFunds is empty in recalc mode (deallocation).
@@ -304,7 +304,7 @@ public partial class PolicyAllocationsTab : ContentView
                     // each card already filtered itself to its own Modified fund.
                     view_SeeAllocationInformationTapped(
                         sender: this,
-                        pPlanFundOptionList: policyAllocationInformationSummaryCustomView.allocationModifiedFundList);
+                        pPlanFundOptionList: PolicyAllocationInformationSummaryCustomView.allocationModifiedFundList);
 
                     // The backend flags this mode — no local guard left.
                     EnableSimulateButton(true);
@@ -379,7 +379,7 @@ public partial class PolicyAllocationsTab : ContentView
         // A null list is replaced with an empty one, so the dialog still opens and gives the user
         // a place to enter the first allocation.
         PolicyAllocationInformationSummaryCustomView
-            .SetPlanFundOptions(pPlanFundOptionList ?? new(), PolicyType);
+            .SetPlanFundOptions(pPlanFundOptionList ?? new List<PlanFundOptionData>(), PolicyType);
 
         dialog.LoadDialog(PolicyType);
 
@@ -555,6 +555,8 @@ public partial class PolicyAllocationsTab : ContentView
     /// </summary>
     private async void HandleFundAllocationRecalculateAmountRequested(object? sender, IList<PlanFundOptionData> planFundOptionList)
     {
+        var keepDialogOpen = false;
+
         try
         {
             var mode = PolicyAllocationInformationSummaryCustomView.GetAllocationMode();
@@ -576,20 +578,20 @@ public partial class PolicyAllocationsTab : ContentView
                         .MinimumFundsAllocationSet
                         .FirstOrDefault(f => f.CurrencyCode == PlanOptionData.productCurrency)?.Amount ?? 0;
 
-                    // A fund is flagged only when it has a percentage but an amount of exactly
-                    // zero, and the configured minimum for the product currency is above zero.
-                    // With a minimum of 500, amount 0 and 20% is flagged, but amount 300 and 20%
-                    // is not. When no minimum exists for the currency, the minimum is 0 and
+                    // A fund is flagged when its amount is below the configured minimum for the
+                    // product currency and it has a percentage or a positive amount.
+                    // With a minimum of 500, amount 0 and 20% is flagged, and so is amount 300.
+                    // When no minimum exists for the currency, the minimum is 0 and
                     // nothing is flagged.
                     if ((planFundOption.allocatedAmount < minAmountAllocation)
-                        && (planFundOption.allocationPercentage > 0)
-                        && (planFundOption.allocatedAmount == 0))
+                        && ((planFundOption.allocationPercentage > 0)
+                        || (planFundOption.allocatedAmount > 0)))
                     {
                         // Flag as an ERROR!
                         hasAllocationError = true;
 
-                        // The flagged fund has a non-zero percentage and is never counted as
-                        // incomplete, so after a break the count stays below the list size and
+                        // The flagged fund has a non-zero percentage or amount and is never counted
+                        // as incomplete, so after a break the count stays below the list size and
                         // Step 2 is reached.
                         break;
                     }
@@ -630,6 +632,8 @@ public partial class PolicyAllocationsTab : ContentView
                         $"One of the funds you selected is less than the minimum fund allocation amount ({$"{PlanOptionData.productCurrency}{genericConfig.MinimumFundsAllocationSet.First().Amount:C2}"}).",
                         "OK",
                         AlertType.Information);
+
+                    keepDialogOpen = true;
 
                     return;
                 }
@@ -695,11 +699,14 @@ public partial class PolicyAllocationsTab : ContentView
         {
             #region -- Done --
 
-            // Add 'loader' onto button.
-            EnableSimulateButton(false);
+            if (keepDialogOpen == false)
+            {
+                // Add 'loader' onto button.
+                EnableSimulateButton(false);
 
 
-            DialogHelper.HideDialog(Constants.Dialogs.FundAllocationDialogID);
+                DialogHelper.HideDialog(Constants.Dialogs.FundAllocationDialogID);
+            }
             #endregion
         }
     }
