@@ -239,8 +239,8 @@ public partial class PolicyDetailsView : LoggedInBaseView
             contextMenu.TranslationX = App.ScreenWidth - 250;
             // Offsets the menu by the button height and the distance the current tab has scrolled,
             // then adds a fixed 85. currentTabScrollView is set only when the carousel flips, so
-            // tapping before any flip throws here.
-            contextMenu.TranslationY = contextMenuTapped.Height - currentTabScrollView!.ScrollY + 85;
+            // before any flip the summary tab's scroll view is used instead.
+            contextMenu.TranslationY = contextMenuTapped.Height - ((currentTabScrollView ?? policySummaryTab?.ContentScrollView)?.ScrollY ?? 0) + 85;
             // The short delay lets the new translation apply before the menu and overlay become
             // visible.
             await Task.Delay(10);
