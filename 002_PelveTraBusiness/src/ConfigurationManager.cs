@@ -462,9 +462,9 @@ public class ConfigurationManager : BaseManager, IConfigurationManager
             return false;
         }
 
-        // Any stored row for this user counts as viewed, even one saved with IsRead false by
-        // SavePolicyDocuments.
-        return items.Any(item => item.CustomerId == BusinessFacade.Instance.UserName && item.DocumentId == documentId);
+        // Only a stored row for this user that is marked read counts as viewed; rows saved with
+        // IsRead false by SavePolicyDocuments do not.
+        return items.Any(item => item.CustomerId == BusinessFacade.Instance.UserName && item.DocumentId == documentId && item.IsRead);
     }
 
     public int RemoveOldPolicyDocumentsInfo()
