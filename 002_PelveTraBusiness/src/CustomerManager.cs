@@ -637,7 +637,7 @@ public class CustomerManager : BaseManager, ICustomerManager
                     PublishDate = element.Element("pubDate")?.Value,
                     Image = imageElm is null ? null : (string)imageElm.Attribute("url"),
                     Author = element.Element(dc + "creator")?.Value,
-                    AuthorImage = authorImageElm == null ? null : (string)element.Element("author").Element("img").Attribute("src"),
+                    AuthorImage = authorImageElm == null ? null : (string)authorImageElm.Element("img")?.Attribute("src"),
                     IsAuthorImageVisible = authorImageElm != null
                 };
             }
