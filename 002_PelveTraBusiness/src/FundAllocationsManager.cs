@@ -192,8 +192,8 @@ namespace PelveTra.Business
                 var totalPercentage = 0.0m;
                 // Slices are drawn from the largest allocation down. decimal.Parse here uses the
                 // current culture and throws on a non-numeric allocation, which empties the chart
-                // through the catch below. The parse on the next lines uses the invariant culture
-                // and defaults to 0 instead.
+                // through the catch below. The parse on the next lines also uses the current
+                // culture but defaults to 0 instead.
                 foreach (var fundInfo in allocationList.OrderByDescending(item => decimal.Parse(item.FundAllocation)).ToList())
                 {
                     // The slices together never pass 100. Once the running total reaches 100, no
@@ -202,7 +202,7 @@ namespace PelveTra.Business
                         break;
 
                     decimal fundAllocation;
-                    decimal.TryParse(fundInfo.FundAllocation, NumberStyles.Currency, CultureInfo.InvariantCulture, out fundAllocation);
+                    decimal.TryParse(fundInfo.FundAllocation, NumberStyles.Currency, CultureInfo.CurrentCulture, out fundAllocation);
 
                     if (fundAllocation >= 100.0m)
                     {
