@@ -126,11 +126,11 @@ namespace PelveTra.Business
                 // Removes everything up to and including the current placeholder, so "Dear
                 // {{Name}}, pay {{Amount}}" leaves ", pay {{Amount}}" for the next match, whose
                 // prefix becomes ", pay ".
-                i_txt = i_txt.Replace(i_txt.Substring(0, startIndex) + "{{" + value + "}}", "");
+                i_txt = i_txt.Substring(startIndex + value.Length + 4);
                 // A missing key, a null dictionary or a null value all yield an empty replacement,
                 // which removes the placeholder from the returned text and adds no highlighted
                 // span.
-                var replacement = (keyValues != null && keyValues.TryGetValue(value, out var replacementValue) ? replacementValue.ToString() : string.Empty) ?? string.Empty;
+                var replacement = (keyValues != null && keyValues.TryGetValue(value, out var replacementValue) ? replacementValue?.ToString() : string.Empty) ?? string.Empty;
                 transformedText = transformedText.Replace("{{" + value + "}}", replacement);
                 if (!string.IsNullOrWhiteSpace(replacement))
                 {

@@ -38,6 +38,15 @@ namespace PelveTra.Tests
             }
         }
 
+        [Fact]
+        public void ARepeatedPlaceholderAndANullValueKeepTheMessage()
+        {
+            var inbox = PhoneHost.Loop.Invoke(() => DependencyProvider.Instance.GetInstance<IInboxManager>());
+            string text = PhoneHost.Loop.Invoke(() => inbox.GetFormattedText("{{PolicyNumber}}: {{Note}}statement for {{PolicyNumber}}.",
+                new Dictionary<string, object> { ["PolicyNumber"] = "L1000001", ["Note"] = null }, out _));
+            Assert.Equal("L1000001: statement for L1000001.", text);
+        }
+
         /// <summary>The signed-in user's messages as the server now holds them.</summary>
         private static List<InboxMessageInfo> ServerMessages() =>
             PhoneHost.Loop.Invoke(() => DependencyProvider.Instance.GetInstance<IInboxManager>().GetInboxNotifications()).GetAwaiter().GetResult();
