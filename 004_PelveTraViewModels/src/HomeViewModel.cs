@@ -129,9 +129,9 @@ namespace PelveTra.ViewModels
                     if (BusinessFacade.Instance.CustomerTask != null && !BusinessFacade.Instance.CustomerTask.IsCompleted)
                     {
                         // Another caller has already started loading the customer, so this waits
-                        // for that load rather than starting a second request. Task.WaitAll blocks
-                        // the calling thread.
-                        Task.WaitAll(BusinessFacade.Instance.CustomerTask);
+                        // for that load rather than starting a second request, without blocking the
+                        // calling thread.
+                        await BusinessFacade.Instance.CustomerTask;
                     }
                     else
                     {
@@ -465,7 +465,7 @@ namespace PelveTra.ViewModels
             {
                 // A loan repayment is blocked when the system code is not "LSWVTG" and no loan
                 // payoff is left (zero or less).
-                if (policy.SystemCode.ToUpper() != "LSWVTG" && policy.LoanPayoff <= 0)
+                if (policy.SystemCode?.ToUpper() != "LSWVTG" && policy.LoanPayoff <= 0)
                 {
                     return false;
                 }
@@ -826,7 +826,7 @@ namespace PelveTra.ViewModels
                 return CustomerManagerHandler.GetTPADetails().Result;
             }).ContinueWith(response =>
             {
-                if (response.Result.IsSuccess)
+                if (response.IsCompletedSuccessfully && response.Result != null && response.Result.IsSuccess && response.Result.Result != null)
                 {
                     BusinessFacade.Instance.CurrentCustomer.TPAAgentCardList = response.Result.Result.TPAResponseArray;
 
