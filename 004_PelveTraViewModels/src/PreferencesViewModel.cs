@@ -124,19 +124,19 @@ public class PreferencesViewModel : BaseViewModel
 
             if (BusinessFacade.Instance.CustomerTask != null && !BusinessFacade.Instance.CustomerTask.IsCompleted)
             {
-                // Polls until the task has actually started, then blocks on it until it completes.
+                // Polls until the task has actually started, then awaits it until it completes.
                 while (BusinessFacade.Instance.CustomerTask.Status == TaskStatus.WaitingForActivation)
                 {
                     await Task.Delay(100);
                 }
 
-                BusinessFacade.Instance.CustomerTask.Wait();
+                await BusinessFacade.Instance.CustomerTask;
             }
 
             var policyRole = BusinessFacade.Instance.PolicyTasks?["PolicyRole"];
             if (policyRole != null && !policyRole.IsCompleted)
             {
-                policyRole.Wait();
+                await policyRole;
             }
             await FillPageProperties();
             await Task.Delay(100);
