@@ -245,16 +245,16 @@ public partial class CustomCalendar
         var firstDay = currentDate.AddDays(1 - currentDate.Day);
         // This counts the blank leading cells: the DayOfWeek value of the 1st, with Sunday as 0.
         // The header in weeksList starts on SUN, so the two must stay in the same order.
-        var tempDOW = (int)firstDay.DayOfWeek + 1 - 1; //Get day in number "SUN - 0, MON - 1 ... SAT - 6" With FirstDayOfWeek
-        var tempLastDayofPrevMonth = currentDate.Month == 1 ?
+        var leadingDayCount = (int)firstDay.DayOfWeek + 1 - 1; //Get day in number "SUN - 0, MON - 1 ... SAT - 6" With FirstDayOfWeek
+        var firstDayOfPrevMonth = currentDate.Month == 1 ?
             new DateTime(currentDate.Year - 1, 12, 1) :
             new DateTime(currentDate.Year, currentDate.Month - 1, 1);
-        var prevMonthTotalDays = DateTime.DaysInMonth(tempLastDayofPrevMonth.Year, tempLastDayofPrevMonth.Month); // Total Days in Previous month
+        var prevMonthTotalDays = DateTime.DaysInMonth(firstDayOfPrevMonth.Year, firstDayOfPrevMonth.Month); // Total Days in Previous month
 
-        for (int i = 0; i < tempDOW; i++)
+        for (int i = 0; i < leadingDayCount; i++)
         {
             // Prev month Days which were Out of month
-            daysList.Insert(0, CreateCalendarCell(tempLastDayofPrevMonth.Year, tempLastDayofPrevMonth.Month, prevMonthTotalDays - i));
+            daysList.Insert(0, CreateCalendarCell(firstDayOfPrevMonth.Year, firstDayOfPrevMonth.Month, prevMonthTotalDays - i));
         }
 
         int thisMonthDays = DateTime.DaysInMonth(currentDate.Year, currentDate.Month);

@@ -72,10 +72,10 @@ public partial class CustomDatePicker : ContentView
         // The en-US culture is fixed, so device culture never changes the result; empty text or
         // text matching none of DATE_FORMATS falls back to today.
         if (!string.IsNullOrWhiteSpace(SelectedDate) &&
-            DateTime.TryParseExact(SelectedDate, DateFormat.DATE_FORMATS, new CultureInfo("en-US"), DateTimeStyles.None, out DateTime dateLabel))
+            DateTime.TryParseExact(SelectedDate, DateFormat.DATE_FORMATS, new CultureInfo("en-US"), DateTimeStyles.None, out DateTime parsedDate))
         {
             // Any parsed time of day is dropped.
-            dateTimeCurrent = dateLabel.Date;
+            dateTimeCurrent = parsedDate.Date;
         }
         else
         {

@@ -232,7 +232,7 @@ public partial class CustomSlider : ContentView
 		// can still be picked. Example: with step 25, an actual value of 512 rounds to 500. A step
 		// of zero or less turns snapping off.
 		decimal snappedValue = SliderStepValue > 0 && e.NewValue != slider.Minimum && e.NewValue != slider.Maximum
-													? Math.Round((decimal)(actualValue / SliderStepValue)) * SliderStepValue
+													? Math.Round(actualValue / SliderStepValue) * SliderStepValue
 													: actualValue;
 		// The result is clamped to the maximum only, because rounding up to a step can pass the
 		// upper bound.

@@ -53,7 +53,7 @@ public class DoughnutChart : ContentView
         // Ratio of canvas pixels to view units, so Stroke is given in view units and scaled to
         // pixels.
         var widthRatio = info.Width / (float)((SkiaSharp.Views.Maui.Controls.SKCanvasView)sender!).Width;
-        var strokeRatio = widthRatio * Stroke;
+        var strokeWidth = widthRatio * Stroke;
 
         // Segments start at the top, since Skia measures angles clockwise from the positive x
         // axis.
@@ -61,7 +61,7 @@ public class DoughnutChart : ContentView
 
         // Inset by half the stroke so the thick arc stays inside the canvas; for a 300 px square
         // with a 24 px stroke the radius is 150 - 12 = 138.
-        float radius = Math.Min(info.Width / 2, info.Height / 2) - strokeRatio / 2;
+        float radius = Math.Min(info.Width / 2, info.Height / 2) - strokeWidth / 2;
         SkiaSharp.SKPoint center = new((float)(info.Width / 2), (float)(info.Height / 2));
         SkiaSharp.SKRect rect = new(center.X - radius, center.Y - radius, center.X + radius, center.Y + radius);
         var totalValues = ChartData.Sum(item => item.Value);
@@ -77,7 +77,7 @@ public class DoughnutChart : ContentView
 
             path.ArcTo(rect, startAngle, sweepAngle, true);
             paint.Style = SkiaSharp.SKPaintStyle.Stroke;
-            paint.StrokeWidth = strokeRatio;
+            paint.StrokeWidth = strokeWidth;
             paint.Color = item.Color;
 
             canvas.Save();

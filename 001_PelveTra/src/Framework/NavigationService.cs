@@ -49,10 +49,10 @@ namespace PelveTra.Framework
                 // current call stack has unwound.
                 await Task.Delay(5);
 
-                var view = GetView(page);
-                // Matching is by exact runtime type against the view GetView maps to, and the
+                var viewType = GetViewType(page);
+                // Matching is by exact runtime type against the view GetViewType maps to, and the
                 // first match from the bottom wins.
-                var existingPage = Navigation.NavigationStack.FirstOrDefault(item => item.GetType() == view);
+                var existingPage = Navigation.NavigationStack.FirstOrDefault(item => item.GetType() == viewType);
                 if (existingPage is null)
                 {
                     await NavigateToPage(page, args);
@@ -210,7 +210,7 @@ namespace PelveTra.Framework
         /// Maps a screen to its view type for matching against the stack. Unmapped values fall back
         /// to BaseView, which no stack entry of a concrete view type will match.
         /// </summary>
-        private static Type GetView(PageName pageName)
+        private static Type GetViewType(PageName pageName)
         {
             switch (pageName)
             {
@@ -326,7 +326,7 @@ namespace PelveTra.Framework
 
         /// <summary>
         /// Maps a screen to its view model. The page itself is found by PageLocator from the view
-        /// model's name, so this table and GetView must name the same pairs.
+        /// model's name, so this table and GetViewType must name the same pairs.
         /// </summary>
         private async Task NavigateToPage(PageName pageName, params object[] args)
         {
