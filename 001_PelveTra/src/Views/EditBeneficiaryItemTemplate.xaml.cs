@@ -82,9 +82,9 @@ namespace PelveTra.Views
 				
 				// Walks a fixed number of parents up to reach the step page, so changing the
 				// layout nesting stops the overlay refresh.
-				if (Parent.Parent.Parent.Parent.Parent.Parent is ChangeBeneficiariesStep1 step1vm)
+				if (Parent.Parent.Parent.Parent.Parent.Parent is ChangeBeneficiariesStep1 step1)
 				{
-					step1vm.SetTotalOverlayVisibility();
+					step1.SetTotalOverlayVisibility();
 				}
 			}
 		}
@@ -96,10 +96,10 @@ namespace PelveTra.Views
 			if (string.IsNullOrWhiteSpace(e.NewTextValue)) return;
 			
 			// Trim special characters, such as paste from external notepad
-			var trimSpecialCharacters = e.NewTextValue.TrimSpecialCharacters(allowEmpty: false);
+			var trimmedText = e.NewTextValue.TrimSpecialCharacters(allowEmpty: false);
 
 			// Text that is still not an integer after trimming is reset to "0".
-			if (!int.TryParse(trimSpecialCharacters, out var newValue))
+			if (!int.TryParse(trimmedText, out var newValue))
 			{
 				entryAllocation.EntryText = "0";
 				return;
@@ -110,11 +110,11 @@ namespace PelveTra.Views
 			{
 				// Over 100 keeps the first two digits, e.g. "150" becomes "15"; if the text was
 				// already "100" it stays "100".
-				entryAllocation.EntryText = e.OldTextValue == "100" ? "100" : trimSpecialCharacters.Substring(0, 2);				
+				entryAllocation.EntryText = e.OldTextValue == "100" ? "100" : trimmedText.Substring(0, 2);				
 				return;
 			}
 
-			entryAllocation.EntryText = trimSpecialCharacters;
+			entryAllocation.EntryText = trimmedText;
 		}
 
 		void OnAllocationEntryUnfocused(object sender, FocusEventArgs e)

@@ -287,8 +287,8 @@ public partial class PolicyDetailsView : LoggedInBaseView
     {
         // The sender must be a HorizontalStackLayout whose first child is a Label and second an
         // Image; any other layout throws here or at the Image cast below.
-        var properties = (HorizontalStackLayout)sender!;
-        var propertyName = ((Label)properties.Children[0]).Text.ToLower();
+        var captionLayout = (HorizontalStackLayout)sender!;
+        var propertyName = ((Label)captionLayout.Children[0]).Text.ToLower();
         // Labels holding "premium chronic care" collapse to that exact key; any other label
         // containing "rider" is cut before the word, so "waiver rider" becomes "waiver " and Trim
         // leaves "waiver". Only the first "rider" counts.
@@ -300,7 +300,7 @@ public partial class PolicyDetailsView : LoggedInBaseView
         // coloured span with a popup command.
         if (tooltipDescription.Contains("See disclosure"))
         {
-            var temp = new FormattedString
+            var tooltipText = new FormattedString
             {
                 Spans =
                 {
@@ -311,19 +311,19 @@ public partial class PolicyDetailsView : LoggedInBaseView
 
             // The key passed here is "TOOLTIP" plus the normalised name, so it changes whenever
             // the rules in the normalisation steps above change.
-            DisplayTooltip(currentTabScrollView, (Image)properties.Children[1], temp, "DisplayTextPopupCommmand", "TOOLTIP" + propertyName);
+            DisplayTooltip(currentTabScrollView, (Image)captionLayout.Children[1], tooltipText, "DisplayTextPopupCommmand", "TOOLTIP" + propertyName);
         }
         else
-            DisplayTooltip(currentTabScrollView, (Image)properties.Children[1], tooltipDescription);
+            DisplayTooltip(currentTabScrollView, (Image)captionLayout.Children[1], tooltipDescription);
     }
 
-    private static string GetTooltipDescription(string summary)
+    private static string GetTooltipDescription(string tooltipKey)
     {
-        if (summary == "emergency access option")
+        if (tooltipKey == "emergency access option")
         {
             return "This may also be known as the Benefit Response Option.";
         }
-        if (summary == "mec limit")
+        if (tooltipKey == "mec limit")
         {
             return "The additional amount of premium that can be paid (through the date shown) before the policy becomes a Modified Endowment Contract (MEC). " +
                        "There are unfavorable tax consequences when your policy becomes a MEC, please contact your agent for more details.";
@@ -334,27 +334,27 @@ public partial class PolicyDetailsView : LoggedInBaseView
         if (policy == null)
             return string.Empty;
 
-        var isCurrentValueVul = policy.IsVariableUniversalLife && summary == "current value";
+        var isCurrentValueVul = policy.IsVariableUniversalLife && tooltipKey == "current value";
         // All listed payment-due labels share the single "payment mode" tooltip.
-        if (PaymentFrequencyList.Contains(summary))
-            summary = "payment mode";
+        if (PaymentFrequencyList.Contains(tooltipKey))
+            tooltipKey = "payment mode";
 
         // A life policy is looked up in the term tooltips and an annuity in the annuity tooltips.
         // If neither has the key, the rider tooltips are tried next, and an empty string is
         // returned when none match.
-        if (policy.IsLife && Constants.UI.TERM_TOOLTIPS_INFO.ContainsKey(summary))
+        if (policy.IsLife && Constants.UI.TERM_TOOLTIPS_INFO.ContainsKey(tooltipKey))
         {
             // For a variable universal life policy, "current value" reads the "current value vul"
             // entry instead. That entry must exist or the indexer throws.
-            return Constants.UI.TERM_TOOLTIPS_INFO[isCurrentValueVul ? "current value vul" : summary];
+            return Constants.UI.TERM_TOOLTIPS_INFO[isCurrentValueVul ? "current value vul" : tooltipKey];
         }
-        else if (policy.IsAnnuity && Constants.UI.ANNUITIES_TOOLTIPS_INFO.ContainsKey(summary))
+        else if (policy.IsAnnuity && Constants.UI.ANNUITIES_TOOLTIPS_INFO.ContainsKey(tooltipKey))
         {
-            return Constants.UI.ANNUITIES_TOOLTIPS_INFO[isCurrentValueVul ? "current value va" : summary];
+            return Constants.UI.ANNUITIES_TOOLTIPS_INFO[isCurrentValueVul ? "current value va" : tooltipKey];
         }
-        else if (Constants.UI.RIDERS_TOOLTIPS_INFO.ContainsKey(summary))
+        else if (Constants.UI.RIDERS_TOOLTIPS_INFO.ContainsKey(tooltipKey))
         {
-            return Constants.UI.RIDERS_TOOLTIPS_INFO[summary];
+            return Constants.UI.RIDERS_TOOLTIPS_INFO[tooltipKey];
         }
 
         return string.Empty;
