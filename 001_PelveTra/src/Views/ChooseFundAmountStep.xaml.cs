@@ -116,8 +116,7 @@ public partial class ChooseFundAmountStep : ContentView
         // Keeps at most two decimal places.
         if (valueArr.Length > 1 && valueArr[1].Length > 2)
         {
-            string entryFundAmount = (decimal.TryParse(valueArr[0], NumberStyles.Currency, CultureInfo.InvariantCulture, out decimal amt) ? amt.ToAmountFormat(false) : "$0") + "." + valueArr[1].Substring(0, 2);
-            fundAmountEntry.EntryText = entryFundAmount;
+            fundAmountEntry.EntryText = (decimal.TryParse(valueArr[0], NumberStyles.Currency, CultureInfo.InvariantCulture, out decimal amt) ? amt.ToAmountFormat(false) : "$0") + "." + valueArr[1].Substring(0, 2);
         }
     }
 

@@ -53,15 +53,15 @@ public partial class ChooseFundModeStep : ContentView
         // Clearing first keeps repeat calls from stacking old layouts under the new ones.
         container.Children.Clear();
 
-        string label1 = RequestFundsVM.isInterestRateVisible ? "Interest Rate" : "";
-        string label2 = RequestFundsVM.isCostBasisOverridden ? "" : "Cost Basis";
+        string loanChargeTitle = RequestFundsVM.isInterestRateVisible ? "Interest Rate" : "";
+        string withdrawalChargeTitle = RequestFundsVM.isCostBasisOverridden ? "" : "Cost Basis";
         var taxableWarningText = GetWithdrawalTaxableWarningText();
 
         loanLayout = new LoanOrWithdrawalTemplate("Loan", RequestFundsVM.isEligibleForLoan,
-            RequestFundsVM.maxLoanRequestAmount.ToAmountFormat(), label1, $"{RequestFundsVM.InterestRate.ToString()}%", null);
+            RequestFundsVM.maxLoanRequestAmount.ToAmountFormat(), loanChargeTitle, $"{RequestFundsVM.InterestRate.ToString()}%", null);
 
         withdrawalLayout = new LoanOrWithdrawalTemplate("Withdrawal", RequestFundsVM.isEligibleForWithdrawal,
-            RequestFundsVM.eligibleAmountForWithdrawal.ToAmountFormat(), label2, RequestFundsVM.costBasisAmount.ToAmountFormat(), taxableWarningText);
+            RequestFundsVM.eligibleAmountForWithdrawal.ToAmountFormat(), withdrawalChargeTitle, RequestFundsVM.costBasisAmount.ToAmountFormat(), taxableWarningText);
 
         // The usable option is selected and placed first; the other keeps its place below with its
         // radio image dimmed.
@@ -105,7 +105,7 @@ public partial class ChooseFundModeStep : ContentView
         if (RequestFundsVM.currentPolicy.PolicyDetails.CostBasisIndicator == "Y")
             return null;
 
-        var formattedString = new FormattedString()
+        return new FormattedString()
         {
             Spans =
             {
@@ -114,7 +114,5 @@ public partial class ChooseFundModeStep : ContentView
                 RequestFundsVM.GetRegularTextSpan(".", "#D0021B")
             }
         };
-
-        return formattedString;
     }
 }

@@ -74,8 +74,7 @@ public partial class UpdateContactsView : LoggedInBaseView
     if (value.Length > 10)
     {
       value = value.Remove(value.Length - 1, 1);
-      value = $"{value[..3]}-{value[3..6]}-{value[6..]}";
-      return value;
+      return $"{value[..3]}-{value[3..6]}-{value[6..]}";
     }
 
     return value;
