@@ -67,7 +67,7 @@ namespace PelveTra.Framework
                     { "Inner Exception", exception.InnerException?.Message },
                     { "StackTrace", exception.StackTrace }
                 };
-                DependencyProvider.Instance.GetInstance<IUserActivityDataManager>().LogUAEvent((int)AuditUsages.Exception, "Exception", string.Empty, additionalInfo);
+                DependencyProvider.Instance.GetInstance<IUserActivityDataManager>().LogUAEvent(AuditUsages.Exception, "Exception", string.Empty, additionalInfo);
             }
         }
         #endregion

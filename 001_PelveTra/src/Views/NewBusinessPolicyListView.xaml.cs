@@ -28,7 +28,7 @@ public partial class NewBusinessPolicyListView : BaseView
     private void OnPageRightNavigationTapped(object sender, EventArgs e)
     {
         appMenu.TranslateTo(0, 0, 250, Easing.Linear);
-        DependencyProvider.Instance.GetInstance<IUserActivityDataManager>().LogUAEvent(4, "", "", null);
+        DependencyProvider.Instance.GetInstance<IUserActivityDataManager>().LogUAEvent(ActivityEventType.MENUOPEN, "", "", null);
     }
 
     private void  OnHideAppMenuTapped(object sender, EventArgs e)

@@ -4,6 +4,7 @@ using Microsoft.Maui.Controls;
 using Microsoft.Maui.Graphics;
 using PelveTra.Business;
 using PelveTra.Controls;
+using PelveTra.Models;
 using PelveTra.Utilities;
 #if ANDROID
 using Microsoft.Maui.Platform;
@@ -224,7 +225,7 @@ namespace PelveTra.Views
         {
             // Slides the settings menu in from the right edge, as NewBusinessPolicyListView does.
             appMenu.TranslateTo(0, 0, 250, Easing.Linear);
-            DependencyProvider.Instance.GetInstance<IUserActivityDataManager>().LogUAEvent(4, "", "", null);
+            DependencyProvider.Instance.GetInstance<IUserActivityDataManager>().LogUAEvent(ActivityEventType.MENUOPEN, "", "", null);
         }
 
         private void OnHideAppMenuTapped(object sender, EventArgs e)
