@@ -16,7 +16,7 @@ namespace PelveTra.Business
             var errorResponse = new ServiceResponse<string> { ErrorMessage = "We are sorry! Due to technical difficulties, we are unable to process your request at this time." };
             try
             {
-                ServiceUrlInfo uridNew = new()
+                ServiceUrlInfo serviceUrlInfo = new()
                 {
                     Operation = serviceType,
                     RequestType = WebServiceRequestType.HttpPost,
@@ -24,15 +24,15 @@ namespace PelveTra.Business
                     IsSecure = true
                 };
 
-                var requeststringuRef = new ForgotUsernameRequest
+                var forgotUsernameRequest = new ForgotUsernameRequest
                 {
                     LastName = lastname,
                     Email = email,
                     Captcha = "YOUR_RECAPTCHA_SITE_KEY",
                     UserType = "customer"
                 };
-                string jsonStringuRef = JsonConvert.SerializeObject(requeststringuRef);
-                var response = await WebServiceHandler.RequestDataAsync("ForgotUsername", uridNew, jsonStringuRef);
+                string requestJson = JsonConvert.SerializeObject(forgotUsernameRequest);
+                var response = await WebServiceHandler.RequestDataAsync("ForgotUsername", serviceUrlInfo, requestJson);
                 // An empty or whitespace-only body is the only success signal; anything else is
                 // treated as an error payload or a status code.
                 if (string.IsNullOrWhiteSpace(response))
@@ -64,15 +64,15 @@ namespace PelveTra.Business
             var errorResponse = new ServiceResponse<string> { ErrorMessage = "We are sorry! Due to technical difficulties, we are unable to process your request at this time." };
             try
             {
-                ServiceUrlInfo uridNew = new()
+                ServiceUrlInfo serviceUrlInfo = new()
                 {
                     Operation = ServiceType.PublicResetPassword,
                     RequestType = WebServiceRequestType.HttpPost,
                     DNS = "www.insurer.example/api/auth0",
                     IsSecure = true
                 };
-                string jsonStringuRef = JsonConvert.SerializeObject(resetPasswordRequest);
-                var response = await WebServiceHandler.RequestDataAsync("ForgotPasswordChangePassword", uridNew, jsonStringuRef);
+                string requestJson = JsonConvert.SerializeObject(resetPasswordRequest);
+                var response = await WebServiceHandler.RequestDataAsync("ForgotPasswordChangePassword", serviceUrlInfo, requestJson);
                 if (string.IsNullOrWhiteSpace(response))
                 {
                     return new ServiceResponse<string> { IsSuccess = true, Result = "SUCCESS" };
@@ -97,7 +97,7 @@ namespace PelveTra.Business
             var errorResponse = new ServiceResponse<string> { ErrorMessage = "We are sorry! Due to technical difficulties, we are unable to process your request at this time." };
             try
             {
-                ServiceUrlInfo uridNew = new()
+                ServiceUrlInfo serviceUrlInfo = new()
                 {
                     Operation = ServiceType.PublicChangePassword,
                     RequestType = WebServiceRequestType.HttpPost,
@@ -115,8 +115,8 @@ namespace PelveTra.Business
                 }
                 changePasswordRequest.Username = username;
                 changePasswordRequest.UserType = "customer";
-                string jsonStringuRef = JsonConvert.SerializeObject(changePasswordRequest);
-                var response = await WebServiceHandler.RequestDataAsync("ChangePassword", uridNew, jsonStringuRef);
+                string requestJson = JsonConvert.SerializeObject(changePasswordRequest);
+                var response = await WebServiceHandler.RequestDataAsync("ChangePassword", serviceUrlInfo, requestJson);
                 if (string.IsNullOrWhiteSpace(response))
                 {
                     return new ServiceResponse<string> { IsSuccess = true, Result = "SUCCESS" };

@@ -293,10 +293,10 @@ namespace PelveTra.Business
                 return false;
 
             // Check policy is signature required
-            var statusInd = policy.PolicyDetails.SignatureCode?.Trim().ToUpper();
+            var signatureCode = policy.PolicyDetails.SignatureCode?.Trim().ToUpper();
             // Signature codes D and A block the change. The code is trimmed and upper-cased first,
             // so " d" also blocks it.
-            if (statusInd == "D" || statusInd == "A")
+            if (signatureCode == "D" || signatureCode == "A")
                 return false;
 
             // Check VTG policy is assigned or not

@@ -105,20 +105,20 @@ namespace PelveTra.Business
                 return text;
             }
             var transformedText = text;
-            var i_txt = text;
-            // The regex matches the name between each "{{" and "}}" in order of appearance; i_txt
+            var remainingText = text;
+            // The regex matches the name between each "{{" and "}}" in order of appearance; remainingText
             // is trimmed as each match is consumed so its first "{{" always lines up with the
             // current match.
             foreach (Match match in Regex.Matches(text, @"(?<=\{\{)[^}]*(?=\}\})"))
             {
                 var isBold = false;
-                var startIndex = i_txt.IndexOf("{{");
+                var startIndex = remainingText.IndexOf("{{");
                 // True only when the nearest placeholder starts with "End"; the prefix text before
                 // it is then styled as a link.
-                var isLink = i_txt.IndexOf("{{End") == startIndex;
+                var isLink = remainingText.IndexOf("{{End") == startIndex;
                 if (startIndex > 0)
                 {
-                    var prefix = i_txt.Substring(0, startIndex);
+                    var prefix = remainingText.Substring(0, startIndex);
                     formattedMessage.Spans.Add(GetTextSpan(prefix, isBold, isLink));
                 }
 
@@ -126,7 +126,7 @@ namespace PelveTra.Business
                 // Removes everything up to and including the current placeholder, so "Dear
                 // {{Name}}, pay {{Amount}}" leaves ", pay {{Amount}}" for the next match, whose
                 // prefix becomes ", pay ".
-                i_txt = i_txt.Substring(startIndex + value.Length + 4);
+                remainingText = remainingText.Substring(startIndex + value.Length + 4);
                 // A missing key, a null dictionary or a null value all yield an empty replacement,
                 // which removes the placeholder from the returned text and adds no highlighted
                 // span.

@@ -113,38 +113,38 @@ namespace PelveTra.Business
         {
             // On a catalog miss, the catalog is refreshed once from the server and the lookup
             // retried. Null tells LogUAEvent to drop the event.
-            var eventInfoNew = UserActivityEventRepository.GetItems().FirstOrDefault(e => e.EventId == eventId);
-            if (eventInfoNew == null)
+            var userActivityEvent = UserActivityEventRepository.GetItems().FirstOrDefault(e => e.EventId == eventId);
+            if (userActivityEvent == null)
             {
                 await StoreUAEventsMasterData();
-				eventInfoNew = UserActivityEventRepository.GetItems().FirstOrDefault(e => e.EventId == eventId);
-				if (eventInfoNew == null)
+				userActivityEvent = UserActivityEventRepository.GetItems().FirstOrDefault(e => e.EventId == eventId);
+				if (userActivityEvent == null)
 				{
 					return null;
 				}
             }
             
-            var eventDescription = eventInfoNew.Event;
+            var eventDescription = userActivityEvent.Event;
             // Only these event types fill a placeholder from eventInfo. All other ids use the
             // catalog text unchanged.
             switch (eventId)
             {
                 case (int)UserActivityEventId.DisplaySettingsItem:
-					eventDescription = eventInfoNew.Event.Replace("<SETTINGS_ITEM>", eventInfo);
+					eventDescription = userActivityEvent.Event.Replace("<SETTINGS_ITEM>", eventInfo);
 					break;
                 
                 case (int)UserActivityEventId.CoverageDetailsTable:
-					eventDescription = eventInfoNew.Event.Replace("<Policy_Number>", eventInfo);
+					eventDescription = userActivityEvent.Event.Replace("<Policy_Number>", eventInfo);
                     break;
 
                 case (int)UserActivityEventId.TabDisplay:
-					eventDescription = eventInfoNew.Event.Replace("<TAB_NAME>", eventInfo);
+					eventDescription = userActivityEvent.Event.Replace("<TAB_NAME>", eventInfo);
 					break;
 
                 case (int)UserActivityEventId.ClientLogMessage:
 				case (int)UserActivityEventId.ClientErrorMessage:
 			    case (int)UserActivityEventId.ServerErrorMessage:
-					eventDescription = eventInfoNew.Event.Replace("<Error_Description>", eventInfo);
+					eventDescription = userActivityEvent.Event.Replace("<Error_Description>", eventInfo);
                     break;
                 
                 case (int)UserActivityEventId.TrackingChannel:
@@ -153,7 +153,7 @@ namespace PelveTra.Business
                     // "Email,Web" fills <category> with Email and <channel> with Web. Extra parts
                     // are ignored, and with no comma the [1] index throws.
                     var eventInfoParams = eventInfo.Split(',');
-                    eventDescription = eventInfoNew.Event.Replace("<category>", eventInfoParams[0]).Replace("<channel>", eventInfoParams[1]);
+                    eventDescription = userActivityEvent.Event.Replace("<category>", eventInfoParams[0]).Replace("<channel>", eventInfoParams[1]);
                     break;
             }
             return eventDescription;
