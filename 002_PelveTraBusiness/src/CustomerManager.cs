@@ -136,8 +136,7 @@ public class CustomerManager : BaseManager, ICustomerManager
             var errorRes = JsonConvert.DeserializeObject<ErrorResponse>(responseString);
             if (errorRes is { Message: not null })
             {
-                var errorMsg = errorRes.Message;
-                errorResponse.ErrorMessage = errorMsg;
+                errorResponse.ErrorMessage = errorRes.Message;
             }
             return errorResponse;
         }
@@ -425,8 +424,7 @@ public class CustomerManager : BaseManager, ICustomerManager
                 var errorRes = JsonConvert.DeserializeObject<ErrorResponse>(responseString);
                 if (errorRes is { Message: not null })
                 {
-                    var errorMsg = errorRes.Message;
-                    errorResponse.ErrorMessage = errorMsg;
+                    errorResponse.ErrorMessage = errorRes.Message;
                 }
                 return errorResponse;
             }
@@ -486,8 +484,7 @@ public class CustomerManager : BaseManager, ICustomerManager
                 var errorRes = JsonConvert.DeserializeObject<ErrorResponse>(responseString);
                 if (errorRes is { Message: not null })
                 {
-                    var errorMsg = errorRes.Message;
-                    errorResponse.ErrorMessage = errorMsg;
+                    errorResponse.ErrorMessage = errorRes.Message;
                 }
 
                 // For error code "174", ErrorMessage replaces Message, even when ErrorMessage is
@@ -740,8 +737,7 @@ public class CustomerManager : BaseManager, ICustomerManager
                 var errorRes = JsonConvert.DeserializeObject<ErrorResponse>(responseString);
                 if (errorRes is { Message: not null })
                 {
-                    var errorMsg = errorRes.Message;
-                    errorResponse.ErrorMessage = errorMsg;
+                    errorResponse.ErrorMessage = errorRes.Message;
                 }
 
                 return errorResponse;

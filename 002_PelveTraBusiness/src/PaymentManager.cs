@@ -1095,9 +1095,9 @@ namespace PelveTra.Business
             return (paymentType == "PREMIUM DUE" || paymentType == "CONTRIBUTION") && (systemCode != "INS");
         }
 
-        private bool CannotPayInAdvance(bool isSystemCode, bool isAutoPayment, int overDueDays)
+        private bool CannotPayInAdvance(bool isApplicableProduct, bool isAutoPayment, int overDueDays)
         {
-            return isSystemCode && !isAutoPayment && overDueDays < -90;
+            return isApplicableProduct && !isAutoPayment && overDueDays < -90;
         }
 
         private bool IsPaymentRestricted(bool isplanType403, bool isAdvancePaymentTextVisible, bool isVariableProduct,
@@ -1555,9 +1555,9 @@ namespace PelveTra.Business
                 Operation = ServiceType.BANKNAME,
                 RequestType = WebServiceRequestType.GET
             };
-            var bankRoute = $"banks/v1?routingNumber={bankroute}&searchScope=Exact";
+            var serviceUrl = $"banks/v1?routingNumber={bankroute}&searchScope=Exact";
 
-            var response = await InvokeWebService<BankNameList>(serviceUrlInfo, bankRoute);
+            var response = await InvokeWebService<BankNameList>(serviceUrlInfo, serviceUrl);
             return response;
         }
 
@@ -2251,7 +2251,7 @@ namespace PelveTra.Business
                 DataSrc = "CUSTPORT",
                 DraftDate = draftDate,
                 DraftDay = paymentDate.Day.ToString(),
-                PaymentMonth = int.Parse(paymentDate.Month.ToString()),
+                PaymentMonth = paymentDate.Month,
                 PaymentYear = int.Parse(paymentDate.ToString("yy"))
             };
             var metaData = new MetaData
@@ -2348,7 +2348,7 @@ namespace PelveTra.Business
             var scheduledDate = scheduledPaymentDate.ToDate();
             var paymentDate = (scheduledDate != DateTime.MinValue) ? scheduledDate : DateTime.Now;
             // After 18:59, the date becomes tomorrow, even when a future scheduled date was given.
-            return (int.TryParse(paymentDate.Hour.ToString(), out int hour) && hour > 18) ?
+            return paymentDate.Hour > 18 ?
                         DateTime.Now.AddDays(1) : paymentDate;
         }
 
@@ -2544,8 +2544,8 @@ namespace PelveTra.Business
                 // entry keeps its own payment list. If another entry already holds a payment, that
                 // payment replaces the removed one in the copy.
                 bankMasterDetails.Payors?[0].Wallets[0].Policies[0].Payments.RemoveAt(0);
-                var isLoanPayment = (otherPaymenInfo.BankMasterDetails?.Payors?[0].Wallets[0].Policies[0].Payments?.FirstOrDefault() != null);
-                if (isLoanPayment)
+                var hasExistingPayment = (otherPaymenInfo.BankMasterDetails?.Payors?[0].Wallets[0].Policies[0].Payments?.FirstOrDefault() != null);
+                if (hasExistingPayment)
                 {
                     var currentPayment = otherPaymenInfo.BankMasterDetails?.Payors?[0].Wallets[0].Policies[0].Payments?.FirstOrDefault();
                     bankMasterDetails.Payors?[0].Wallets[0].Policies[0].Payments.Add(currentPayment);

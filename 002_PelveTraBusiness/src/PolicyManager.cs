@@ -481,32 +481,32 @@ namespace PelveTra.Business
             // groups whose test it passes.
             List<PolicyCard> newPolicyCardList = new List<PolicyCard>();
 
-            var list = policyCardList.Where(p => p.IsWithinReinstatementPeriod);
-            if (list.HasValidItem(false))
+            var reinstatementCards = policyCardList.Where(p => p.IsWithinReinstatementPeriod);
+            if (reinstatementCards.HasValidItem(false))
             {
-                newPolicyCardList.AddRange(list);
+                newPolicyCardList.AddRange(reinstatementCards);
             }
 
             // The card color is compared through ToHex, so this relies on ToHex producing the same
             // text as the literal passed to Color.FromArgb when the card was built.
-            var list2 = policyCardList.Where(p => p.CardColor?.ToHex() == "#D0021B");
-            if (list2.HasValidItem(false))
+            var overdueCards = policyCardList.Where(p => p.CardColor?.ToHex() == "#D0021B");
+            if (overdueCards.HasValidItem(false))
             {
-                newPolicyCardList.AddRange(list2.OrderBy(item => item.PaymentDate));
+                newPolicyCardList.AddRange(overdueCards.OrderBy(item => item.PaymentDate));
             }
 
             // Inactive cards are excluded explicitly as well as by their unset color.
-            var list3 = policyCardList.Where(p => p.CardColor?.ToHex() == "#3D9B35" && !p.IsInactivePolicy);
-            if (list3.HasValidItem(false))
+            var currentCards = policyCardList.Where(p => p.CardColor?.ToHex() == "#3D9B35" && !p.IsInactivePolicy);
+            if (currentCards.HasValidItem(false))
             {
-                newPolicyCardList.AddRange(list3);
+                newPolicyCardList.AddRange(currentCards);
             }
 
-            var list4 = policyCardList.Where(p => p.IsInactivePolicy);
+            var inactiveCards = policyCardList.Where(p => p.IsInactivePolicy);
 
-            if (list4.HasValidItem(false))
+            if (inactiveCards.HasValidItem(false))
             {
-                newPolicyCardList.AddRange(list4);
+                newPolicyCardList.AddRange(inactiveCards);
             }
             return newPolicyCardList;
         }
@@ -1830,8 +1830,7 @@ namespace PelveTra.Business
                 return false;
             }
 
-            var limit = await GetFundRequestLimit(FundLimitKeys.LOAN_REQUEST);
-            var limitDays = limit;
+            var limitDays = await GetFundRequestLimit(FundLimitKeys.LOAN_REQUEST);
             // Any request within the configured window, 10 days by default, blocks another.
             if (fundRequests.Any(item => item.RequestDateConverted > DateTime.Now.AddDays(-limitDays)))
             {
@@ -2345,16 +2344,15 @@ namespace PelveTra.Business
                 return false;
             }
 
-            var fundTransactions = transactionHistory.MELLELIAData?.AddressUpdateRequests;
-            if (fundTransactions == null || fundTransactions.Count == 0)
+            var addressUpdateRequests = transactionHistory.MELLELIAData?.AddressUpdateRequests;
+            if (addressUpdateRequests == null || addressUpdateRequests.Count == 0)
             {
                 return false;
             }
 
             // Matched by signed-in user name, case-insensitive; the window defaults to 30 days.
-            var requests = fundTransactions.Where(item => item.UserId.ToLower() == BusinessFacade.Instance.UserName.ToLower());
-            var limit = await GetFundRequestLimit(FundLimitKeys.ADDRESS_UPDATE_REQUEST);
-            var limitDays = limit;
+            var requests = addressUpdateRequests.Where(item => item.UserId.ToLower() == BusinessFacade.Instance.UserName.ToLower());
+            var limitDays = await GetFundRequestLimit(FundLimitKeys.ADDRESS_UPDATE_REQUEST);
             return requests.Any(item => item.UpdatedDateConverted > DateTime.Now.AddDays(-limitDays));
         }
 
@@ -2371,15 +2369,14 @@ namespace PelveTra.Business
                 return false;
             }
 
-            var fundTransactions = transactionHistory.MELLELIAData?.ChangeBeneficiaryRequests;
-            if (fundTransactions == null || fundTransactions.Count == 0)
+            var beneficiaryRequests = transactionHistory.MELLELIAData?.ChangeBeneficiaryRequests;
+            if (beneficiaryRequests == null || beneficiaryRequests.Count == 0)
             {
                 return false;
             }
             // The window defaults to 30 days.
-            var requests = fundTransactions.Where(item => item.PolicyNumber == policyNumber);
-            var limit = await GetFundRequestLimit(FundLimitKeys.BENEFICIARY);
-            var limitDays = limit;
+            var requests = beneficiaryRequests.Where(item => item.PolicyNumber == policyNumber);
+            var limitDays = await GetFundRequestLimit(FundLimitKeys.BENEFICIARY);
             return requests.Any(item => item.RequestDateConverted > DateTime.Now.AddDays(-limitDays));
         }
 
@@ -2466,8 +2463,7 @@ namespace PelveTra.Business
         public async Task<bool> HasPasswordChangedRecently()
         {
             var lastPasswordReset = BusinessFacade.Instance.LastPasswordReset.ToDate();
-            var limit = await GetFundRequestLimit(FundLimitKeys.PASSWORD_UPDATE);
-            var limitDays = limit;
+            var limitDays = await GetFundRequestLimit(FundLimitKeys.PASSWORD_UPDATE);
             // The window defaults to 21 days.
             return lastPasswordReset > DateTime.Now.AddDays(-limitDays);
         }
@@ -2610,11 +2606,11 @@ namespace PelveTra.Business
 
             var requestParams = string.Format("customers/{0}/policies/correspondencedocs/v2", BusinessFacade.Instance.UserName);
 
-            List<PolicyDocumentInput> sample = new List<PolicyDocumentInput>
+            List<PolicyDocumentInput> policyDocumentInputs = new List<PolicyDocumentInput>
             {
                 new PolicyDocumentInput() {PolicyNumber= policy.PolicyNumber,SystemCode = policy.SystemCode }
             };
-            var response = await InvokeWebService<CorrespondenceDocs>(serviceInfo, requestParams, sample);
+            var response = await InvokeWebService<CorrespondenceDocs>(serviceInfo, requestParams, policyDocumentInputs);
 
             // Success is decided by the presence of a result, overriding the service's own flag.
             if (response.Result == null)
