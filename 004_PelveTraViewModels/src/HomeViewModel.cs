@@ -221,7 +221,7 @@ namespace PelveTra.ViewModels
                 && Navigator.CurrentPage != PageName.Home 
                 && Navigator.CurrentPage != PageName.Login)
             {
-                UAEventsLogHandler.LogUAEvent(8);
+                UAEventsLogHandler.LogUAEvent((int)UserActivityEventId.HomeDisplay);
             }
             // CurrentPage is updated after the check, because the check needs the page the user
             // came from.
@@ -1122,7 +1122,7 @@ namespace PelveTra.ViewModels
             ConfigurationHandler.SaveReturnedPaymentInfo(item);
 
             #region TransactionLog
-            UAEventsLogHandler.LogUAEvent(401);
+            UAEventsLogHandler.LogUAEvent((int)UserActivityEventId.ReturnedPaymentDismissed);
             #endregion TransactionLog
         }
         #endregion PaymentHistoryCardCloseAction

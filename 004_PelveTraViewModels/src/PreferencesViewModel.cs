@@ -368,13 +368,13 @@ public class PreferencesViewModel : BaseViewModel
             if (IsGoGreen)
             {
                 //user has selected the Paperless pref
-                UAEventsLogHandler.LogUAEvent((int) UAEvents.PaperLessOptIn);
+                UAEventsLogHandler.LogUAEvent(UAEvents.PaperLessOptIn);
                 AnalyticsService.LogEventsToGoogleAnalytics("Paperless OptIn", "Paperless Preferences",
                     "Paperless Preferences - Update");
             }
             else
             {
-                UAEventsLogHandler.LogUAEvent((int) UAEvents.PaperLessOptOut);
+                UAEventsLogHandler.LogUAEvent(UAEvents.PaperLessOptOut);
                 AnalyticsService.LogEventsToGoogleAnalytics("Paperless OptOut", "Paperless Preferences",
                     "Paperless Preferences - Update");
             }

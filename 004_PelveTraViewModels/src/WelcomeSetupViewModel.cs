@@ -148,7 +148,7 @@ namespace PelveTra.ViewModels
             var response = await CustomerManagerHandler.UpdatePaperlessPreference(true);
             if (response != null && response.IsSuccess)
             {
-                UAEventsLogHandler.LogUAEvent((int)UAEvents.PaperLessOptIn);
+                UAEventsLogHandler.LogUAEvent(UAEvents.PaperLessOptIn);
             }
             IsGoPaperlessStepVisible = true;
         }
