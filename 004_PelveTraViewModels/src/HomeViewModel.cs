@@ -366,8 +366,7 @@ namespace PelveTra.ViewModels
                                     RetunredTransDate = item.TransDate
                                 };
 
-                                bool isPaymentAllowed = CheckIfPaymentAllowed(returnedPaymentItem, item.PolicyNumber);
-                                returnedPaymentItem.IsPaymentAllowed = isPaymentAllowed;
+                                returnedPaymentItem.IsPaymentAllowed = CheckIfPaymentAllowed(returnedPaymentItem, item.PolicyNumber);
 
                                 paymentList.Add(returnedPaymentItem);
                             }
@@ -422,8 +421,7 @@ namespace PelveTra.ViewModels
             {
                 // Except compares the same object instances taken from returnedPaymentList, so
                 // exactly the adjusted items are removed.
-                returnedPaymentList = returnedPaymentList.Except(adjustedReturnedPayments).ToList();
-                return returnedPaymentList;
+                return returnedPaymentList.Except(adjustedReturnedPayments).ToList();
             }
         }
 

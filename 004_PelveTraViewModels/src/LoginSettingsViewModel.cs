@@ -180,7 +180,7 @@ namespace PelveTra.ViewModels
                     return;
                 }
 
-                var change_Password = new ChangePasswordRequest
+                var changePasswordRequest = new ChangePasswordRequest
                 {
                     EmailId = userInfoResult.Result.Email,
                     CurrentPassword = OldPassword,
@@ -191,7 +191,7 @@ namespace PelveTra.ViewModels
                 // comparison throws on a null UserName, and the catch below only logs it.
                 var response = BusinessFacade.Instance.UserName.ToLower() == "demo"
                         ? new ServiceResponse<string> { IsSuccess = true, Result = "SUCCESS" }
-                          : await CredentialsHandler.ChangePassword(change_Password);
+                          : await CredentialsHandler.ChangePassword(changePasswordRequest);
 
                 if (response.IsSuccess && !string.IsNullOrWhiteSpace(response.Result))
                 {

@@ -193,7 +193,7 @@ public class PreferencesViewModel : BaseViewModel
 
             // All() is true on an empty list, so a customer with no policies counts as all-BOP and
             // gets no edit button; a null list gives false.
-            var isBopPolicy = customerModel.PolicyList?.All(p => p.IsBalancedOpportunityPolicy) ?? false;
+            var areAllPoliciesBop = customerModel.PolicyList?.All(p => p.IsBalancedOpportunityPolicy) ?? false;
             hasBOPProducts = customerModel.PolicyList?.Any(p => p.IsBalancedOpportunityPolicy) == true;
             // An interest type counts as variable only when it trims to "V", case-insensitive.
             hasVariableProducts = customerModel.PolicyList?.Any(pol => pol.InterestType?.Trim().ToUpper() == "V")==true;
@@ -205,7 +205,7 @@ public class PreferencesViewModel : BaseViewModel
             }
             
             // Editing is hidden outside the allowed countries, or when every policy is BOP.
-            IsEditButtonVisible = !IsLoginOutsideAllowedCountries && !isBopPolicy;
+            IsEditButtonVisible = !IsLoginOutsideAllowedCountries && !areAllPoliciesBop;
             var preferredName = string.IsNullOrWhiteSpace(customerModel.PreferredName) ? 
                                                "None" : customerModel.PreferredName;
             // Every row starts as "None" so the screen shows a value even when the matching
