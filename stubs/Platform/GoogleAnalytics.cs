@@ -1,4 +1,4 @@
-// Stand-in for PelveTra.Platform's GoogleAnalytics on this machine (the Android one is 001_PelveTra/src/Platform/GoogleAnalytics.cs).
+// Stand-in for PelveTra.Platform's GoogleAnalytics on this machine (the Android one is PelveTra/src/Platform/GoogleAnalytics.cs).
 using PelveTra.Utilities;
 
 namespace PelveTra.Platform

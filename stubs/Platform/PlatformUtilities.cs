@@ -1,4 +1,4 @@
-// Stand-in for PelveTra.Platform's PlatformUtilities on this machine (the Android one is 001_PelveTra/src/Platform/PlatformUtilities.cs).
+// Stand-in for PelveTra.Platform's PlatformUtilities on this machine (the Android one is PelveTra/src/Platform/PlatformUtilities.cs).
 using System.Globalization;
 using System.Net;
 using PelveTra.Utilities;

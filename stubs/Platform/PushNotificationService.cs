@@ -1,4 +1,4 @@
-// Stand-in for the push notification service (Firebase on Android; the Android class is 001_PelveTra/src/Platform/PushNotificationService.cs).
+// Stand-in for the push notification service (Firebase on Android; the Android class is PelveTra/src/Platform/PushNotificationService.cs).
 using PelveTra.Business;
 using PelveTra.Utilities;
 
