@@ -28,13 +28,12 @@ public partial class EditAllocationItemTemplate : ContentView
 	protected override void OnBindingContextChanged()
 	{
 		base.OnBindingContextChanged();
+		// Removing before adding keeps a repeated context from subscribing the handler twice.
 		if (_subscribedAllocation != null)
 		{
 			_subscribedAllocation.PropertyChanged -= OnPropertyChanged;
 		}
 		_subscribedAllocation = FundAllocation;
-		// Removing before adding keeps a repeated context from subscribing the handler twice.
-		_subscribedAllocation.PropertyChanged -= OnPropertyChanged;
 		_subscribedAllocation.PropertyChanged += OnPropertyChanged;
 	}
 

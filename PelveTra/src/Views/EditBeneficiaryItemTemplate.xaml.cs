@@ -46,8 +46,7 @@ namespace PelveTra.Views
 				subscribedAllocation.PropertyChanged -= OnPropertyChanged;
 			}
 			subscribedAllocation = BeneficiaryAllocation;
-			subscribedAllocation!.PropertyChanged -= OnPropertyChanged;
-			subscribedAllocation.PropertyChanged += OnPropertyChanged;
+			subscribedAllocation!.PropertyChanged += OnPropertyChanged;
 		}
 
 		void OnPropertyChanged(object? sender, PropertyChangedEventArgs e)

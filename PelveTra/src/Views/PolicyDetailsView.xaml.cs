@@ -80,6 +80,9 @@ public partial class PolicyDetailsView : LoggedInBaseView
             item.IsTabSeparatorVisible = tabList.IndexOf(item) != tabList.Count - 1;
         });
 
+        // The first tab is the one on screen until the carousel flips.
+        currentTabScrollView = tabList.FirstOrDefault()?.ContentScrollView;
+
         // A single tab shows no tab strip.
         if (tabList.Count == 1)
         {
@@ -238,9 +241,8 @@ public partial class PolicyDetailsView : LoggedInBaseView
 
             contextMenu.TranslationX = App.ScreenWidth - 250;
             // Offsets the menu by the button height and the distance the current tab has scrolled,
-            // then adds a fixed 85. currentTabScrollView is set only when the carousel flips, so
-            // before any flip the summary tab's scroll view is used instead.
-            contextMenu.TranslationY = contextMenuTapped.Height - ((currentTabScrollView ?? policySummaryTab?.ContentScrollView)?.ScrollY ?? 0) + 85;
+            // then adds a fixed 85.
+            contextMenu.TranslationY = contextMenuTapped.Height - currentTabScrollView!.ScrollY + 85;
             // The short delay lets the new translation apply before the menu and overlay become
             // visible.
             await Task.Delay(10);
