@@ -31,6 +31,12 @@ namespace PelveTra.DataAccess
         /// </summary>
         /// <returns>rows deleted</returns>
         int DeleteAll();
+
+        /// <summary>
+        /// Deletes the row the item was read from.
+        /// </summary>
+        /// <returns>rows deleted</returns>
+        int DeleteItem(T item);
     }
 
     /// <summary>
@@ -164,6 +170,11 @@ namespace PelveTra.DataAccess
         public int DeleteAll()
         {
             return Database.DeleteAll<T>();
+        }
+
+        public int DeleteItem(T item)
+        {
+            return Database.Delete(item);
         }
 
         #endregion

@@ -13,7 +13,7 @@ namespace PelveTra.Business
 {
 	/// <summary>
 	/// Keeps a local catalog of activity events and a local queue of activity records. The queue is
-	/// uploaded in one batch and cleared only after the server confirms.
+	/// uploaded in one batch, and the records sent are removed only after the server confirms.
 	/// </summary>
 	public class UserActivityDataManager : BaseManager, IUserActivityDataManager
 	{
@@ -179,11 +179,11 @@ namespace PelveTra.Business
                 // The whole local log goes in one request, wrapped as a gtmData property. An empty
                 // log makes no call and yields Result false, so nothing is cleared.
                 var serviceResponse = gtmData != null && gtmData.Count > 0 ? await InvokeWebService<bool>(info, "customers/analytics/postanalytics", new { gtmData }) : new ServiceResponse<bool>{ Result = false, IsSuccess = true };
-                // Records are deleted only when the server returns true. Otherwise they stay for
-                // the next upload.
+                // The uploaded records are deleted only when the server returns true. Otherwise
+                // they stay for the next upload, as do records saved while this one was in flight.
                 if (serviceResponse != null && serviceResponse.Result == true)
                 {
-                    ClearUAEventsLog();                    
+                    foreach (var uploaded in gtmData) { UserActivityDataRepository.DeleteItem(uploaded); }
                 }				
             }
             catch (Exception ex)

@@ -58,6 +58,11 @@ namespace PelveTra.Tests
                 PhoneHost.Loop.Invoke(() => { ActivityLog.LogUAEvent((int)UserActivityEventId.MenuOpen); return true; });
                 Assert.True(Wait(() => ActivityLog.GetUAEventsLog().Any(e => e.EventId == (int)UserActivityEventId.MenuOpen)));
                 int sent = Count(menuOpened);
+                // An event logged while an upload is in flight stays on the phone for the next one.
+                Task upload = PhoneHost.Loop.Invoke(() => { var task = ActivityLog.SendUAEventsLog(); ActivityLog.LogUAEvent((int)UserActivityEventId.MenuOpen); return task; });
+                Assert.True(upload.Wait(10000) && Wait(() => Count(menuOpened) == sent + 1));
+                Assert.Single(PhoneHost.Loop.Invoke(() => ActivityLog.GetUAEventsLog().Where(e => e.EventId == (int)UserActivityEventId.MenuOpen).ToList()));
+                sent = Count(menuOpened);
                 InboxTests.LogOut(app);
 
                 InboxTests.SignInPastWelcome(app, "msmith");
